@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using BelteTix.NIR.Controller.Helper;
+
+namespace BelteTix.NIR.Controller.Adapters
+{
+	/// <summary>
+	/// Signed integer arrays. ElementCount elements are read into an ArrayLength array at
+	/// ArrayStartIndex.
+	/// </summary>
+	public class IntegerArrayAdapter : AdapterBase
+	{
+		private readonly IPropertyConfiguration _propertyConfiguration;
+
+		public IntegerArrayAdapter(IPropertyConfiguration propertyConfiguration)
+		{
+			_propertyConfiguration = propertyConfiguration;
+		}
+
+		public override object ObjectFrom(System.ArraySegment<byte> arraySegment)
+		{
+			object arrayVal;
+			switch(_propertyConfiguration.ElementByteSize)
+			{
+				case 2:
+					arrayVal = ByteStreamAdapterHelper.ToInt16Array(arraySegment.Array, arraySegment.Offset,
+									_propertyConfiguration.ElementCount, _propertyConfiguration.ArrayStartIndex, _propertyConfiguration.ArrayLength);
+					break;
+				case 4:
+					arrayVal = ByteStreamAdapterHelper.ToInt32Array(arraySegment.Array, arraySegment.Offset,
+									_propertyConfiguration.ElementCount, _propertyConfiguration.ArrayStartIndex, _propertyConfiguration.ArrayLength);
+					break;
+				case 8:
+					arrayVal = ByteStreamAdapterHelper.ToInt64Array(arraySegment.Array, arraySegment.Offset,
+									_propertyConfiguration.ElementCount, _propertyConfiguration.ArrayStartIndex, _propertyConfiguration.ArrayLength);
+					break;
+				default:
+					throw new InvalidOperationException("Cannot convert to an integer if byte size is not 2, 4, or 8.");
+			}
+
+			return arrayVal;
+		}
+
+		public override byte[] ByteStreamFrom(object propertyValue)
+		{
+			var adapter = new IntegerAdapter(_propertyConfiguration);
+
+			var inputBytes = new List<byte>();
+			// Only short[] input is accepted. A 4-byte or 8-byte configuration then fails in
+			// IntegerAdapter, because the unbox to int or long does not match a short.
+			foreach(var val in (short[])propertyValue)
+			{
+				var bytes = adapter.ByteStreamFrom(val);
+				inputBytes.AddRange(bytes);
+			}
+
+			// The output is fixed at ElementByteSize times ArrayLength bytes, padded with zeros or
+			// truncated.
+			var outputBytes = new byte[_propertyConfiguration.ElementByteSize * _propertyConfiguration.ArrayLength];
+			if (inputBytes.Count <= outputBytes.Length)
+			{
+				inputBytes.ToArray().CopyTo(outputBytes, 0);
+			}
+			else
+			{
+				System.Array.Copy(inputBytes.ToArray(), 0, outputBytes, 0, outputBytes.Length);
+			}
+
+			return outputBytes;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace BelteTix.NIR.Core.Logs;
+
+/// <summary>
+/// Stored as integers, so existing values must not be renumbered.
+/// </summary>
+public enum LogClassification : int
+{
+    General = 0,
+    Network = 1,
+    Firmware = 2,
+    Product = 3,
+    Alarms = 4,
+    Application = 5,
+}
