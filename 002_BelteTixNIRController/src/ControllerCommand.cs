@@ -40,17 +40,17 @@ namespace BelteTix.NIR.Controller
 
         #region Public Methods
 
-        public void AddSendMapping(IClassConfiguration configuration, int startIndex)
+        public void AddSendMapping(IClassConfiguration configuration, int writeOffset)
         {
             // Adding the same configuration twice throws ArgumentException.
-            _sendDictionary.Add(configuration, startIndex);
+            _sendDictionary.Add(configuration, writeOffset);
         }
 
-        public void AddResponseMapping(IClassConfiguration configuration, int startIndex, string propertyName = null)
+        public void AddResponseMapping(IClassConfiguration configuration, int responseOffset, string referenceName = null)
         {
             // No PropertyInfo is stored, so the target property is found by type and, when given,
-            // by propertyName.
-            _responseList.Add(new ControllerPropertyInfo(configuration, startIndex, null, propertyName));
+            // by referenceName.
+            _responseList.Add(new ControllerPropertyInfo(configuration, responseOffset, null, referenceName));
         }
 
         #endregion Public Methods

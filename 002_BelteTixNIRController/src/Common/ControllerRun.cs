@@ -1,5 +1,4 @@
 using System;
-using BelteTix.NIR.Controller.Sdk.Communications;
 
 namespace BelteTix.NIR.Controller.Common
 {

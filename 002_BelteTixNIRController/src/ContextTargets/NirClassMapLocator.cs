@@ -1,9 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using BelteTix.NIR.Controller.Common;
-using BelteTix.NIR.Controller.Common.PortLocker;
 using BelteTix.NIR.Controller.Helper;
-using BelteTix.NIR.Controller.Interfaces;
 
 namespace BelteTix.NIR.Controller.ContextTargets
 {

@@ -11,4 +11,9 @@ public enum LogClassification : int
     Product = 3,
     Alarms = 4,
     Application = 5,
+    Info = 6,
+    Inspection = 7,
+    Message = 8,
+    Audit = 9,
+    Security = 10,
 }
