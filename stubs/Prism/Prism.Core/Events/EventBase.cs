@@ -26,6 +26,8 @@ namespace Prism.Events
     /// <summary>
     /// Holds the subscriptions of one event. A subscriber's target is held weakly unless the
     /// subscription asks to keep it alive; collected subscribers are dropped at the next publish.
+    /// PublisherThread handlers run at once, newest first; UIThread ones are always posted to the
+    /// SynchronizationContext captured by the aggregator.
     /// </summary>
     public abstract class EventBase
     {
@@ -62,25 +64,28 @@ namespace Prism.Events
                 switch (subscription.ThreadOption)
                 {
                     case ThreadOption.UIThread:
-                        if (SynchronizationContext.Current == SynchronizationContext)
-                            action.DynamicInvoke(arguments);
-                        else
-                            SynchronizationContext.Post(_ => action.DynamicInvoke(arguments), null);
+                        SynchronizationContext.Post(_ => Invoke(action, arguments), null);
                         break;
                     case ThreadOption.BackgroundThread:
-                        Task.Run(() => action.DynamicInvoke(arguments));
+                        Task.Run(() => Invoke(action, arguments));
                         break;
                     default:
-                        try
-                        {
-                            action.DynamicInvoke(arguments);
-                        }
-                        catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException != null)
-                        {
-                            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                        }
+                        Invoke(action, arguments);
                         break;
                 }
+            }
+        }
+
+        /// <summary>A handler's exception reaches the caller as thrown, not wrapped.</summary>
+        private static void Invoke(Delegate action, object[] arguments)
+        {
+            try
+            {
+                action.DynamicInvoke(arguments);
+            }
+            catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
             }
         }
 
