@@ -68,7 +68,7 @@ namespace BelteTix.NIR.DemoController
         {
         }
 
-        public DeviceType DeviceType => DeviceType.TcpIp;
+        public DeviceType DeviceType => DeviceType.FakeNir;
 
 
         public virtual ControllerVersion Version
@@ -158,25 +158,10 @@ namespace BelteTix.NIR.DemoController
 
             switch (alarmEvent.AlarmType)
             {
-                case AlarmType.SolenoidAlarm:
-                    alarmEvent.Value = _random.Next(3650, 3800);
-                    break;
-                case AlarmType.ProductTempHighAlarm:
-                    alarmEvent.Value = _random.Next(80, 100);
-                    break;
-                case AlarmType.LampVoltageLowAlarm:
-                    alarmEvent.Value = _random.Next(60, 100);
-                    break;
-                case AlarmType.AcVoltageLowAlarm:
+                case AlarmType.BrownoutFlag:
                     alarmEvent.Value = _random.Next(510, 700);
                     break;
-                case AlarmType.AcVoltageHighAlarm:
-                    alarmEvent.Value = _random.Next(860, 1050);
-                    break;
-                case AlarmType.DcVoltageHighAlarm:
-                    alarmEvent.Value = _random.Next(190, 235);
-                    break;
-                case AlarmType.RsensorTempHighAlarm:
+                case AlarmType.HighSensorTempFlag:
                     alarmEvent.Value = _random.Next(35, 49);
                     break;
                 default:
@@ -336,7 +321,7 @@ namespace BelteTix.NIR.DemoController
 
             return _spcData;
         }
-        public SpcDataActual GetSpcActualData()
+        public virtual SpcDataActual GetSpcActualData()
         {
 
             UpdateCommCounters();
@@ -663,6 +648,33 @@ namespace BelteTix.NIR.DemoController
             return true;
         }
 
+        public virtual IList<ControllerRun> GetAllPrimaryRuns()
+        {
+            var runs = new List<ControllerRun>();
+            for (var run = GetNextPrimaryRun(); run != null; run = GetNextPrimaryRun())
+            {
+                runs.Add(run);
+            }
+            return runs;
+        }
+
+        /// <summary>
+        /// Pops the run at RunStartPrimaryIndex (column index+2 of the ControllerRun sheet): the start
+        /// index moves on and is saved, so RunPrimaryCount counts the runs left, as on the controller.
+        /// An invalid run, or a column past the last one, ends the stack with null.
+        /// </summary>
+        public virtual ControllerRun GetNextPrimaryRun()
+        {
+            var run = _excelData.Resolve<ControllerRun>(RunIndexes.RunStartPrimaryIndex);
+            if (!run.IsValid)
+            {
+                return null;
+            }
+            _runIndexes.RunStartPrimaryIndex++;
+            _excelData.Save(_runIndexes, 0);
+            return run;
+        }
+
         public virtual void StartOnlineMeasurement()
         {
             _isOnline = true;
@@ -729,9 +741,7 @@ namespace BelteTix.NIR.DemoController
         public virtual void UpdateFirmware(UpdateFirmwareArgs data)
         {
             Thread.Sleep(10);
-            // Assumes Version has already been read; _controllerVersion is loaded lazily and is
-            // null before that.
-            _controllerVersion.MinorVersion = (byte)_random.Next(0, 255);
+            Version.MinorVersion = (byte)_random.Next(0, 255);
         }
 
         public virtual void SetAnalogOutput(byte channelNo, double value, bool calibrateMode = false)
