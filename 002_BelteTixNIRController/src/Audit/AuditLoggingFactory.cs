@@ -202,8 +202,9 @@ namespace BelteTix.NIR.Controller.Audit
         }
 
         /// <summary>
-        /// Only types implementing INirControllerContext are intercepted, and then only methods
-        /// whose name appears in the table.
+        /// Only types implementing INirControllerContext are intercepted, and then every member not
+        /// declared by object: a member left out would run on the proxy's own base instance instead
+        /// of the target. The table only selects what is audited.
         /// </summary>
         public bool ShouldInterceptMethod(Type type, System.Reflection.MethodInfo methodInfo)
         {
@@ -212,7 +213,7 @@ namespace BelteTix.NIR.Controller.Audit
                 return false;
             }
 
-            return MethodConfigs.ContainsKey(methodInfo.Name);
+            return methodInfo.DeclaringType != typeof(object);
         }
         /// <summary>
         /// Castle uses hook equality when caching proxy types; these keep reference equality, so
