@@ -20,7 +20,7 @@ namespace BelteTix.NIR.History.Migrations
             Log.Debug("Rename alarm category column to alarm message.");
             // The column is widened while it still has its old name, so the rename must come
             // after.
-            Alter.Column(AlarmCatColName).OnTable(AlarmTblName).AsAnsiString(1000);
+            Alter.Column(AlarmCatColName).OnTable(AlarmTblName).AsAnsiString(1000).Nullable();
             Rename.Column(AlarmCatColName).OnTable(AlarmTblName).To(AlarmMsgColName);
         }
 
@@ -32,7 +32,7 @@ namespace BelteTix.NIR.History.Migrations
         {
             Log.Debug("Rename alarm message column to alarm category.");
             Rename.Column(AlarmMsgColName).OnTable(AlarmTblName).To(AlarmCatColName);
-            Alter.Column(AlarmCatColName).OnTable(AlarmTblName).AsAnsiString(255);
+            Alter.Column(AlarmCatColName).OnTable(AlarmTblName).AsAnsiString(255).Nullable();
         }
     }
 }
