@@ -202,8 +202,9 @@ namespace BelteTix.NIR.Controller.Audit
         }
 
         /// <summary>
-        /// Only types implementing INirControllerContext are intercepted, and then only methods
-        /// whose name appears in the table.
+        /// Only types implementing INirControllerContext are intercepted, and then every method but
+        /// object's own: a method left out runs on the proxy's own base instance, not the target.
+        /// Intercept audits only the methods whose name appears in the table.
         /// </summary>
         public bool ShouldInterceptMethod(Type type, System.Reflection.MethodInfo methodInfo)
         {
@@ -212,7 +213,7 @@ namespace BelteTix.NIR.Controller.Audit
                 return false;
             }
 
-            return MethodConfigs.ContainsKey(methodInfo.Name);
+            return methodInfo.DeclaringType != typeof(object);
         }
         /// <summary>
         /// Castle uses hook equality when caching proxy types; these keep reference equality, so

@@ -24,7 +24,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
 
         internal abstract TCommands ControllerCommands { get; set; }
 
-        public ControllerVersion Version
+        public virtual ControllerVersion Version
         {
             get
             {
@@ -35,7 +35,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             }
         }
 
-        public bool TestConnection() { return RabbitClient.IsValid(); }
+        public virtual bool TestConnection() { return RabbitClient.IsValid(); }
 
         private const int SuccessValue = 65;
         /// <summary>

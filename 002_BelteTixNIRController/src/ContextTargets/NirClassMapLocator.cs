@@ -414,13 +414,13 @@ namespace BelteTix.NIR.Controller.ContextTargets
         }
 
         /// <summary>
-        /// Five bytes, one each for year to minute. The year byte is mapped with a 1900 offset,
-        /// unlike ControllerDateTime, which keeps the raw year byte.
+        /// Five bytes, one each for year to minute. The year byte is mapped with a 2000 offset, as
+        /// the controller's replies are read, unlike ControllerDateTime, which keeps the raw year byte.
         /// </summary>
         private void DateTimeMapping()
         {
             var map = new ClassConfiguration<DateTime>(5);
-            map.FluentlyConfigure(s => s.Year).AtIndex(0).ToByte().Subtract(1900);
+            map.FluentlyConfigure(s => s.Year).AtIndex(0).ToByte().Subtract(2000);
             map.FluentlyConfigure(s => s.Month).AtIndex(1).ToByte();
             map.FluentlyConfigure(s => s.Day).AtIndex(2).ToByte();
             map.FluentlyConfigure(s => s.Hour).AtIndex(3).ToByte();

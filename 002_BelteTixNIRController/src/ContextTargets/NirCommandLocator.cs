@@ -80,8 +80,8 @@ namespace BelteTix.NIR.Controller.ContextTargets
         private readonly ItemByVersionLocator<CommandByVersion> _commandLocator = new ItemByVersionLocator<CommandByVersion>();
         private readonly System.Func<double> _getVersion;
         /// <summary>
-        /// NaN means the version has not been fetched yet. Any real value, including 0.0, is
-        /// cached.
+        /// NaN means the version has not been fetched yet. 0.0 is what a failed read returns, so
+        /// it is fetched again on the next access.
         /// </summary>
         private double _controllerVersion = double.NaN;
         private ControllerCommand _readVersionCmd;
@@ -89,13 +89,13 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// Reads the version lazily, on the first command lookup, instead of in the constructor.
         /// This lets the locator be built before the controller can be queried. Once a real value
         /// is read it is kept for the life of this instance, so a different controller needs a new
-        /// locator. If _getVersion returns NaN, the next access calls it again.
+        /// locator. If _getVersion returns NaN or 0 (failed read), the next access calls it again.
         /// </summary>
         private double ControllerVersion
         {
             get
             {
-                if (double.IsNaN(_controllerVersion))
+                if (double.IsNaN(_controllerVersion) || _controllerVersion == 0)
                     _controllerVersion = _getVersion();
                 return _controllerVersion;
             }

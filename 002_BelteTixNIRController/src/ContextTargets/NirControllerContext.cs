@@ -45,7 +45,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// </summary>
         /// <param name="hostName">Device ip address or hostname.</param>
         /// <param name="tcpipTimeout">Connection timeout value.</param>
-        public void UpdateConnection(string hostName, int tcpipTimeout)
+        public virtual void UpdateConnection(string hostName, int tcpipTimeout)
         {
             // Replaces the connection on the existing client, so this context and its command
             // locator stay in place.
@@ -646,7 +646,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// <summary>
         /// Gets the SPC Data for the last run.
         /// </summary>
-        public SpcDataActual GetSpcActualData()
+        public virtual SpcDataActual GetSpcActualData()
         {
             Log.Debug("Read SPC actual data.");
             var data = GetByteStreamData(ControllerCommands.ReadSpcActualDataCmd);
@@ -872,15 +872,12 @@ namespace BelteTix.NIR.Controller.ContextTargets
             // fraction.
             var tcVal = Convert.ToByte(value * 10);
             ControllerCommands.SetAnalogOutputCmd.CommandBuffer[2] = tcVal;
-            if (calibrateMode)
+            // Firmware up to 1.30 takes a 3-byte request with no calibrate byte.
+            if (ControllerCommands.SetAnalogOutputCmd.SendBytesCount > 3)
             {
-                // Byte 3 is always written on each call, so a calibrate flag from an earlier call
-                // is never carried over.
-                ControllerCommands.SetAnalogOutputCmd.CommandBuffer[3] = 1;
-            }
-            else
-            {
-                ControllerCommands.SetAnalogOutputCmd.CommandBuffer[3] = 0;
+                // Byte 3 is written on each call, so a calibrate flag from an earlier call is
+                // never carried over.
+                ControllerCommands.SetAnalogOutputCmd.CommandBuffer[3] = (byte)(calibrateMode ? 1 : 0);
             }
             ExecuteCommand(ControllerCommands.SetAnalogOutputCmd);
         }
@@ -900,7 +897,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// Tests the large payload command - get large payload
         /// </summary>
         /// <returns></returns>
-        public LargePayload TestLargePayload()
+        public virtual LargePayload TestLargePayload()
         {
             Log.Debug("Read large payload data.");
             var data = GetByteStreamData(ControllerCommands.ReadLargePayloadCmd);

@@ -109,7 +109,7 @@ namespace BelteTix.NIR.Controller.Helper
             }
             catch (ArgumentException ae)
             {
-                var msg = string.Format(Resources.Controller_ArgMismatch, propName);
+                var msg = string.Format(Resources.Controller_ArgMismatch, propName, ByteSize, bytes.Length);
                 if (Log.IsErrorEnabled) Log.Error(msg, ae);
                 throw new ProviderException(msg, ae);
             }
