@@ -215,7 +215,6 @@ namespace BelteTix.NIR.Controller.Audit
 
             return methodInfo.DeclaringType != typeof(object);
         }
-
         /// <summary>
         /// Castle uses hook equality when caching proxy types; these keep reference equality, so
         /// each new hook instance yields its own cached proxy type.
