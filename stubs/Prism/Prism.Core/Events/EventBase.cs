@@ -95,12 +95,6 @@ namespace Prism.Events
                 _subscriptions.RemoveAll(s => s.Token == token);
         }
 
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-                return _subscriptions.Any(s => s.Token == token);
-        }
-
         protected void RemoveFirst(Delegate action)
         {
             lock (_subscriptions)

@@ -93,11 +93,7 @@ namespace Prism.Regions
 
         public object this[string key] => _entries.Find(e => e.Key == key).Value;
 
-        public int Count => _entries.Count;
-
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
-
-        public bool ContainsKey(string key) => _entries.Exists(e => e.Key == key);
 
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
 
