@@ -1,0 +1,13 @@
+namespace BelteTix.WpfUserControls.Views
+{
+    /// <summary>
+    /// Interaction logic for HistogramData.xaml
+    /// </summary>
+    public partial class HistogramData
+    {
+        public HistogramData()
+        {
+            InitializeComponent();
+        }
+    }
+}
