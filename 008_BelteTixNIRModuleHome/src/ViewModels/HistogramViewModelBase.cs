@@ -104,9 +104,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             ChangeProductViewModel = provider.Resolve<ChangeProductViewModel>();
             TemperatureValueViewModel = provider.Resolve<TemperatureValueViewModel>();
             ConstituentValueViewModel = provider.Resolve<ConstituentValueViewModel>();
-            // Constituent statistics are set to recalculate on batch change for every histogram
-            // page built on this base.
-            ConstituentValueViewModel.Initialize(ConstituentValueViewModel.CalcStatsMethod.OnBatchChange);
+            // Constituent statistics come from the histogram that every page built on this base
+            // publishes.
+            ConstituentValueViewModel.Initialize(ConstituentValueViewModel.CalcStatsMethod.HistogramData);
 
         }
 

@@ -12,6 +12,7 @@ using BelteTix.WpfUserControls.ViewModels;
 using LiveCharts;
 using LiveCharts.Configurations;
 using LiveCharts.Wpf;
+using Prism;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -74,9 +75,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             ChangeProductViewModel = provider.Resolve<ChangeProductViewModel>();
             TemperatureValueViewModel = provider.Resolve<TemperatureValueViewModel>();
             ConstituentValueViewModel = provider.Resolve<ConstituentValueViewModel>();
-            // The constituent view computes its statistics with the population-weighted method.
+            // The constituent view computes its statistics from the SPC values the chart publishes.
             ConstituentValueViewModel.Initialize(
-                ConstituentValueViewModel.CalcStatsMethod.PopnWeighted);
+                ConstituentValueViewModel.CalcStatsMethod.SpcData);
 
         }
 

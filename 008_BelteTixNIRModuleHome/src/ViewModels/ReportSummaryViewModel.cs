@@ -49,12 +49,12 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
             var filterLabels = new Dictionary<string, string>
             {
-                { nameof(DataGridNavToolbarViewModel.DateStart), "Start Date" },
-                { nameof(DataGridNavToolbarViewModel.DateEnd), "End Date" },
-                { nameof(DataGridNavToolbarViewModel.ControllerName), "Controller" },
-                { nameof(DataGridNavToolbarViewModel.Optional1Label), "Optional 1" },
-                { nameof(DataGridNavToolbarViewModel.Optional2Label), "Optional 2" },
-                { nameof(DataGridNavToolbarViewModel.Optional3Label), "Optional 3" }
+                { nameof(RunData.DateStart), "Start Date" },
+                { nameof(RunData.DateEnd), "End Date" },
+                { nameof(RunData.ControllerName), "Controller" },
+                { nameof(RunData.Optional1Label), "Optional 1" },
+                { nameof(RunData.Optional2Label), "Optional 2" },
+                { nameof(RunData.Optional3Label), "Optional 3" }
             };
 
             this.DataGridNavToolbarViewModel = new DataGridNavToolbarViewModel(filterLabels);
