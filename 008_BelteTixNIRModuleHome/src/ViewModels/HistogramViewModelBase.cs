@@ -148,7 +148,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             HistogramStatsViewModel?.Destroy();
             HistogramAlarmCountsViewModel?.Destroy();
             ConstituentValueViewModel?.Destroy();
-            HistogramAlarmCountsViewModel?.Destroy();
+            TemperatureValueViewModel?.Destroy();
         }
 
         private void InitializeModel()

@@ -262,10 +262,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 : spcArgs.SpcDataActual.ProcessValuesM2;
 
             // The end-marker index is treated as a count: entries 0 to lastIndex-1 are read, so 5
-            // means five readings and 0 means none.
-            var lastIndex = measuredValues.IndexOfEndMarker();
+            // means five readings and 0 means none. A full buffer has no marker and is read whole.
+            var lastIndex = measuredValues.IsPartiallyFull() ? measuredValues.IndexOfEndMarker() : measuredValues.ScaledData.Length;
 
-            Log.Debug("SPC values read {0}", lastIndex + 1);
+            Log.Debug("SPC values read {0}", lastIndex);
             FillSpcValues(measuredValues, lastIndex);
 
             // The X axis follows the sample counter, and Xmin takes the oldest kept point, or

@@ -346,9 +346,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// </summary>
         private SpcDataActual ConvertToActual(SpcData spcData)
         {
-            // IndexOfEndMarker gives the count of valid points; the code assumes it is no more
-            // than 100.
-            int pointCount = spcData.IndexOfEndMarker;
+            // IndexOfEndMarker gives the count of valid points; a full buffer has no marker, so
+            // all 100 points are valid.
+            int pointCount = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
             double binPitch = (_currentProduct.MaxScaledValue - _currentProduct.MinScaledValue) / 100d;
 
             var scaledData = new double[100];

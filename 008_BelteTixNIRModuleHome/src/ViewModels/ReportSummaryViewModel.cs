@@ -246,7 +246,8 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
             HistogramDataViewModel.Labels = labels.ToArray();
 
-            double[] yValues = SelectedRun.RunDataEntity.Histogram.BinData
+            // Runs uploaded as actual data hold their bins as values, the others as counts.
+            double[] yValues = SelectedRun.RunDataEntity.Histogram.ValueData ?? SelectedRun.RunDataEntity.Histogram.BinData
                 .Select( Convert.ToDouble )
                 .ToArray();
             HistogramDataViewModel.UpdateSeriesWith( yValues );
