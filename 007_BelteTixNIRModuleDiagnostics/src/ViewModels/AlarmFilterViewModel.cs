@@ -19,14 +19,14 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         {
             _eventAggregator = eventAggregator;
             FilterCmd = new DelegateCommand(ApplyFilter);
-            // Severity entries are listed in fixed order from Critical to Low, not taken from the
-            // enum, so a new AlarmLevel value needs adding here.
+            // Severity entries are listed in fixed order from Critical to Information, not taken
+            // from the enum, so a new AlarmLevel value needs adding here.
             Levels = new ObservableCollection<AlarmFilterModel>
             {
                 new AlarmFilterModel{ CategoryName = AlarmLevel.Critical.ToString() },
-                new AlarmFilterModel{ CategoryName = AlarmLevel.High.ToString() },
-                new AlarmFilterModel{ CategoryName = AlarmLevel.Medium.ToString() },
-                new AlarmFilterModel{ CategoryName = AlarmLevel.Low.ToString() }
+                new AlarmFilterModel{ CategoryName = AlarmLevel.Error.ToString() },
+                new AlarmFilterModel{ CategoryName = AlarmLevel.Warning.ToString() },
+                new AlarmFilterModel{ CategoryName = AlarmLevel.Information.ToString() }
             };
 
             Categories = new ObservableCollection<AlarmFilterModel>();

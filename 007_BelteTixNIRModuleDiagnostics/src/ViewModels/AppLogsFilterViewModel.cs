@@ -34,16 +34,16 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
             FilterCmd = new DelegateCommand(ApplyFilter);
 
-            // The level names come from Priority values, so filter consumers can parse them back
-            // to that type.
+            // The level names are the Priority names in upper case, as the log target writes them
+            // to the Loglevel column that the filter matches.
             Levels = new ObservableCollection<AppLogsFilterModel>
             {
-                new AppLogsFilterModel { CategoryName = Priority.TRACE.ToString() },
-                new AppLogsFilterModel { CategoryName = Priority.DEBUG.ToString() },
-                new AppLogsFilterModel { CategoryName = Priority.INFO.ToString() },
-                new AppLogsFilterModel { CategoryName = Priority.WARN.ToString() },
-                new AppLogsFilterModel { CategoryName = Priority.ERROR.ToString() },
-                new AppLogsFilterModel { CategoryName = Priority.SEVERE.ToString() },
+                new AppLogsFilterModel { CategoryName = Priority.Trace.ToString().ToUpperInvariant() },
+                new AppLogsFilterModel { CategoryName = Priority.Debug.ToString().ToUpperInvariant() },
+                new AppLogsFilterModel { CategoryName = Priority.Info.ToString().ToUpperInvariant() },
+                new AppLogsFilterModel { CategoryName = Priority.Warn.ToString().ToUpperInvariant() },
+                new AppLogsFilterModel { CategoryName = Priority.Error.ToString().ToUpperInvariant() },
+                new AppLogsFilterModel { CategoryName = Priority.Fatal.ToString().ToUpperInvariant() },
             };
 
             Categories = new ObservableCollection<AppLogsFilterModel>();

@@ -119,14 +119,14 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             get => _pageIndex;
             set
             {
-                // CanExecute is re-evaluated here, before the new index is stored.
+                // The page is read only when the index actually changes, because SetProperty skips
+                // the callback for an equal value.
+                SetProperty(ref _pageIndex, value, () => { ReadLogs(); }, nameof(PageIndex));
+                // CanExecute is re-evaluated here, after the new index is stored.
                 MoveFirstCmd.RaiseCanExecuteChanged();
                 MovePreviousCmd.RaiseCanExecuteChanged();
                 MoveNextCmd.RaiseCanExecuteChanged();
                 MoveLastCmd.RaiseCanExecuteChanged();
-                // The page is read only when the index actually changes, because SetProperty skips
-                // the callback for an equal value.
-                SetProperty(ref _pageIndex, value, () => { ReadLogs(); }, nameof(PageIndex));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.ModuleDiagnostics.Localization;
 using NLog;
@@ -48,8 +49,9 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                 else
                 {
                     // Every active view in the main diagnostics region is deactivated, so none
-                    // stays active once the shell is left.
-                    foreach (var view in _regionManager.Regions[DiagRegionNames.DiagMainRegion].ActiveViews)
+                    // stays active once the shell is left; a copy is enumerated, as deactivating
+                    // changes the live collection.
+                    foreach (var view in _regionManager.Regions[DiagRegionNames.DiagMainRegion].ActiveViews.ToList())
                     {
                         Log.Debug("Deactivate view {}", view);
                         _regionManager.Regions[DiagRegionNames.DiagMainRegion].Deactivate(view);

@@ -4,6 +4,7 @@ using BelteTix.NIR.ModuleDiagnostics.Controllers;
 using BelteTix.NIR.ModuleDiagnostics.PubSubEvents;
 using BelteTix.NIR.ModuleDiagnostics.Views;
 using NLog;
+using Prism;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
