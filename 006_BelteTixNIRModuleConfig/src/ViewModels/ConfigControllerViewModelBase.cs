@@ -6,7 +6,7 @@ using BelteTix.NIR.Controller.Common;
 using BelteTix.NIR.ModuleConfig.Localization;
 using NLog;
 using System;
-using BelteTix.WpfUserControls.Helpers.ButtonHelper;
+using static BelteTix.WpfUserControls.Helpers.ButtonHelper;
 
 namespace BelteTix.NIR.ModuleConfig.ViewModels
 {

@@ -74,7 +74,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             TemperatureValueViewModel = provider.Resolve<TemperatureValueViewModel>();
             ConstituentValueViewModel = provider.Resolve<ConstituentValueViewModel>();
 
-            ConstituentValueViewModel.Initialize(ConstituentValueViewModel.CalcStatsMethod.NewDataReceived);
+            // The statistics come from the SPC chart, which publishes them as it receives new data.
+            ConstituentValueViewModel.Initialize(ConstituentValueViewModel.CalcStatsMethod.SpcData);
         }
 
         #region Properties

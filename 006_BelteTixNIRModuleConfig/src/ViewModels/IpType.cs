@@ -1,0 +1,11 @@
+namespace BelteTix.NIR.ModuleConfig.ViewModels
+{
+    /// <summary>
+    /// How the controller gets its IP address.
+    /// </summary>
+    public enum IpType
+    {
+        Dhcp,
+        Static
+    }
+}
