@@ -1,3 +1,4 @@
+using BelteTix.NIR.ModuleConfig.Controllers;
 using BelteTix.NIR.ModuleConfig.Views;
 using MahApps.Metro.Controls;
 using MvvmValidation;
@@ -17,6 +18,10 @@ namespace BelteTix.NIR.ModuleConfig
 			// The region manager comes from the global container, not from containerRegistry,
 			// which can only register types.
 			var regionManager = ContainerLocator.Container.Resolve<IRegionManager>();
+
+			// One controller for all pages, so each page compares its edits with the copies of
+			// what the others read and wrote.
+			containerRegistry.RegisterSingleton(typeof(ConfigRabbitController), typeof(ConfigRabbitController));
 
 			// The four product tabs are added to the same region in this order, so the order of
 			// these lines sets the tab order. Each view is resolved only when the region is

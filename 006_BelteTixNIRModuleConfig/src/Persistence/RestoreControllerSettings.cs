@@ -124,7 +124,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                _context.OptionalLabel1Settings = dataStorage.ReadFromXml<OptionalLabelSettings>();
+                _context.OptionalLabel1Settings = dataStorage.ReadFromXml<OptionalLabelSettings>(Array.Empty<string>(), "OptLabels1");
             }
             catch (Exception e)
             {
@@ -143,7 +143,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                _context.OptionalLabel2Settings = dataStorage.ReadFromXml<OptionalLabelSettings>();
+                _context.OptionalLabel2Settings = dataStorage.ReadFromXml<OptionalLabelSettings>(Array.Empty<string>(), "OptLabels2");
             }
             catch (Exception e)
             {
@@ -162,7 +162,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                _context.OptionalLabel3Settings = dataStorage.ReadFromXml<OptionalLabelSettings>();
+                _context.OptionalLabel3Settings = dataStorage.ReadFromXml<OptionalLabelSettings>(Array.Empty<string>(), "OptLabels3");
             }
             catch (Exception e)
             {

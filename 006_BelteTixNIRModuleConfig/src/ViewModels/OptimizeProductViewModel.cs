@@ -459,7 +459,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             HistogramAlarmCountsViewModel?.Destroy();
             RawSensorValuesViewModel?.Destroy();
             ConstituentValueViewModel?.Destroy();
-            HistogramAlarmCountsViewModel?.Destroy();
+            TemperatureValueViewModel?.Destroy();
         }
         #endregion Private Methods
     }

@@ -31,10 +31,12 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         }
 
         /// <summary>
-        /// CurrentProduct must be set before this runs; both lines read from it.
+        /// Fills the table from CurrentProduct; with no product the table is left empty.
         /// </summary>
         public void Refresh()
         {
+            CalibrationEntries.Clear();
+            if (CurrentProduct == null) return;
             FillCalibrationEntries();
             FilterSelected = (FilterNames)CurrentProduct.CalFilter;
         }

@@ -152,9 +152,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 XmlStoreRead xmlStore = new XmlStoreRead(doc);
                 byte index = 0;
                 ProductData data;
-                // Looks for ProductData0, ProductData1 and so on, and stops at the first name that
-                // is missing. A file holding only ProductData3 yields nothing, because
-                // ProductData0 is missing.
+                // Looks for every name from ProductData0 to ProductData255 (the byte index wraps
+                // to 0 after 255), so a file holding only ProductData3 yields that product.
                 do
                 {
                     string elementName = $"{elementRoot}{index}";
@@ -165,7 +164,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     }
                     index++;
                 }
-                while (data != null);
+                while (index != 0);
 
                 // When several products are found, only the last one is used. If none are found,
                 // the selected product's data becomes null.

@@ -129,17 +129,20 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         /// <returns>A task that updates the firmware</returns>
         private Task UpgradeControllerFirmwareTask(ProgressDialogController controller)
         {
-            // ContinueWith runs each step whether or not the previous one faulted or the dialog
-            // was canceled, so every step checks IsCanceled itself and the dialog always closes.
-            return Task.Run(() =>
+            // Installing and reconnecting follow only a complete download, and each step checks
+            // IsCanceled itself; the dialog always closes. A failed download shows no success
+            // message, and its exception faults the returned task.
+            var download = Task.Run(() =>
             {
                 DownloadFirmwareExecution(FirmwareFilePath, controller);
-            })
-            .ContinueWith(t => LoadImage(controller))
-            .ContinueWith(t => EstablishComms(controller))
+            });
+            return download
+            .ContinueWith(t => LoadImage(controller), TaskContinuationOptions.OnlyOnRanToCompletion)
+            .ContinueWith(t => EstablishComms(controller), TaskContinuationOptions.OnlyOnRanToCompletion)
             .ContinueWith(t => controller.CloseAsync())
-            .ContinueWith(t => UpgradeCompleteMsg(controller.IsCanceled))
-            .ContinueWith(t => InitializeViewModel());
+            .ContinueWith(t => UpgradeCompleteMsg(controller.IsCanceled || download.IsFaulted))
+            .ContinueWith(t => InitializeViewModel())
+            .ContinueWith(t => download.GetAwaiter().GetResult());
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using BelteTix.NIR.ModuleConfig.ViewModels;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
 
@@ -36,6 +37,7 @@ namespace BelteTix.NIR.ModuleConfig.Views
 
             var filename = openFileDialog.FileName;
             SelectedFileName.Content = filename;
+            ((UpdateControllerFirmwareViewModel)DataContext).FirmwareFilePath = filename;
         }
     }
 }
