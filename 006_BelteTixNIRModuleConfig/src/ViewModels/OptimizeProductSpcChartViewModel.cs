@@ -293,9 +293,9 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 ? spcDataArgs.SpcDataActual.ProcessValuesM1
                 : spcDataArgs.SpcDataActual.ProcessValuesM2;
 
-            // Data before the end marker is valid; the logged count is one more than the index.
-            var lastIndex = measuredValues.IndexOfEndMarker();
-            Log.Debug("SPC values read {0}", lastIndex + 1);
+            // Data before the end marker is valid; a full buffer has no marker and is read whole.
+            var lastIndex = measuredValues.IsPartiallyFull() ? measuredValues.IndexOfEndMarker() : measuredValues.ScaledData.Length;
+            Log.Debug("SPC values read {0}", lastIndex);
 
             FillSpcValues(measuredValues, lastIndex);
 

@@ -367,7 +367,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         // The RABBIT produces bins, which are not what is to be displayed to the user. Bins could be based on scaled and/or getting bin results without knowing the scale is pointless. This method hopefully is a compromise that is better than using pure bin results.
         private SpcDataActual ConvertToActual(SpcData spcData)
         {
-            int lastIndex = spcData.IndexOfEndMarker;
+            // A full buffer has no end marker, so all 100 points are valid.
+            int lastIndex = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
 
             double d = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
 
@@ -380,7 +381,6 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 scaledData[i] = noData;
             }
 
-            // lastIndex must not exceed 100, or writing into scaledData throws.
             for (int i = 0; i < lastIndex; i++)
             {
                 double val = (spcData.SpcDataPts[i] * d) + (d / 2) + _productData.MinScaledValue;
