@@ -2,7 +2,7 @@ using BelteTix.NIR.Core;
 using BelteTix.NIR.Core.AppDeployment;
 using BelteTix.NIR.Core.Logs;
 using BelteTix.NIR.Core.PubSubEvents;
-using BelteTix.NIR.Core.PubSubEvents.DatabaseConnectionChangedEvent;
+using static BelteTix.NIR.Core.PubSubEvents.DatabaseConnectionChangedEvent;
 using BelteTix.NIR.Core.RegionBehaviors;
 using BelteTix.NIR.Controller;
 using BelteTix.NIR.DemoController;
@@ -13,6 +13,7 @@ using BelteTix.NIR.ModuleConfig;
 using BelteTix.NIR.ModuleDiagnostics;
 using BelteTix.NIR.ModuleHome;
 using BelteTix.NIR.Service;
+using BelteTix.NIR.Properties;
 using BelteTix.NIR.Views;
 using BelteTix.FlyoutManager.Interfaces;
 using BelteTix.FlyoutManager.Models;
@@ -59,7 +60,7 @@ namespace BelteTix.NIR
             Current.DispatcherUnhandledException += App_DispatcherUnhandledException;
             // Subscribed in the constructor, so connection string changes made during startup are
             // also seen.
-            Properties.Settings.Default.PropertyChanged += Default_PropertyChanged;
+            Settings.Default.PropertyChanged += Default_PropertyChanged;
 
             // Subscribed before InitializeShell applies the saved theme, so that first ChangeTheme
             // also saves the theme name.
@@ -76,7 +77,7 @@ namespace BelteTix.NIR
         {
             if (e.PropertyName == "DbConnectionString")
             {
-                var stringValue = Properties.Settings.Default[e.PropertyName].ToString();
+                var stringValue = Settings.Default[e.PropertyName].ToString();
                 // An empty string keeps the cached factory, because BuildSessionFactory would
                 // throw on an empty string. The SQL log target is still switched to the new value.
                 if (!String.IsNullOrWhiteSpace(stringValue))
@@ -101,8 +102,13 @@ namespace BelteTix.NIR
         {
             Log.Debug("Prism App OnStartup.");
 
+            // Reading any user setting from a corrupted user config throws, so the file must be
+            // restored before any setting is read below.
+            CheckValidSettingsFile();
+            CheckUpgradeSettings();
+
             // Configure SQL Logging Target
-            SqlLogHelper.AddDbTarget(Properties.Settings.Default.DbConnectionString);
+            SqlLogHelper.AddDbTarget(Settings.Default.DbConnectionString);
 
             // Configure the custom layout renderer for command methods
             MethodCallLogHelper.AddTarget(LogLevel.Info, typeof(Shell).AssemblyQualifiedName, "LogMethod");
@@ -119,7 +125,7 @@ namespace BelteTix.NIR
                 bool hasMigrations = false;
                 try
                 {
-                    hasMigrations = HistoryMigrator.HasMigrationsToApply(Properties.Settings.Default.DbConnectionString);
+                    hasMigrations = HistoryMigrator.HasMigrationsToApply(Settings.Default.DbConnectionString);
                 }
                 catch (HistoryMigrationException)
                 {
@@ -134,7 +140,7 @@ namespace BelteTix.NIR
                 {
                     if (hasMigrations)
                     {
-                        HistoryMigrator.MigrateToLastestVersion(Properties.Settings.Default.DbConnectionString);
+                        HistoryMigrator.MigrateToLastestVersion(Settings.Default.DbConnectionString);
                     }
 
                     Log.LogInfoWithClassification(LogClassification.Security, "Migrated database to a newer version.");
@@ -157,11 +163,6 @@ namespace BelteTix.NIR
             Log.Debug("Prism App Initialize Shell.");
             base.InitializeShell(shell);
 
-            // Reading any user setting from a corrupted user config throws, so the file must be
-            // restored before SettingsUpgrade and ThemeName are read below.
-            CheckValidSettingsFile();
-            CheckUpgradeSettings();
-
             try
             {
                 var libraryTheme1 = new Uri("../Themes/Light.Velvemex.xaml", UriKind.Relative);
@@ -172,8 +173,8 @@ namespace BelteTix.NIR
                 ThemeManager.Current.AddTheme(theme1);
                 ThemeManager.Current.AddTheme(theme2);
 
-                Log.Debug("Theme set to {0}", Properties.Settings.Default.ThemeName);
-                ThemeManager.Current.ChangeTheme(Current, Properties.Settings.Default.ThemeName, false);
+                Log.Debug("Theme set to {0}", Settings.Default.ThemeName);
+                ThemeManager.Current.ChangeTheme(Current, Settings.Default.ThemeName, false);
             }
             catch (Exception ex)
             {
@@ -200,7 +201,7 @@ namespace BelteTix.NIR
             {
                 // IsDemoMode is read on each resolve, so switching modes affects only later
                 // resolves.
-                return x.Resolve<IApplicationDeployment>(Properties.Settings.Default.IsDemoMode ? "MockApplicationDeployment" : "NirApplicationDeployment");
+                return x.Resolve<IApplicationDeployment>(Settings.Default.IsDemoMode ? "MockApplicationDeployment" : "NirApplicationDeployment");
             });
 
             // Singleton IFlyoutManager Object
@@ -212,7 +213,7 @@ namespace BelteTix.NIR
             // In-Process Database Connection *CHANGED* Event
             containerRegistry.GetContainer().RegisterFactory<DbConnectionSettings>(x =>
             {
-                return new DbConnectionSettings(Properties.Settings.Default.DbConnectionString);
+                return new DbConnectionSettings(Settings.Default.DbConnectionString);
             });
 
             // Singleton Event Aggregator Object used later in the controller context registration
@@ -221,7 +222,7 @@ namespace BelteTix.NIR
             // Register Controller context - allows local or device connection
             containerRegistry.GetContainer().RegisterFactory<Connection>(x =>
             {
-                return new Connection(Properties.Settings.Default.Hostname, Properties.Settings.Default.TcpipTimeout);
+                return new Connection(Settings.Default.Hostname, Settings.Default.TcpipTimeout);
             });
 
             // ModuleAppSettings NetworkConnectionModel Model
@@ -229,9 +230,9 @@ namespace BelteTix.NIR
             {
                 return new NetworkConnectionModel
                 {
-                    HostName = Properties.Settings.Default.Hostname,
-                    TcpipTimeout = Properties.Settings.Default.TcpipTimeout,
-                    IsDemoMode = Properties.Settings.Default.IsDemoMode
+                    HostName = Settings.Default.Hostname,
+                    TcpipTimeout = Settings.Default.TcpipTimeout,
+                    IsDemoMode = Settings.Default.IsDemoMode
                 };
             });
 
@@ -277,7 +278,7 @@ namespace BelteTix.NIR
         {
             INirControllerContext controller;
 
-            if (Properties.Settings.Default.IsDemoMode)
+            if (Settings.Default.IsDemoMode)
             {
                 controller = container.Resolve<NirDemoContext>();
             }
@@ -325,21 +326,21 @@ namespace BelteTix.NIR
         private void ThemeManager_IsThemeChanged(object sender, ThemeChangedEventArgs e)
         {
             // Update the setting to reflect the new theme
-            Properties.Settings.Default.ThemeName = e.NewTheme.Name;
+            Settings.Default.ThemeName = e.NewTheme.Name;
             // Every theme change is written to the user config at once.
-            Properties.Settings.Default.Save();
+            Settings.Default.Save();
         }
 
         private void CheckUpgradeSettings()
         {
             // Check to see if we need to migrate our settings
-            if (Properties.Settings.Default.SettingsUpgrade)
+            if (Settings.Default.SettingsUpgrade)
             {
                 try
                 {
-                    Properties.Settings.Default.Upgrade();
-                    Properties.Settings.Default.SettingsUpgrade = false;
-                    Properties.Settings.Default.Save();
+                    Settings.Default.Upgrade();
+                    Settings.Default.SettingsUpgrade = false;
+                    Settings.Default.Save();
                 }
                 catch (Exception ex)
                 {
@@ -381,7 +382,7 @@ namespace BelteTix.NIR
                     }
                 }
 
-                Properties.Settings.Default.Reload();
+                Settings.Default.Reload();
                 Log.Warn("Reloaded Settings from backup file.");
             }
         }
@@ -396,7 +397,7 @@ namespace BelteTix.NIR
             }
 
             //Configure Database Connection String
-            var connectionString = Properties.Settings.Default.DbConnectionString;
+            var connectionString = Settings.Default.DbConnectionString;
             if (string.IsNullOrWhiteSpace(connectionString))
             {
                 throw new ArgumentException("connectionString");
@@ -415,13 +416,13 @@ namespace BelteTix.NIR
                 Task.Factory.StartNew(() =>
                 {
                     // Purge Old Log Records
-                    SqlDatabaseHelpers.PurgeLogRecordsOlderThan(_sessionFactory, Properties.Settings.Default.MaxLogAgeDays);
+                    SqlDatabaseHelpers.PurgeLogRecordsOlderThan(_sessionFactory, Settings.Default.MaxLogAgeDays);
                 });
 
                 Task.Factory.StartNew(() =>
                 {
                     // Purge Old Alarm Records
-                    SqlDatabaseHelpers.PurgeAlarmRecordsOlderThan(_sessionFactory, Properties.Settings.Default.MaxAlarmAgeDays);
+                    SqlDatabaseHelpers.PurgeAlarmRecordsOlderThan(_sessionFactory, Settings.Default.MaxAlarmAgeDays);
                 });
 
                 return _sessionFactory;

@@ -1,0 +1,13 @@
+namespace BelteTix.NIR.ModuleAppSettings.Views
+{
+    /// <summary>
+    /// Interaction logic for AppSettings.xaml
+    /// </summary>
+    public partial class AppSettings
+    {
+        public AppSettings()
+        {
+            InitializeComponent();
+        }
+    }
+}
