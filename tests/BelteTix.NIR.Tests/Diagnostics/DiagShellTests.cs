@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.ModuleDiagnostics;
 using BelteTix.NIR.ModuleDiagnostics.ViewModels;
@@ -18,26 +17,6 @@ namespace BelteTix.NIR.Tests.Diagnostics
             public bool IsDisposed { get; private set; }
 
             public void Dispose() => IsDisposed = true;
-        }
-
-        /// <summary>
-        /// Answers every question with the given choice and keeps the titles asked.
-        /// </summary>
-        private class Dialogs : IDialogCoordinator
-        {
-            public MessageDialogResult Answer { get; set; }
-
-            public List<string> Asked { get; } = new List<string>();
-
-            public Task<MessageDialogResult> ShowMessageAsync(object context, string title, string message, MessageDialogStyle style, MetroDialogSettings settings)
-            {
-                Asked.Add(title);
-                return Task.FromResult(Answer);
-            }
-
-            public Task<string> ShowInputAsync(object context, string title, string message) => throw new NotSupportedException();
-
-            public Task<ProgressDialogController> ShowProgressAsync(object context, string title, string message, bool isCancelable) => throw new NotSupportedException();
         }
 
         [Fact]
@@ -60,7 +39,7 @@ namespace BelteTix.NIR.Tests.Diagnostics
             dialogs.Answer = MessageDialogResult.Affirmative;
             menu.NavigateCommandMainRegion.Execute("IOtest");
 
-            Assert.Equal(new[] { "Stop online measurement", "Stop online measurement" }, dialogs.Asked);
+            Assert.Equal(new[] { "Stop online measurement", "Stop online measurement" }, dialogs.Titles);
             Assert.Equal(new[] { "Diagnostics" }, titles);
             var pages = main.Views.Select(v => (PageViewModel)((IView)v).DataContext).ToList();
             Assert.Equal(2, pages.Count);

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using MahApps.Metro.Controls.Dialogs;
 
-namespace BelteTix.NIR.Tests.Config
+namespace BelteTix.NIR.Tests
 {
     /// <summary>
     /// Answers the pages' dialogs as the user would and records the titles shown; WPF dialogs
