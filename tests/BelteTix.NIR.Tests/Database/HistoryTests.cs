@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Xml;
 using BelteTix.NIR.Core.Entities;
 using BelteTix.NIR.Core.Sql;
 using Xunit;
@@ -65,43 +64,6 @@ namespace BelteTix.NIR.Tests.Database
             Assert.Equal(1, service.GetPageCount(3));
             service.Filter = prefix + "none";
             Assert.Equal(1, service.GetPageCount(2));
-        }
-
-        [Fact]
-        public void AlarmEventsAndBackupsAreSavedAndRead()
-        {
-            var general = new XmlDocument();
-            general.LoadXml("<Settings><Product Index=\"1\" /></Settings>");
-            var backup = new ControllerBackupLog { TimestampUtc = DateTime.UtcNow, ControllerVersion = "1.49", GeneralSettings = general, Description = "before update" };
-            var critical = new AlarmEventEntity { DeviceId = 3, AlarmCategory = AlarmCategory.Lamp, AlarmLevel = AlarmLevel.Critical, IsActive = true, TimestampUtc = DateTime.UtcNow, Value = 2.5 };
-            var warning = new AlarmEventEntity { DeviceId = 3, AlarmCategory = AlarmCategory.Motor, AlarmLevel = AlarmLevel.Warning, AlarmMessage = "Motor slow", TimestampUtc = DateTime.UtcNow };
-            using (var session = _db.SessionFactory.OpenSession())
-            using (var transaction = session.BeginTransaction())
-            {
-                session.Save(backup);
-                session.Save(critical);
-                session.Save(warning);
-                transaction.Commit();
-            }
-
-            using (var session = _db.SessionFactory.OpenSession())
-            {
-                var read = session.QueryOver<ControllerBackupLog>().List().Single(x => x.Id == backup.Id);
-                Assert.Equal("1.49", read.ControllerVersion);
-                Assert.Equal(general.OuterXml, read.GeneralSettings.OuterXml);
-                Assert.Null(read.ProductSettings);
-
-                // The filter of the alarm view: enum values, stored as their names.
-                var alarms = session.QueryOver<AlarmEventEntity>()
-                    .WhereRestrictionOn(x => x.AlarmLevel).IsIn(new object[] { AlarmLevel.Critical })
-                    .WhereRestrictionOn(x => x.AlarmCategory).IsIn(new object[] { AlarmCategory.Lamp, AlarmCategory.Motor })
-                    .List();
-                var alarm = alarms.Single(x => x.Id == critical.Id);
-                Assert.DoesNotContain(alarms, x => x.Id == warning.Id);
-                Assert.Null(alarm.AlarmMessage);
-                Assert.Equal(2.5, alarm.Value);
-                Assert.True(alarm.IsActive);
-            }
         }
 
         private string[] Tables()

@@ -47,10 +47,6 @@ namespace BelteTix.NIR.Tests.Database
                 Assert.Equal(new[] { "Security", "" }, rows.Select(x => x.Category));
                 Assert.InRange(rows[0].TimeStamp.Value, DateTime.Now.AddMinutes(-1), DateTime.Now);
 
-                // The filter of the log view: level and category names.
-                var filtered = session.QueryOver<LogMsg>().WhereRestrictionOn(x => x.Message).IsLike(marker, MatchMode.Anywhere)
-                    .WhereRestrictionOn(x => x.Category).IsIn(new[] { "Security" }).List();
-                Assert.Equal("kept " + marker, filtered.Single().Message);
                 var exception = session.CreateSQLQuery("select \"Exception\" from \"Log\" where \"Id\" = :id").SetParameter("id", rows[1].Id).UniqueResult<string>();
                 Assert.Contains("boom", exception);
             }

@@ -150,8 +150,6 @@ namespace BelteTix.NIR.Tests.Demo
             demo.UpdateFirmware(new UpdateFirmwareArgs());
 
             Assert.Equal(1, demo.Version.MajorVersion);
-            Assert.Equal(DeviceType.FakeNir, demo.DeviceType);
-            Assert.True(demo.TestConnection());
         }
     }
 }

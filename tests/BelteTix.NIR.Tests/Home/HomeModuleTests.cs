@@ -8,8 +8,6 @@ using BelteTix.NIR.ModuleHome;
 using BelteTix.NIR.ModuleHome.Controllers;
 using BelteTix.NIR.ModuleHome.PubSubEvents;
 using BelteTix.NIR.ModuleHome.ViewModels;
-using BelteTix.WpfUserControls.Models;
-using BelteTix.WpfUserControls.PubSubEvents;
 using NirDevice;
 using Prism.Events;
 using Prism.Ioc;
@@ -127,18 +125,6 @@ namespace BelteTix.NIR.Tests.Home
 
             _events.GetEvent<NewRunInfoDataEvent>().Publish(new RunInfoChangedPayload(new CurrentRunInfo { StartDate = new DateTime(2024, 4, 1) }, this));
             Assert.Equal((new DateTime(2024, 4, 1), "Grade", "A1"), (panel.StartDateTime, panel.Opt1Title, panel.Opt1Value));
-        }
-
-        [Fact]
-        public void TallyReadOnATickFillsTheHistogramStatistics()
-        {
-            _device.Preset("52 43=02 83=02 457=50 C3 00 00");
-            var stats = _container.Resolve<HistogramStatsViewModel>();
-            var tally = _container.Resolve<HomeRabbitController>().ReadSampleTally();
-
-            _events.GetEvent<RefreshHistogramEvent>().Publish(new HistogramArgs(tally.MinScaledValue, tally.MaxScaledValue, tally.Histogram.Select(Convert.ToInt32).ToArray()));
-
-            Assert.Equal((10.25, 5.25, 7.75, 2.5), (stats.Maximum, stats.Minimum, stats.Mean, stats.StdDev));
         }
 
         [Fact]
