@@ -262,8 +262,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             {
                 SystemVariables = _rabbitController.ReadControllerSysVar();
                 ControllerDateTime = _rabbitController.ReadControllerClock();
-                // The label settings come from the controller's properties; each get reads them
-                // from the controller.
+                // The label settings are taken from the controller's current properties, not from
+                // a new read call.
                 OptionalLabelSettings1 = _rabbitController.LabelSettings1;
                 OptionalLabelSettings2 = _rabbitController.LabelSettings2;
                 OptionalLabelSettings3 = _rabbitController.LabelSettings3;
