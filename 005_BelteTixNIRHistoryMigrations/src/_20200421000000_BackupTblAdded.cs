@@ -27,7 +27,7 @@ namespace BelteTix.NIR.History.Migrations
                 .WithColumn("Description").AsString().Nullable()
                 .WithColumn("TimestampUtc").AsDateTime().Nullable()
                 .WithColumn("AppVersion").AsString().Nullable()
-                .WithColumn("ControllerVersion").AsString().Nullable()
+                .WithColumn("ControllerVersion").AsDouble().Nullable()
                 .WithColumn("ComputerName").AsString().Nullable()
                 .WithColumn("GeneralSettings").AsXml().Nullable()
                 .WithColumn("ProductSettings").AsXml().Nullable();

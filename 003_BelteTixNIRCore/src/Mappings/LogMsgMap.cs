@@ -5,7 +5,7 @@ namespace BelteTix.NIR.Core.Mappings
 {
     /// <summary>
     /// Property names differ from the columns: TimeStamp maps to Timestamp, Priority maps to
-    /// Loglevel.
+    /// LogLevel.
     /// </summary>
     public sealed class LogMsgMap : ClassMap<LogMsg>
     {
@@ -15,7 +15,7 @@ namespace BelteTix.NIR.Core.Mappings
 
             Id(x => x.Id);
             Map(x => x.TimeStamp).Column("Timestamp").Nullable();
-            Map(x => x.Priority).Column("Loglevel").Nullable();
+            Map(x => x.Priority).Column("LogLevel").Nullable();
             Map(x => x.Message).Nullable();
             Map(x => x.Category).Nullable();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BelteTix.NIR.Core.Entities;
 using BelteTix.NIR.Core.Mappings;
@@ -36,23 +37,21 @@ namespace BelteTix.NIR.Tests.Database
                 // a System.Deployment exception, which Mono's System.Deployment lacks.
                 .Mappings(m => typeof(RunData).Assembly.GetExportedTypes().Where(t => t.Namespace == typeof(RunDataMap).Namespace).ToList().ForEach(t => m.FluentMappings.Add(t)))
                 .BuildConfiguration();
-            // FluentMigrator quotes names on PostgreSQL, so the mapped names must be quoted too.
-            foreach (var pc in cfg.ClassMappings) { pc.Table.IsQuoted = true; foreach (var c in pc.Table.ColumnIterator) c.IsQuoted = true; }
+            // FluentMigrator quotes names on PostgreSQL, which compares quoted names with case; SQL
+            // Server compares them without, so each mapped name takes the spelling of the database's.
+            var columns = Execute("select column_name from information_schema.columns where table_schema = 'public'");
+            foreach (var pc in cfg.ClassMappings)
+            {
+                pc.Table.IsQuoted = true;
+                foreach (var c in pc.Table.ColumnIterator) { c.Name = columns.Find(n => string.Equals(n, c.Name, StringComparison.OrdinalIgnoreCase)); c.IsQuoted = true; }
+            }
             SessionFactory = cfg.BuildSessionFactory();
         }
 
         /// <summary>
         /// Drops every table, rows and all: a rollback cannot, once a run holds no bin counts.
         /// </summary>
-        public static void Empty()
-        {
-            using (var connection = new NpgsqlConnection(ConnectionString))
-            using (var command = new NpgsqlCommand("DROP SCHEMA public CASCADE; CREATE SCHEMA public", connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
-        }
+        public static void Empty() => Execute("DROP SCHEMA public CASCADE; CREATE SCHEMA public");
 
         public static void Migrate(Action<IMigrationRunner> run)
         {
@@ -64,6 +63,26 @@ namespace BelteTix.NIR.Tests.Database
             using (var scope = provider.CreateScope())
             {
                 run(scope.ServiceProvider.GetRequiredService<IMigrationRunner>());
+            }
+            // SQL Server converts the version text that the App stores into this float column; PostgreSQL
+            // takes text only into a text column.
+            Execute("ALTER TABLE IF EXISTS \"Backups\" ALTER COLUMN \"ControllerVersion\" TYPE text");
+        }
+
+        /// <summary>Runs SQL on the test database and returns the first column of its rows.</summary>
+        private static List<string> Execute(string sql)
+        {
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            using (var command = new NpgsqlCommand(sql, connection))
+            {
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    var rows = new List<string>();
+                    while (reader.Read())
+                        rows.Add(reader.GetString(0));
+                    return rows;
+                }
             }
         }
     }
