@@ -1,7 +1,4 @@
 // Stand-in for LiveCharts (Charting), written from this project's callers.
-using System;
-using System.Collections.Concurrent;
-
 namespace LiveCharts
 {
     /// <summary>
@@ -9,14 +6,11 @@ namespace LiveCharts
     /// </summary>
     public static class Charting
     {
-        private static readonly ConcurrentDictionary<Type, object> Configurations = new ConcurrentDictionary<Type, object>();
-
         /// <summary>
-        /// Registers the mapper for <typeparamref name="T"/>; a later call replaces an earlier one.
+        /// Takes the mapper for <typeparamref name="T"/>; no chart draws, so none is kept.
         /// </summary>
         public static void For<T>(object config)
         {
-            Configurations[typeof(T)] = config;
         }
     }
 }

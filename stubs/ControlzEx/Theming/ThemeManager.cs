@@ -19,26 +19,17 @@ namespace ControlzEx.Theming
 
         public event EventHandler<ThemeChangedEventArgs> ThemeChanged;
 
-        /// <summary>
-        /// Adds a theme; a theme with the same name already added is kept and returned instead.
-        /// </summary>
-        public Theme AddTheme(Theme theme)
-        {
-            var known = _themes.FirstOrDefault(t => t.Name == theme.Name);
-            if (known != null) return known;
-            _themes.Add(theme);
-            return theme;
-        }
+        public void AddTheme(Theme theme) => _themes.Add(theme);
 
         /// <summary>
         /// Applies the added theme with the given name (case-insensitive) to the application and
-        /// raises ThemeChanged. Returns null, changing nothing, when no theme has that name. None
-        /// of the added themes is high-contrast, so <paramref name="highContrast"/> selects nothing.
+        /// raises ThemeChanged; no theme of that name changes nothing. None of the added themes is
+        /// high-contrast, so <paramref name="highContrast"/> selects nothing.
         /// </summary>
-        public Theme ChangeTheme(Application app, string themeName, bool highContrast = false)
+        public void ChangeTheme(Application app, string themeName, bool highContrast = false)
         {
             var newTheme = _themes.FirstOrDefault(t => string.Equals(t.Name, themeName, StringComparison.OrdinalIgnoreCase));
-            if (newTheme == null || newTheme == _appliedTheme) return newTheme;
+            if (newTheme == null || newTheme == _appliedTheme) return;
 
             var dictionaries = app.Resources.MergedDictionaries;
             if (_appliedTheme != null) dictionaries.Remove(_appliedTheme.LibraryTheme.Resources);
@@ -46,7 +37,6 @@ namespace ControlzEx.Theming
             _appliedTheme = newTheme;
 
             ThemeChanged?.Invoke(this, new ThemeChangedEventArgs(newTheme));
-            return newTheme;
         }
     }
 

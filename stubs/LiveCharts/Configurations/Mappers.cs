@@ -9,24 +9,12 @@ namespace LiveCharts.Configurations
     }
 
     /// <summary>
-    /// Maps a value to its X and Y coordinates.
+    /// Maps a value to its X and Y coordinates; no chart draws, so the mappings are not kept.
     /// </summary>
     public class CartesianMapper<T>
     {
-        public Func<T, double> XMapper { get; private set; }
+        public CartesianMapper<T> X(Func<T, double> predicate) => this;
 
-        public Func<T, double> YMapper { get; private set; }
-
-        public CartesianMapper<T> X(Func<T, double> predicate)
-        {
-            XMapper = predicate;
-            return this;
-        }
-
-        public CartesianMapper<T> Y(Func<T, double> predicate)
-        {
-            YMapper = predicate;
-            return this;
-        }
+        public CartesianMapper<T> Y(Func<T, double> predicate) => this;
     }
 }

@@ -24,8 +24,7 @@ namespace MahApps.Metro.Controls
     {
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
             nameof(IsOpen), typeof(bool), typeof(Flyout),
-            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((Flyout)d).IsOpenChanged?.Invoke(d, new RoutedEventArgs())));
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public static readonly DependencyProperty PositionProperty = DependencyProperty.Register(
             nameof(Position), typeof(Position), typeof(Flyout), new PropertyMetadata(Position.Left));
@@ -40,8 +39,6 @@ namespace MahApps.Metro.Controls
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Flyout), new FrameworkPropertyMetadata(typeof(Flyout)));
         }
-
-        public event RoutedEventHandler IsOpenChanged;
 
         public bool IsOpen
         {

@@ -21,10 +21,6 @@ namespace MahApps.Metro.Controls
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(
             nameof(ItemTemplate), typeof(DataTemplate), typeof(HamburgerMenu));
 
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
-            nameof(SelectedItem), typeof(object), typeof(HamburgerMenu),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
         private ListBox _items;
 
         static HamburgerMenu()
@@ -44,12 +40,6 @@ namespace MahApps.Metro.Controls
         {
             get => (DataTemplate)GetValue(ItemTemplateProperty);
             set => SetValue(ItemTemplateProperty, value);
-        }
-
-        public object SelectedItem
-        {
-            get => GetValue(SelectedItemProperty);
-            set => SetValue(SelectedItemProperty, value);
         }
 
         public override void OnApplyTemplate()

@@ -9,7 +9,7 @@ namespace Prism.Unity
     /// Prism's container calls over a Unity container, so registrations made here and through
     /// GetContainer() land in the same container; unregistered concrete types are built by Unity.
     /// </summary>
-    public class UnityContainerExtension : IContainerExtension<IUnityContainer>
+    public class UnityContainerExtension : IContainerExtension
     {
         public UnityContainerExtension() : this(new UnityContainer())
         {
@@ -18,9 +18,7 @@ namespace Prism.Unity
         public UnityContainerExtension(IUnityContainer container)
         {
             Instance = container;
-            Instance.RegisterInstance<IContainerExtension>(this);
             Instance.RegisterInstance<IContainerProvider>(this);
-            Instance.RegisterInstance<IContainerRegistry>(this);
         }
 
         public IUnityContainer Instance { get; }
@@ -57,6 +55,6 @@ namespace Prism.Unity
     public static class PrismIocExtensions
     {
         public static IUnityContainer GetContainer(this IContainerRegistry containerRegistry)
-            => ((IContainerExtension<IUnityContainer>)containerRegistry).Instance;
+            => ((UnityContainerExtension)containerRegistry).Instance;
     }
 }

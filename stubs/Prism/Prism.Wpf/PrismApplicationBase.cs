@@ -10,7 +10,6 @@ using Prism.Modularity;
 using Prism.Regions;
 using Prism.Regions.Behaviors;
 
-[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Regions")]
 
@@ -35,12 +34,12 @@ namespace Prism
             OnInitialized();
         }
 
-        protected virtual void Initialize()
+        private void Initialize()
         {
-            ContainerLocator.SetContainerExtension(CreateContainerExtension);
-            _containerExtension = ContainerLocator.Current;
+            _containerExtension = CreateContainerExtension();
+            ContainerLocator.SetContainerExtension(() => _containerExtension);
             var moduleCatalog = new ModuleCatalog();
-            RegisterRequiredTypes(_containerExtension, moduleCatalog);
+            RegisterRequiredTypes(_containerExtension);
             RegisterTypes(_containerExtension);
             ConfigureModuleCatalog(moduleCatalog);
             ConfigureRegionAdapterMappings(Container.Resolve<RegionAdapterMappings>());
@@ -53,15 +52,18 @@ namespace Prism
                 RegionManager.UpdateRegions();
                 InitializeShell(shell);
             }
-            Container.Resolve<IModuleManager>().Run();
+            foreach (var moduleType in moduleCatalog.Modules)
+            {
+                var module = (IModule)Container.Resolve(moduleType);
+                module.RegisterTypes(_containerExtension);
+                module.OnInitialized(Container);
+            }
         }
 
         protected abstract IContainerExtension CreateContainerExtension();
 
-        private static void RegisterRequiredTypes(IContainerRegistry containerRegistry, IModuleCatalog moduleCatalog)
+        private static void RegisterRequiredTypes(IContainerRegistry containerRegistry)
         {
-            containerRegistry.RegisterInstance<IModuleCatalog>(moduleCatalog);
-            containerRegistry.RegisterSingleton(typeof(IModuleManager), typeof(ModuleManager));
             containerRegistry.RegisterInstance<IEventAggregator>(new EventAggregator());
             containerRegistry.RegisterSingleton(typeof(IRegionManager), typeof(RegionManager));
             containerRegistry.RegisterSingleton(typeof(RegionAdapterMappings), typeof(RegionAdapterMappings));
@@ -77,7 +79,6 @@ namespace Prism
         protected virtual void ConfigureRegionAdapterMappings(RegionAdapterMappings regionAdapterMappings)
         {
             regionAdapterMappings.RegisterMapping(typeof(Selector), Container.Resolve<SelectorRegionAdapter>());
-            regionAdapterMappings.RegisterMapping(typeof(ItemsControl), Container.Resolve<ItemsControlRegionAdapter>());
             regionAdapterMappings.RegisterMapping(typeof(ContentControl), Container.Resolve<ContentControlRegionAdapter>());
         }
 

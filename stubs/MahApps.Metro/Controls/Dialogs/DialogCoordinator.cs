@@ -72,7 +72,7 @@ namespace MahApps.Metro.Controls.Dialogs
         private static Task<T> ShowOnHost<T>(object context, Func<Window, T> show)
         {
             var host = DialogParticipation.GetHost(context)
-                ?? throw new InvalidOperationException("Context is not registered. Register the view model with DialogParticipation.Register on its view.");
+                ?? throw new InvalidOperationException("No view has registered this view model with DialogParticipation.Register, so its dialog has no window.");
             return host.Dispatcher.InvokeAsync(() => show(Window.GetWindow(host))).Task;
         }
     }

@@ -15,9 +15,9 @@ namespace Prism.Commands
     {
         private readonly SynchronizationContext _synchronizationContext = SynchronizationContext.Current;
 
-        public virtual event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged;
 
-        protected virtual void OnCanExecuteChanged()
+        public void RaiseCanExecuteChanged()
         {
             var handler = CanExecuteChanged;
             if (handler == null)
@@ -27,8 +27,6 @@ namespace Prism.Commands
             else
                 handler(this, EventArgs.Empty);
         }
-
-        public void RaiseCanExecuteChanged() => OnCanExecuteChanged();
 
         void ICommand.Execute(object parameter) => Execute(parameter);
 

@@ -24,8 +24,8 @@ namespace Prism.Events
     }
 
     /// <summary>
-    /// Holds the subscriptions of one event. A subscriber's target is held weakly unless the
-    /// subscription asks to keep it alive; collected subscribers are dropped at the next publish.
+    /// Holds the subscriptions of one event. A subscriber's target is held weakly (a static method
+    /// strongly); collected subscribers are dropped at the next publish.
     /// PublisherThread handlers run at once, newest first; UIThread ones are always posted to the
     /// SynchronizationContext captured by the aggregator.
     /// </summary>
@@ -35,11 +35,11 @@ namespace Prism.Events
 
         public SynchronizationContext SynchronizationContext { get; set; }
 
-        protected SubscriptionToken InternalSubscribe(Delegate action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
+        protected SubscriptionToken InternalSubscribe(Delegate action, ThreadOption threadOption)
         {
             if (threadOption == ThreadOption.UIThread && SynchronizationContext == null)
-                throw new InvalidOperationException("To use the UIThread option for subscribing, the EventAggregator must be constructed on the UI thread.");
-            var subscription = new Subscription(action, threadOption, keepSubscriberReferenceAlive);
+                throw new InvalidOperationException("A UIThread subscription needs an event aggregator made on a thread that has a SynchronizationContext.");
+            var subscription = new Subscription(action, threadOption);
             subscription.Token = new SubscriptionToken(Unsubscribe);
             lock (_subscriptions)
                 _subscriptions.Add(subscription);
@@ -89,7 +89,7 @@ namespace Prism.Events
             }
         }
 
-        public virtual void Unsubscribe(SubscriptionToken token)
+        private void Unsubscribe(SubscriptionToken token)
         {
             lock (_subscriptions)
                 _subscriptions.RemoveAll(s => s.Token == token);
@@ -112,10 +112,10 @@ namespace Prism.Events
             private readonly System.Reflection.MethodInfo _method;
             private readonly Type _delegateType;
 
-            public Subscription(Delegate action, ThreadOption threadOption, bool keepAlive)
+            public Subscription(Delegate action, ThreadOption threadOption)
             {
                 ThreadOption = threadOption;
-                if (keepAlive || action.Target == null)
+                if (action.Target == null)
                     _strong = action;
                 else
                 {

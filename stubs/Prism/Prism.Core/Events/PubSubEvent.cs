@@ -5,22 +5,16 @@ namespace Prism.Events
 {
     public class PubSubEvent : EventBase
     {
-        public SubscriptionToken Subscribe(Action action) => Subscribe(action, ThreadOption.PublisherThread);
-
-        public SubscriptionToken Subscribe(Action action, ThreadOption threadOption, bool keepSubscriberReferenceAlive = false)
-            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive);
+        public SubscriptionToken Subscribe(Action action, ThreadOption threadOption) => InternalSubscribe(action, threadOption);
 
         public virtual void Publish() => InternalPublish();
-
-        public virtual void Unsubscribe(Action subscriber) => RemoveFirst(subscriber);
     }
 
     public class PubSubEvent<TPayload> : EventBase
     {
         public SubscriptionToken Subscribe(Action<TPayload> action) => Subscribe(action, ThreadOption.PublisherThread);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive = false)
-            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive);
+        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption) => InternalSubscribe(action, threadOption);
 
         public virtual void Publish(TPayload payload) => InternalPublish(payload);
 

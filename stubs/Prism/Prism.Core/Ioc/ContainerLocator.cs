@@ -25,19 +25,12 @@ namespace Prism.Ioc
     {
     }
 
-    public interface IContainerExtension<out TContainer> : IContainerExtension
-    {
-        TContainer Instance { get; }
-    }
-
     /// <summary>The application's container, made on first use by the factory last set.</summary>
     public static class ContainerLocator
     {
         private static Lazy<IContainerExtension> _current;
 
-        public static IContainerExtension Current => _current?.Value;
-
-        public static IContainerProvider Container => Current;
+        public static IContainerProvider Container => _current?.Value;
 
         public static void SetContainerExtension(Func<IContainerExtension> factory)
             => _current = new Lazy<IContainerExtension>(factory);

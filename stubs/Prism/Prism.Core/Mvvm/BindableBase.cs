@@ -27,10 +27,7 @@ namespace Prism.Mvvm
             return true;
         }
 
-        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
-            => OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)
-            => PropertyChanged?.Invoke(this, args);
+        protected void RaisePropertyChanged(string propertyName)
+            => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }

@@ -6,8 +6,7 @@ namespace Prism.Mvvm
 {
     /// <summary>
     /// AutoWireViewModel="True" sets the view's DataContext to its view model, found by name in the
-    /// view's assembly (Views.X -> ViewModels.XViewModel, Views.XView -> ViewModels.XViewModel) and
-    /// resolved from the container.
+    /// view's assembly (Views.X -> ViewModels.XViewModel) and resolved from the container.
     /// </summary>
     public static class ViewModelLocator
     {
@@ -27,8 +26,7 @@ namespace Prism.Mvvm
         internal static void Autowire(object view)
         {
             var viewType = view.GetType();
-            var name = viewType.FullName.Replace(".Views.", ".ViewModels.");
-            var viewModelType = viewType.Assembly.GetType(name + (name.EndsWith("View") ? "Model" : "ViewModel"));
+            var viewModelType = viewType.Assembly.GetType(viewType.FullName.Replace(".Views.", ".ViewModels.") + "ViewModel");
             if (viewModelType != null)
                 viewType.GetProperty("DataContext")?.SetValue(view, ContainerLocator.Container.Resolve(viewModelType));
         }

@@ -20,9 +20,7 @@ namespace Prism.Regions
 
         IRegionBehaviorCollection Behaviors { get; }
 
-        IRegionManager RegionManager { get; set; }
-
-        IRegionManager Add(object view);
+        void Add(object view);
 
         void Remove(object view);
 
@@ -33,13 +31,11 @@ namespace Prism.Regions
         void RequestNavigate(Uri target, NavigationParameters navigationParameters);
     }
 
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
 
         void Add(IRegion region);
-
-        bool Remove(string regionName);
 
         bool ContainsRegionWithName(string regionName);
     }
@@ -87,16 +83,12 @@ namespace Prism.Regions
         public NavigationParameters Parameters { get; }
     }
 
-    public class NavigationParameters : IEnumerable<KeyValuePair<string, object>>
+    public class NavigationParameters
     {
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();
 
         public object this[string key] => _entries.Find(e => e.Key == key).Value;
 
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
-
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

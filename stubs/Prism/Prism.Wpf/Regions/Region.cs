@@ -62,13 +62,7 @@ namespace Prism.Regions
 
         public IRegionBehaviorCollection Behaviors { get; }
 
-        public IRegionManager RegionManager { get; set; }
-
-        public virtual IRegionManager Add(object view)
-        {
-            _views.Add(view);
-            return RegionManager;
-        }
+        public void Add(object view) => _views.Add(view);
 
         public virtual void Remove(object view)
         {
@@ -136,17 +130,6 @@ namespace Prism.Regions
             foreach (var active in ActiveViews.Where(v => v != view))
                 Deactivate(active);
             base.Activate(view);
-        }
-    }
-
-    /// <summary>Every view is active.</summary>
-    public class AllActiveRegion : Region
-    {
-        public override IRegionManager Add(object view)
-        {
-            var manager = base.Add(view);
-            Activate(view);
-            return manager;
         }
     }
 }

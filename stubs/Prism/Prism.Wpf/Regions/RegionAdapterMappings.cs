@@ -12,33 +12,21 @@ namespace Prism.Regions
     /// <summary>Makes the region, lets the subclass bind it to the host, then attaches the default behaviours.</summary>
     public abstract class RegionAdapterBase<T> : IRegionAdapter where T : class
     {
+        private readonly IRegionBehaviorFactory _regionBehaviorFactory;
+
         protected RegionAdapterBase(IRegionBehaviorFactory regionBehaviorFactory)
         {
-            RegionBehaviorFactory = regionBehaviorFactory;
+            _regionBehaviorFactory = regionBehaviorFactory;
         }
 
-        protected IRegionBehaviorFactory RegionBehaviorFactory { get; }
-
-        public IRegion Initialize(T regionTarget, string regionName)
+        public IRegion Initialize(object regionTarget, string regionName)
         {
             var region = CreateRegion();
             region.Name = regionName;
-            Adapt(region, regionTarget);
-            AttachBehaviors(region, regionTarget);
-            AttachDefaultBehaviors(region, regionTarget);
+            Adapt(region, (T)regionTarget);
+            foreach (var key in _regionBehaviorFactory)
+                region.Behaviors.Add(key, _regionBehaviorFactory.CreateFromKey(key));
             return region;
-        }
-
-        IRegion IRegionAdapter.Initialize(object regionTarget, string regionName) => Initialize((T)regionTarget, regionName);
-
-        protected virtual void AttachDefaultBehaviors(IRegion region, T regionTarget)
-        {
-            foreach (var key in RegionBehaviorFactory)
-                region.Behaviors.Add(key, RegionBehaviorFactory.CreateFromKey(key));
-        }
-
-        protected virtual void AttachBehaviors(IRegion region, T regionTarget)
-        {
         }
 
         protected abstract void Adapt(IRegion region, T regionTarget);
@@ -58,7 +46,7 @@ namespace Prism.Regions
             for (var type = controlType; type != null; type = type.BaseType)
                 if (_mappings.TryGetValue(type, out var adapter))
                     return adapter;
-            throw new KeyNotFoundException($"No region adapter is registered for the type '{controlType}'.");
+            throw new KeyNotFoundException($"Neither '{controlType}' nor a base type of it has a region adapter mapped.");
         }
     }
 }

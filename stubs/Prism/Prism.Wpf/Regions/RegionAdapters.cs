@@ -31,16 +31,14 @@ namespace Prism.Regions
         protected override IRegion CreateRegion() => new SingleActiveRegion();
     }
 
-    /// <summary>Shows every view as an item.</summary>
-    public class ItemsControlRegionAdapter : RegionAdapterBase<ItemsControl>
+    /// <summary>Shows every view as an item; the selected item is the active view, both ways.</summary>
+    public class SelectorRegionAdapter : RegionAdapterBase<Selector>
     {
-        public ItemsControlRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory) : base(regionBehaviorFactory)
+        public SelectorRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory) : base(regionBehaviorFactory)
         {
         }
 
-        protected override void Adapt(IRegion region, ItemsControl regionTarget) => SyncItems(region, regionTarget);
-
-        internal static void SyncItems(IRegion region, ItemsControl regionTarget)
+        protected override void Adapt(IRegion region, Selector regionTarget)
         {
             region.Views.CollectionChanged += (s, e) =>
             {
@@ -51,21 +49,6 @@ namespace Prism.Regions
                     foreach (var view in e.OldItems)
                         regionTarget.Items.Remove(view);
             };
-        }
-
-        protected override IRegion CreateRegion() => new AllActiveRegion();
-    }
-
-    /// <summary>Shows every view as an item; the selected item is the active view, both ways.</summary>
-    public class SelectorRegionAdapter : RegionAdapterBase<Selector>
-    {
-        public SelectorRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory) : base(regionBehaviorFactory)
-        {
-        }
-
-        protected override void Adapt(IRegion region, Selector regionTarget)
-        {
-            ItemsControlRegionAdapter.SyncItems(region, regionTarget);
             region.ActiveViews.CollectionChanged += (s, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)

@@ -96,7 +96,7 @@ namespace Prism.Regions
                 {
                     UpdateRegions();
                     if (!_regions.TryGetValue(regionName, out var region))
-                        throw new KeyNotFoundException($"The region manager does not contain the region '{regionName}'.");
+                        throw new KeyNotFoundException($"No region named '{regionName}' has been added.");
                     return region;
                 }
             }
@@ -104,21 +104,14 @@ namespace Prism.Regions
             public void Add(IRegion region)
             {
                 _regions[region.Name] = region;
-                region.RegionManager = _manager;
                 _manager.AutoPopulate(region);
             }
-
-            public bool Remove(string regionName) => _regions.Remove(regionName);
 
             public bool ContainsRegionWithName(string regionName)
             {
                 UpdateRegions();
                 return _regions.ContainsKey(regionName);
             }
-
-            public IEnumerator<IRegion> GetEnumerator() => _regions.Values.ToList().GetEnumerator();
-
-            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 }
