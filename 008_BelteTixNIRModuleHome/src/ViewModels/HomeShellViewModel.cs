@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using NLog;
 using Prism;
 using Prism.Events;
@@ -47,7 +48,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 else
                 {
                     // The window is no longer active, deactivate sub regions
-                    foreach (var view in _regionManager.Regions[HomeRegionNames.HomeMainRegion].ActiveViews)
+                    foreach (var view in _regionManager.Regions[HomeRegionNames.HomeMainRegion].ActiveViews.ToList())
                     {
                         _regionManager.Regions[HomeRegionNames.HomeMainRegion].Deactivate(view);
                     }

@@ -8,7 +8,7 @@ using Prism.Ioc;
 
 namespace Prism.Regions
 {
-    /// <summary>Enumerates a copy of its items, so views can be deactivated or removed while enumerated.</summary>
+    /// <summary>Enumerates its live items: a caller that deactivates or removes views while enumerating walks a copy.</summary>
     internal sealed class ViewsCollection : IViewsCollection
     {
         private readonly List<object> _items = new List<object>();
@@ -32,7 +32,7 @@ namespace Prism.Regions
             CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
         }
 
-        public IEnumerator<object> GetEnumerator() => _items.ToList().GetEnumerator();
+        public IEnumerator<object> GetEnumerator() => _items.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -133,7 +133,7 @@ namespace Prism.Regions
     {
         public override void Activate(object view)
         {
-            foreach (var active in ActiveViews.Where(v => v != view))
+            foreach (var active in ActiveViews.Where(v => v != view).ToList())
                 Deactivate(active);
             base.Activate(view);
         }
