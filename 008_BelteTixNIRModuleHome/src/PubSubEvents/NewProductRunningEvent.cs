@@ -9,15 +9,15 @@ namespace BelteTix.NIR.ModuleHome.PubSubEvents
 
     /// <summary>
     /// Carries the product that is now running and the object that published it. With
-    /// resetAllFields the charts take this product as their new baseline.
+    /// changedByUser the charts take this product as their new baseline.
     /// </summary>
     public class ProductChangedPayload
     {
-        public ProductChangedPayload(ProductData product, object publisher, bool resetAllFields)
+        public ProductChangedPayload(ProductData product, object publisher, bool changedByUser)
         {
             Product = product;
             Publisher = publisher;
-            ResetAllFields = resetAllFields;
+            ResetAllFields = changedByUser;
         }
 
         public ProductData Product { get; }

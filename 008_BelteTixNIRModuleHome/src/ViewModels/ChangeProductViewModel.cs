@@ -220,7 +220,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // subscribers still refresh from the controller's new state.
                 _eventAggregator.GetEvent<NewRunInfoDataEvent>().Publish(new RunInfoChangedPayload(info, this));
 
-                _eventAggregator.GetEvent<NewProductRunningEvent>().Publish(new ProductChangedPayload(SelectedProduct, this, resetAllFields: true));
+                _eventAggregator.GetEvent<NewProductRunningEvent>().Publish(new ProductChangedPayload(SelectedProduct, this, changedByUser: true));
             }
             catch (Exception e)
             {
