@@ -11,12 +11,20 @@ using System.Windows.Controls;
 namespace LiveCharts.Wpf
 {
     /// <summary>
-    /// A chart that holds the series and axes a view binds to it. It draws nothing.
+    /// A chart that holds the series and axes a view binds to it or declares in it. It draws nothing.
     /// </summary>
     public class CartesianChart : Control
     {
         public static readonly DependencyProperty SeriesProperty = DependencyProperty.Register(
-            nameof(Series), typeof(SeriesCollection), typeof(CartesianChart));
+            nameof(Series), typeof(SeriesCollection), typeof(CartesianChart), new PropertyMetadata(OnSeriesChanged));
+
+        /// <summary>
+        /// Holds the series as Freezables of the chart, so bindings of series declared in XAML see its DataContext.
+        /// </summary>
+        private static readonly DependencyProperty SeriesViewsProperty = DependencyProperty.Register(
+            "SeriesViews", typeof(FreezableCollection<Series>), typeof(CartesianChart));
+
+        private readonly FreezableCollection<Series> _seriesViews = new FreezableCollection<Series>();
 
         public static readonly DependencyProperty AxisXProperty = DependencyProperty.Register(
             nameof(AxisX), typeof(AxesCollection), typeof(CartesianChart), new PropertyMetadata(OnAxesChanged));
@@ -26,6 +34,8 @@ namespace LiveCharts.Wpf
 
         public CartesianChart()
         {
+            SetValue(SeriesViewsProperty, _seriesViews);
+            Series = new SeriesCollection();
             AxisX = new AxesCollection();
             AxisY = new AxesCollection();
         }
@@ -73,6 +83,20 @@ namespace LiveCharts.Wpf
         {
             foreach (var axis in e.OldItems ?? Array.Empty<Axis>()) RemoveLogicalChild(axis);
             foreach (var axis in e.NewItems ?? Array.Empty<Axis>()) AddLogicalChild(axis);
+        }
+
+        private static void OnSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var chart = (CartesianChart)d;
+            if (e.OldValue is SeriesCollection oldSeries) oldSeries.CollectionChanged -= chart.OnSeriesCollectionChanged;
+            if (e.NewValue is SeriesCollection newSeries) newSeries.CollectionChanged += chart.OnSeriesCollectionChanged;
+            chart.OnSeriesCollectionChanged(null, null);
+        }
+
+        private void OnSeriesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            _seriesViews.Clear();
+            foreach (var series in Series?.OfType<Series>() ?? Enumerable.Empty<Series>()) _seriesViews.Add(series);
         }
     }
 

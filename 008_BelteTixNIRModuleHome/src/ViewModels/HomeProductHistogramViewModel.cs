@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using BelteTix.NIR.Controller.Common;
 using BelteTix.NIR.Core.Helpers;
@@ -192,7 +193,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
             bool minDiff = Math.Abs(_origProduct.MinScaledValue - _productData.MinScaledValue) > 0.01;
             bool maxDiff = Math.Abs(_origProduct.MaxScaledValue - _productData.MaxScaledValue) > 0.01;
-            int[] values = (minDiff || maxDiff) ? AdjustForScaling(args.HistogramEntity.BinData) : args.HistogramEntity.BinData;
+            // Scan-frame tallies come as values (BinData null) and are shown as they come, as the
+            // run report's histogram shows them.
+            double[] values = args.HistogramEntity.ValueData ?? ((minDiff || maxDiff) ? AdjustForScaling(args.HistogramEntity.BinData) : args.HistogramEntity.BinData)
+                .Select(Convert.ToDouble).ToArray();
             
             int min = Math.Min(_chartValues.Count, values.Length);
             for (int i = 0; i < min; i++)
@@ -255,6 +259,13 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             HighVisibility = _productData.EnableHighAlarm ? Visibility.Visible : Visibility.Collapsed;
             LowVisibility = _productData.EnableLowAlarm ? Visibility.Visible : Visibility.Collapsed;
             LowLowVisibility = _productData.EnableLowLowAlarm ? Visibility.Visible : Visibility.Collapsed;
+            if (_productData.HostStatusByte1.IsScanFrameMode)
+            {
+                // Scan-frame bins hold values along the frame, labelled as on the optimize page.
+                XaxisTitle = "Position (mm)";
+                YaxisTitle = _productData.UnitOfMeasureLabel;
+                YaxisFormatter = x => x.ToString("N3");
+            }
 
             var binPitch = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
             var labels = new List<string>();
