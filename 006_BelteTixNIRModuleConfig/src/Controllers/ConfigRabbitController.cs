@@ -7,6 +7,7 @@ using BelteTix.NIR.Core.Helpers;
 using BelteTix.NIR.Core.PubSubEvents;
 using NLog;
 using Prism.Events;
+using Prism.Ioc;
 
 namespace BelteTix.NIR.ModuleConfig.Controllers
 {
@@ -24,7 +25,7 @@ namespace BelteTix.NIR.ModuleConfig.Controllers
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
-        private readonly INirControllerContext _context;
+        private INirControllerContext _context;
         private ControllerVersion _controllerVersion;
 
         public ConfigRabbitController(INirControllerContext context,
@@ -167,11 +168,13 @@ namespace BelteTix.NIR.ModuleConfig.Controllers
         });
 
         /// <summary>
-        /// Passes a new host name and TCP/IP timeout to the context.
+        /// Takes the context the container resolves now, which follows the saved host name, TCP/IP
+        /// timeout and demo mode, and forgets the version read from the previous one.
         /// </summary>
         protected override void UpdateConnectionSettings(ControllerConnectionChangedEvent.ConnectionSettings connection)
         {
-            _context.UpdateConnection(connection.HostName, connection.TcpipTimeout);
+            _context = ContainerLocator.Container.Resolve<INirControllerContext>();
+            _controllerVersion = null;
         }
     }
 }

@@ -1,19 +1,24 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BelteTix.NIR.Controller;
 using BelteTix.NIR.Controller.ContextTargets;
 using BelteTix.NIR.Core.Entities;
 using BelteTix.NIR.Core.PubSubEvents;
+using BelteTix.NIR.DemoController;
 using BelteTix.NIR.ModuleAppSettings.Models;
 using BelteTix.NIR.ModuleAppSettings.ViewModels;
+using BelteTix.NIR.ModuleConfig.Controllers;
 using BelteTix.NIR.ModuleHome.Controllers;
 using BelteTix.NIR.Service;
 using BelteTix.NIR.Tests.Database;
 using NHibernate;
 using NirDevice;
 using Prism.Events;
+using Prism.Ioc;
+using Prism.Unity;
 using Unity;
 using Xunit;
 
@@ -113,6 +118,30 @@ namespace BelteTix.NIR.Tests.App
             Assert.Equal("127.0.0.1", context.HostName);
             Assert.Equal(1.49, controller.Version.Version);
             Assert.Equal("Server=127.0.0.1;Database=nir", new AppSettingsViewModel(new NetworkConnectionModel(), _events, null).DbConnectionString);
+        }
+
+        [Fact]
+        public void DemoModeSavedOnTheSettingsPageReachesTheSharedConfigController()
+        {
+            // The App's controller factory reads the saved demo flag on each resolve.
+            var settings = typeof(AppSettingsViewModel).Assembly.GetType("BelteTix.NIR.Properties.Settings").GetProperty("Default").GetValue(null);
+            var demoMode = settings.GetType().GetProperty("IsDemoMode");
+            var container = new UnityContainerExtension();
+            ContainerLocator.SetContainerExtension(() => container);
+            container.RegisterInstance<IEventAggregator>(_events);
+            container.GetContainer().RegisterFactory<INirControllerContext>(c => (bool)demoMode.GetValue(settings)
+                ? new NirDemoContext(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())) : (INirControllerContext)new NirControllerContext(new Connection("127.0.0.1", 2000)));
+            container.RegisterSingleton(typeof(ConfigRabbitController), typeof(ConfigRabbitController));
+            var config = container.Resolve<ConfigRabbitController>();
+            var page = new AppSettingsViewModel(new NetworkConnectionModel { HostName = "127.0.0.1", TcpipTimeout = 2000 }, _events, null);
+
+            page.SaveCmd.Execute();
+            Assert.Equal(1.49, config.Version.Version);
+            page.Connection.IsDemoMode = true;
+            page.SaveCmd.Execute();
+            Assert.Equal(0, config.Version.Version);
+            page.Connection.IsDemoMode = false;
+            page.SaveCmd.Execute();
         }
     }
 }
