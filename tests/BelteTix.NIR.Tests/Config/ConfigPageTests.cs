@@ -92,6 +92,34 @@ namespace BelteTix.NIR.Tests.Config
             Assert.Empty(calibration.CalibrationEntries);
         }
 
+        /// <summary>
+        /// The detail page's save refreshes through WPF's Application, which Mono lacks: its
+        /// controller call runs here on the product the list shows.
+        /// </summary>
+        [Fact]
+        public void ImportedProductIsSavedIntoTheSelectedProduct()
+        {
+            _context.WriteSystemVariables(new SystemVariables { ProductCount = 2 });
+            _context.UpdateProductAt(0, new ProductData { ProductLabel = "Oats" });
+            _context.UpdateProductAt(1, new ProductData { ProductLabel = "Barley" });
+            var container = new UnityContainerExtension();
+            container.RegisterInstance<IEventAggregator>(_events);
+            container.RegisterInstance<IDialogCoordinator>(_dialogs);
+            container.RegisterInstance(_rabbit);
+            var shell = container.Resolve<ProductShellViewModel>();
+            shell.IsActive = true;
+            var list = shell.ProductListViewModel;
+            var file = Path.GetTempFileName();
+            list.SelectedProduct = list.Products[1];
+            list.ExportProductCmd.Execute(file);
+            list.SelectedProduct = list.Products[0];
+            list.ImportProductCmd.Execute(file);
+            File.Delete(file);
+
+            _rabbit.SaveProduct(shell.ProductDetailViewModel.CurrentModel.ProductData);
+            Assert.Equal(("Barley", "Barley"), (_context.ReadProductAt(0).ProductLabel, _context.ReadProductAt(1).ProductLabel));
+        }
+
         [Fact]
         public async Task SystemSetupIsSavedFromTheUnsavedChangesPromptAndReadBack()
         {
