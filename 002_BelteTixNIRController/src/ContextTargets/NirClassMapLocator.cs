@@ -885,9 +885,9 @@ namespace BelteTix.NIR.Controller.ContextTargets
         }
 
         /// <summary>
-        /// 291 bytes. Each per-shift block is 42 bytes, but only its first 21 entries (3 shifts by
-        /// 7 days) are mapped. So each block starts 42 bytes after the last: 0x03, 0x2D, 0x57,
-        /// 0x81, and the labels at 0xAB (171).
+        /// 291 bytes. Each per-shift block is 42 bytes: rotation 1 in its first 21 entries (3 shifts
+        /// by 7 days), rotation 2 in entries 21 to 41. So each block starts 42 bytes after the
+        /// last: 0x03, 0x2D, 0x57, 0x81, and the labels at 0xAB (171).
         /// </summary>
         private void AutoShiftDataMapping()
         {
@@ -923,6 +923,27 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(p => p.Rotation1Shift3Day5Enabled).AtIndex(0x15).ToBoolean();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day6Enabled).AtIndex(0x16).ToBoolean();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day7Enabled).AtIndex(0x17).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day1Enabled).AtIndex(0x18).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day2Enabled).AtIndex(0x19).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day3Enabled).AtIndex(0x1A).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day4Enabled).AtIndex(0x1B).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day5Enabled).AtIndex(0x1C).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day6Enabled).AtIndex(0x1D).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day7Enabled).AtIndex(0x1E).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day1Enabled).AtIndex(0x1F).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day2Enabled).AtIndex(0x20).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day3Enabled).AtIndex(0x21).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day4Enabled).AtIndex(0x22).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day5Enabled).AtIndex(0x23).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day6Enabled).AtIndex(0x24).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day7Enabled).AtIndex(0x25).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day1Enabled).AtIndex(0x26).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day2Enabled).AtIndex(0x27).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day3Enabled).AtIndex(0x28).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day4Enabled).AtIndex(0x29).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day5Enabled).AtIndex(0x2A).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day6Enabled).AtIndex(0x2B).ToBoolean();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day7Enabled).AtIndex(0x2C).ToBoolean();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day1StartHour).AtIndex(0x2D).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day2StartHour).AtIndex(0x2E).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day3StartHour).AtIndex(0x2F).ToByte();
@@ -944,6 +965,27 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(p => p.Rotation1Shift3Day5StartHour).AtIndex(0x3F).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day6StartHour).AtIndex(0x40).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day7StartHour).AtIndex(0x41).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day1StartHour).AtIndex(0x42).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day2StartHour).AtIndex(0x43).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day3StartHour).AtIndex(0x44).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day4StartHour).AtIndex(0x45).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day5StartHour).AtIndex(0x46).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day6StartHour).AtIndex(0x47).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day7StartHour).AtIndex(0x48).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day1StartHour).AtIndex(0x49).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day2StartHour).AtIndex(0x4A).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day3StartHour).AtIndex(0x4B).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day4StartHour).AtIndex(0x4C).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day5StartHour).AtIndex(0x4D).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day6StartHour).AtIndex(0x4E).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day7StartHour).AtIndex(0x4F).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day1StartHour).AtIndex(0x50).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day2StartHour).AtIndex(0x51).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day3StartHour).AtIndex(0x52).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day4StartHour).AtIndex(0x53).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day5StartHour).AtIndex(0x54).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day6StartHour).AtIndex(0x55).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day7StartHour).AtIndex(0x56).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day1StartMinute).AtIndex(0x57).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day2StartMinute).AtIndex(0x58).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day3StartMinute).AtIndex(0x59).ToByte();
@@ -965,6 +1007,27 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(p => p.Rotation1Shift3Day5StartMinute).AtIndex(0x69).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day6StartMinute).AtIndex(0x6A).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day7StartMinute).AtIndex(0x6B).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day1StartMinute).AtIndex(0x6C).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day2StartMinute).AtIndex(0x6D).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day3StartMinute).AtIndex(0x6E).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day4StartMinute).AtIndex(0x6F).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day5StartMinute).AtIndex(0x70).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day6StartMinute).AtIndex(0x71).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day7StartMinute).AtIndex(0x72).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day1StartMinute).AtIndex(0x73).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day2StartMinute).AtIndex(0x74).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day3StartMinute).AtIndex(0x75).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day4StartMinute).AtIndex(0x76).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day5StartMinute).AtIndex(0x77).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day6StartMinute).AtIndex(0x78).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day7StartMinute).AtIndex(0x79).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day1StartMinute).AtIndex(0x7A).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day2StartMinute).AtIndex(0x7B).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day3StartMinute).AtIndex(0x7C).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day4StartMinute).AtIndex(0x7D).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day5StartMinute).AtIndex(0x7E).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day6StartMinute).AtIndex(0x7F).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day7StartMinute).AtIndex(0x80).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day1StartNumber).AtIndex(0x81).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day2StartNumber).AtIndex(0x82).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift1Day3StartNumber).AtIndex(0x83).ToByte();
@@ -986,6 +1049,27 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(p => p.Rotation1Shift3Day5StartNumber).AtIndex(0x93).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day6StartNumber).AtIndex(0x94).ToByte();
             map.FluentlyConfigure(p => p.Rotation1Shift3Day7StartNumber).AtIndex(0x95).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day1StartNumber).AtIndex(0x96).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day2StartNumber).AtIndex(0x97).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day3StartNumber).AtIndex(0x98).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day4StartNumber).AtIndex(0x99).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day5StartNumber).AtIndex(0x9A).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day6StartNumber).AtIndex(0x9B).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift1Day7StartNumber).AtIndex(0x9C).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day1StartNumber).AtIndex(0x9D).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day2StartNumber).AtIndex(0x9E).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day3StartNumber).AtIndex(0x9F).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day4StartNumber).AtIndex(0xA0).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day5StartNumber).AtIndex(0xA1).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day6StartNumber).AtIndex(0xA2).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift2Day7StartNumber).AtIndex(0xA3).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day1StartNumber).AtIndex(0xA4).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day2StartNumber).AtIndex(0xA5).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day3StartNumber).AtIndex(0xA6).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day4StartNumber).AtIndex(0xA7).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day5StartNumber).AtIndex(0xA8).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day6StartNumber).AtIndex(0xA9).ToByte();
+            map.FluentlyConfigure(p => p.Rotation2Shift3Day7StartNumber).AtIndex(0xAA).ToByte();
             // Ten 12-byte labels from 171 to 290, ending at the declared 291.
             map.FluentlyConfigure(p => p.ShiftLabels).AtIndex(0xAB).ToArrayOfLength(10).OfTypeString(12);
             AddMapping(map);

@@ -229,11 +229,14 @@ namespace BelteTix.NIR.Tests.Config
 
             page.R1S3ViewModels[6].Enabled = true;
             page.R1S3ViewModels[6].TimeStart = new DateTime(2000, 1, 1, 22, 45, 0);
+            page.R2S1ViewModels[0].Enabled = true;
+            page.R2S1ViewModels[0].TimeStart = new DateTime(2000, 1, 1, 14, 30, 0);
             page.UpdateControllerCmd.Execute();
             await Until(() => page.ButtonState == SaveButtonState.Success);
 
             var read = _context.ReadAutoShiftData();
             Assert.Equal((true, 22, 45, true), (read.Rotation1Shift3Day7Enabled, (int)read.Rotation1Shift3Day7StartHour, (int)read.Rotation1Shift3Day7StartMinute, read.Rotation1Shift1Day1Enabled));
+            Assert.Equal((true, 14, 30), (read.Rotation2Shift1Day1Enabled, (int)read.Rotation2Shift1Day1StartHour, (int)read.Rotation2Shift1Day1StartMinute));
         }
 
         /// <summary>
