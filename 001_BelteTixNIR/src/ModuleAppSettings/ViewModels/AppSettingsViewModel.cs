@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Deployment.Application;
 using System.Threading.Tasks;
@@ -7,6 +8,7 @@ using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.ModuleAppSettings.Models;
 using BelteTix.NIR.Properties;
 using ControlzEx.Theming;
+using Prism;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
@@ -17,7 +19,7 @@ namespace BelteTix.NIR.ModuleAppSettings.ViewModels
     /// The application settings page: controller connection, database, theme, and the
     /// application update.
     /// </summary>
-    public class AppSettingsViewModel : BindableBase
+    public class AppSettingsViewModel : BindableBase, IActiveAware
     {
         private readonly IEventAggregator _eventAggregator;
         private readonly IApplicationDeploymentService _deploymentService;
@@ -27,6 +29,7 @@ namespace BelteTix.NIR.ModuleAppSettings.ViewModels
         private int _updateProgress;
         private bool _isUpdateInstalled;
         private string _updateError;
+        private bool _isActive;
 
         public AppSettingsViewModel(NetworkConnectionModel connection, IEventAggregator eventAggregator, IApplicationDeploymentService deploymentService)
         {
@@ -81,6 +84,26 @@ namespace BelteTix.NIR.ModuleAppSettings.ViewModels
             get => _updateError;
             set => SetProperty(ref _updateError, value);
         }
+
+        /// <summary>
+        /// Publishing the title, as each module shell does, lets the window show the settings page
+        /// as current.
+        /// </summary>
+        public bool IsActive
+        {
+            get => _isActive;
+            set
+            {
+                _isActive = value;
+                IsActiveChanged?.Invoke(this, EventArgs.Empty);
+                if (IsActive)
+                {
+                    _eventAggregator.GetEvent<NewModuleShownEvent>().Publish("Settings");
+                }
+            }
+        }
+
+        public event EventHandler IsActiveChanged;
 
         /// <summary>
         /// Writes the settings; the App rebuilds its database session on a new connection string
