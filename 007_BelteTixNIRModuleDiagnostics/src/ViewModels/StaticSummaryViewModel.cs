@@ -351,12 +351,14 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
         /// <summary>
         /// Changing the address restarts the wait, so the first read at the new address comes a
-        /// full interval later.
+        /// full interval later, and reads the new sensor's configuration as a first read does.
         /// </summary>
         private void DefaultPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(Properties.Settings.Default.StaticRs485Address))
             {
+                _isFirstRead = true;
+                _supportsExtended = false;
                 if (_timer != null)
                 {
                     _timer.Stop();
