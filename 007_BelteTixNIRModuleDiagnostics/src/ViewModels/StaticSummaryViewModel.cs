@@ -358,7 +358,6 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             if (e.PropertyName == nameof(Properties.Settings.Default.StaticRs485Address))
             {
                 _isFirstRead = true;
-                _supportsExtended = false;
                 if (_timer != null)
                 {
                     _timer.Stop();
