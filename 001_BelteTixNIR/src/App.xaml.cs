@@ -116,9 +116,9 @@ namespace BelteTix.NIR
             // Log application start
             Log.LogInfoWithClassification(LogClassification.Security, "Starting NIR application.");
 
-            // The schema check and upgrade run on a pool thread and nothing waits for them, so the
-            // shell and modules may open sessions before an upgrade has finished. If the check
-            // itself fails, it counts as nothing to migrate and the task ends without logging.
+            // The schema check and upgrade run on a pool thread, and start-up waits for them, so the
+            // shell and modules open sessions only on the upgraded schema. If the check itself
+            // fails, the migrator logs the error and it counts as nothing to migrate.
             Task.Run(() =>
             {
                 // Verify/Upgrade schema has been upgraded to latest version
@@ -152,9 +152,9 @@ namespace BelteTix.NIR
                     // existing schema.
                     Log.LogWarnWithClassification(LogClassification.Security, "There was a problem upgrading the database to a newer version.  The user may not have rights to perform the upgrade.");
                 }
-            });
+            }).Wait();
 
-            // Called after the migration task is started but without waiting for it.
+            // Called after the migration task has finished.
             base.OnStartup(e);
         }
 
@@ -412,20 +412,21 @@ namespace BelteTix.NIR
                     .BuildSessionFactory();
 
                 // Both purges run without being awaited each time a new factory is built, so they
-                // also run after each connection string change.
+                // also run after each connection string change, each on the factory just built.
+                var sessionFactory = _sessionFactory;
                 Task.Factory.StartNew(() =>
                 {
                     // Purge Old Log Records
-                    SqlDatabaseHelpers.PurgeLogRecordsOlderThan(_sessionFactory, Settings.Default.MaxLogAgeDays);
+                    SqlDatabaseHelpers.PurgeLogRecordsOlderThan(sessionFactory, Settings.Default.MaxLogAgeDays);
                 });
 
                 Task.Factory.StartNew(() =>
                 {
                     // Purge Old Alarm Records
-                    SqlDatabaseHelpers.PurgeAlarmRecordsOlderThan(_sessionFactory, Settings.Default.MaxAlarmAgeDays);
+                    SqlDatabaseHelpers.PurgeAlarmRecordsOlderThan(sessionFactory, Settings.Default.MaxAlarmAgeDays);
                 });
 
-                return _sessionFactory;
+                return sessionFactory;
             }
             catch (FluentNHibernate.Cfg.FluentConfigurationException ex)
             {
