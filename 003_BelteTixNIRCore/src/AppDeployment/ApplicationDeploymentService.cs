@@ -69,14 +69,17 @@ public class ApplicationDeploymentService : IApplicationDeploymentService
 
     private Task<bool> InternalCheckForUpdateAsync()
     {
+        // Outside a network-deployed run the injected deployment answers: the mock its own result,
+        // ClickOnce an InvalidDeploymentException, which the caller converts.
+        if (!ApplicationDeployment.IsNetworkDeployed)
+            return Task.Run(() => _applicationDeployment.CheckForUpdate());
+
         var tcs = new TaskCompletionSource<bool>();
-        // CurrentDeployment throws InvalidDeploymentException when the application is not network
-        // deployed. That exception is converted by the caller.
         var uri = ApplicationDeployment.CurrentDeployment.UpdateLocation;
         var currentVersion = ApplicationDeployment.CurrentDeployment.CurrentVersion;
 
-        // The manifest is read directly instead of through _applicationDeployment, so this check
-        // bypasses the mock.
+        // In a network-deployed run the manifest is read directly; the hosting manager is disposed
+        // once the read has ended.
         var iphm = new InPlaceHostingManager(uri, false);
         Log.Debug("Upgrade URL {0}", uri);
 
@@ -103,6 +106,7 @@ public class ApplicationDeploymentService : IApplicationDeploymentService
             tcs.SetResult(args.Version > currentVersion);
         };
 
+        tcs.Task.ContinueWith(_ => iphm.Dispose());
         iphm.GetManifestAsync();
 
         return tcs.Task;

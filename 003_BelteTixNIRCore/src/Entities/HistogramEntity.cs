@@ -179,9 +179,9 @@ public class HistogramEntity
 
     public void RefreshStatistics()
     {
-        // The helper is built once and reused. Changing the data, width or floor afterwards does
-        // not rebuild it, so statistics reflect the first call.
-        _helper ??= IsHistogramCountData
+        // The helper is built again on each call, so statistics follow the current data, width
+        // and floor.
+        _helper = IsHistogramCountData
                         ? new HistogramHelper(ToIntArray(), BinWidth, Floor)
                         : new HistogramHelper(ToDblArray());
 

@@ -113,13 +113,14 @@ namespace BelteTix.NIR.Core.Sql
                     criteria.SetProjection(Projections.RowCountInt64());
                     var count = (long)criteria.List()[0];
 
-                    // Avoid DivideByZeroException if the list is empty.
-                    if (count == 0)
+                    // An empty list is one page, and so is every row at a page size of zero or less,
+                    // which ReadRunRecords reads as all rows.
+                    if (count == 0 || pageSize <= 0)
                         return 1;
 
                     var pages = (int)(count / pageSize);
                     transaction.Commit();
-                    // Rounds up, e.g. 25 rows at size 10 gives 3 pages; pageSize must be non-zero.
+                    // Rounds up, e.g. 25 rows at size 10 gives 3 pages.
                     return count % pageSize == 0 ? pages : pages + 1;
                 }
             }

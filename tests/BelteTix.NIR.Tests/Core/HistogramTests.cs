@@ -21,6 +21,23 @@ namespace BelteTix.NIR.Tests.Core
         }
 
         [Fact]
+        public void RefreshedStatisticsFollowTheNewFloorAndBinWidth()
+        {
+            var bins = new int[100];
+            bins[10] = 2;
+            bins[20] = 2;
+            var histogram = new HistogramEntity(bins) { Floor = 0, Ceiling = 50 };
+            Assert.Equal(7.75, histogram.Mean, 6);
+
+            histogram.Floor = 10;
+            histogram.BinWidth = 1;
+            histogram.RefreshStatistics();
+
+            Assert.Equal(25.5, histogram.Mean, 6);
+            Assert.Equal(20.5, histogram.Min, 6);
+        }
+
+        [Fact]
         public void RawValuesGiveTheirOwnStatistics()
         {
             var histogram = new HistogramEntity(new[] { 1.0, 2.0, 6.0 });
