@@ -89,16 +89,15 @@ namespace BelteTix.WpfUserControls
             new UIPropertyMetadata(false, UseDisplayNameAttributeOnColumnChanged));
 
         /// <summary>
-        /// These accessors do not follow the Get/Set plus registered-name pattern
-        /// ("UseDisplayNameAttributeOnColumn"), so XAML attached-property syntax may not find them;
-        /// renaming them changes the public surface.
+        /// The accessors follow the Get/Set plus registered-name pattern, so XAML attached-property
+        /// syntax finds them.
         /// </summary>
-        public static bool GetDisplayNameAttributeOnColumnProperty(DependencyObject obj)
+        public static bool GetUseDisplayNameAttributeOnColumn(DependencyObject obj)
         {
             return (bool)obj.GetValue(UseDisplayNameAttributeOnColumnProperty);
         }
 
-        public static void SetDisplayNameAttributeOnColumnProperty(DependencyObject obj, bool val)
+        public static void SetUseDisplayNameAttributeOnColumn(DependencyObject obj, bool val)
         {
             obj.SetValue(UseDisplayNameAttributeOnColumnProperty, val);
         }

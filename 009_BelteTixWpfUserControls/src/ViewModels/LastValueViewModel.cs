@@ -42,9 +42,10 @@ namespace BelteTix.WpfUserControls.ViewModels
                 .Subscribe(UpdateViewModel);
 
             FormtOptions = new ObservableCollection<ContentFormtOption>(ContentFormtOption.FormatOptions);
-            // Starts from the saved format (default "N1"), so a restarted panel shows the last
-            // choice.
+            // Starts from the saved formats (default "N1"), so a restarted panel shows the last
+            // choices.
             LastDataContentStringFormat = Settings.Default.LastDataContentStringFormat;
+            TempDataContentStringFormat = Settings.Default.TemperatureContentStringFormat;
 
             ChangeLastValueFormatCmd = new DelegateCommand<Object>(UpdateLastValueFormat); 
             ChangeTemperatureValueFormatCmd = new DelegateCommand<Object>(UpdateTemperatureValueFormat);
@@ -146,7 +147,7 @@ namespace BelteTix.WpfUserControls.ViewModels
         public void Destroy()
         {
             // Unsubscribes so the aggregator stops delivering readings to this instance.
-            _token.Dispose();
+            _token?.Dispose();
         }
     }
 }

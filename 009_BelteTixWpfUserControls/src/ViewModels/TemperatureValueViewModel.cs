@@ -107,7 +107,7 @@ namespace BelteTix.WpfUserControls.ViewModels
 
         public void Destroy()
         {
-            _token.Dispose();
+            _token?.Dispose();
         }
     }
 }
