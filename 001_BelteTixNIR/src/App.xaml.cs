@@ -205,7 +205,7 @@ namespace BelteTix.NIR
             });
 
             // Singleton IFlyoutManager Object
-            containerRegistry.GetContainer().RegisterType<IFlyoutManager, FlyoutManager.Models.FlyoutManager>();
+            containerRegistry.GetContainer().RegisterSingleton<IFlyoutManager, FlyoutManager.Models.FlyoutManager>();
 
             // Singleton Session Factory Object
             containerRegistry.GetContainer().RegisterFactory<ISessionFactory>(x => BuildSessionFactory());
