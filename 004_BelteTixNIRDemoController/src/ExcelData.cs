@@ -2,6 +2,7 @@ using ClosedXML.Excel;
 using NLog;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -80,8 +81,8 @@ namespace BelteTix.NIR.DemoController
                 Log.Debug("Resolve type {0}", typeof(T));
             }
 
-            // The instance and every writable class-typed property below it are built before any
-            // values are read, so Fill always has child objects to recurse into.
+            // The instance and every writable class-typed property below it, parent links aside,
+            // are built before any values are read; Fill skips a child that is still null.
             var instance =  (T)CreateInstance(typeof(T), args);
             // A type with no sheet gets an empty sheet added to the workbook and an empty
             // dictionary, so every property keeps its constructor default.
@@ -116,8 +117,9 @@ namespace BelteTix.NIR.DemoController
         /// </summary>
         /// <param name="t">Type to create.</param>
         /// <param name="args">Parameters for the objects constructor.</param>
+        /// <param name="parents">Types being created above this one.</param>
         /// <returns>An instance of the specified type and all children.</returns>
-        private object CreateInstance(Type t, Object[] args)
+        private object CreateInstance(Type t, Object[] args, params Type[] parents)
         {
             try
             {
@@ -128,11 +130,13 @@ namespace BelteTix.NIR.DemoController
                 foreach (var propertyInfo in instance.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(x => x.CanWrite).ToArray())
                 {
                     //if the property is a class and has a default constructor we need to create another instance to pass to fill instance.
-                    if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType != typeof(string) && propertyInfo.CanWrite)
+                    // A property of this type or of a type being created above it (a parent link)
+                    // keeps its constructor value, else the creation would never end.
+                    if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType != typeof(string) && propertyInfo.CanWrite && propertyInfo.PropertyType != t && !parents.Contains(propertyInfo.PropertyType))
                     {
                         // Child objects are created with no arguments, even when args were given
                         // for the root type.
-                        var v = CreateInstance(propertyInfo.PropertyType, null);
+                        var v = CreateInstance(propertyInfo.PropertyType, null, parents.Concat(new[] { t }).ToArray());
                         // A child whose type has no default constructor is set to null, and any
                         // grandchildren under it are never created.
                         propertyInfo.GetSetMethod(true).Invoke(instance, new [] {v });
@@ -162,7 +166,8 @@ namespace BelteTix.NIR.DemoController
             foreach (var propertyInfo in instance.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).ToArray())
             {
                 //Check to see if we need to make a recursive call to fill in the children.
-                if (propertyInfo.PropertyType.IsClass && propertyInfo.PropertyType != typeof(string) && WorksheetDictionary.ContainsKey(propertyInfo.PropertyType.Name))
+                // A child that could not be created (no default constructor) stays null.
+                if (propertyInfo.PropertyType.IsClass && propertyInfo.PropertyType != typeof(string) && WorksheetDictionary.ContainsKey(propertyInfo.PropertyType.Name) && propertyInfo.GetValue(instance, null) != null)
                 {
                     // The recursion is chosen by the sheet name, which is the simple type name.
                     // Two property types with the same name in different namespaces would share
@@ -197,6 +202,8 @@ namespace BelteTix.NIR.DemoController
 
                 object parsedResult = null;
                 object[] val = value.ToArray();
+                // A nullable property takes the value of its underlying type.
+                var propertyType = Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType;
 
                 // A column past the end of the saved row leaves the property unchanged. Because of
                 // this early return, the last-value fallbacks further down never take effect.
@@ -237,18 +244,23 @@ namespace BelteTix.NIR.DemoController
 
                 }
                 //Handle enum case, convert string to enum.
-                else if (propertyInfo.PropertyType.IsEnum)
+                else if (propertyType.IsEnum)
                 {
                     var enumString = index < val.Length ? val[index] : val[val.Length - 1];
                     // Enums are stored by name. A name that is not defined throws, and the catch
                     // skips the property.
-                    parsedResult = Enum.Parse(propertyInfo.PropertyType, enumString.ToString());
+                    parsedResult = Enum.Parse(propertyType, enumString.ToString());
                 }
                 else
                 {
                     // An empty cell is converted to the property type here, and a value type that
-                    // cannot take it throws into the catch, leaving the default in place.
-                    parsedResult = Convert.ChangeType(index < val.Length ? val[index] : val[val.Length - 1], propertyInfo.PropertyType);
+                    // cannot take it throws into the catch, leaving the default in place. A type
+                    // that is not IConvertible (a Guid, for example) is saved as its invariant
+                    // text, so its type converter reads that text back.
+                    var cellValue = index < val.Length ? val[index] : val[val.Length - 1];
+                    parsedResult = typeof(IConvertible).IsAssignableFrom(propertyType) || propertyType.IsInstanceOfType(cellValue)
+                        ? Convert.ChangeType(cellValue, propertyType)
+                        : TypeDescriptor.GetConverter(propertyType).ConvertFromInvariantString(cellValue.ToString());
                 }
 
                 propertyInfo.GetSetMethod(true).Invoke(instance, new [] { parsedResult });
@@ -279,7 +291,7 @@ namespace BelteTix.NIR.DemoController
                 Log.Debug("Save type {0}", typeof(T));
             }
             //***** This is only for new objects, existing values will need to read from the spreadsheet.
-            UpdateDictionary(instance, index);
+            UpdateDictionary(instance, index, typeof(T));
             //Overwrite the worksheet values.
             WriteTypeToWorksheet(typeof(T));
             // A workbook that did not exist yet has no path, so the first save must use SaveAs.
@@ -303,12 +315,13 @@ namespace BelteTix.NIR.DemoController
         /// <typeparam name="T">Type of instance.</typeparam>
         /// <param name="instance">Instance to use for new values. </param>
         /// <param name="index">Index into the list to save the values to.</param>
-        private void UpdateDictionary<T>(T instance, int index)
+        /// <param name="type">Declared type of the instance, whose sheet Resolve reads.</param>
+        private void UpdateDictionary<T>(T instance, int index, Type type)
         {
             Dictionary<object, List<object>> typeDictionary;
 
             //If there is no dictionary for this type, create one and add it.
-            var typeName = instance.GetType().Name;
+            var typeName = type.Name;
             // When a type is seen for the first time, its dictionary is added to the shared cache,
             // and WriteTypeToWorksheet reads it back from there.
             if (!WorksheetDictionary.TryGetValue(typeName, out typeDictionary))
@@ -318,14 +331,17 @@ namespace BelteTix.NIR.DemoController
             }
 
             //We need to go through all of the instance's properties to see if we have a collection of children to write/read or a vanilla property needing to be saved.
-            foreach (var propertyInfo in instance.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(x => x.CanRead && x.CanWrite).ToArray())
+            foreach (var propertyInfo in type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(x => x.CanRead && x.CanWrite).ToArray())
             {
                 //If the type has children and the children are not an array then recursively call update dictionary with the child type.
                 if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.CanWrite && propertyInfo.PropertyType != typeof(string))
                 {
                     var objInstance = propertyInfo.GetGetMethod(true).Invoke(instance, null);
-                    // A null child makes instance.GetType() throw inside the recursive call.
-                    UpdateDictionary(objInstance, index);
+                    // A null child has no values to save, so its sheet keeps what it holds.
+                    if (objInstance != null)
+                    {
+                        UpdateDictionary(objInstance, index, propertyInfo.PropertyType);
+                    }
                 }
                 //Otherwise add the object to the dictionary.
                 else
@@ -375,7 +391,8 @@ namespace BelteTix.NIR.DemoController
         /// Write a type to a worksheet.  The worksheet is created if it doesn't exist.
         /// </summary>
         /// <param name="type">Type of object to write.</param>
-        private void WriteTypeToWorksheet(Type type)
+        /// <param name="parents">Types being written above this one.</param>
+        private void WriteTypeToWorksheet(Type type, params Type[] parents)
         {
             // This makes sure the sheet exists and its values are cached. Rows that are already on
             // the sheet are kept and merged with the values that are about to be written.
@@ -398,17 +415,20 @@ namespace BelteTix.NIR.DemoController
                 if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType!= typeof(string))
                 {
                     // Child types are written to their own sheets. No row is used up here, so the
-                    // parent's rows stay contiguous.
-                    WriteTypeToWorksheet(propertyInfo.PropertyType);
+                    // parent's rows stay contiguous. A type already being written (a parent link)
+                    // is not written again, else the writing would never end.
+                    if (propertyInfo.PropertyType != type && !parents.Contains(propertyInfo.PropertyType))
+                    {
+                        WriteTypeToWorksheet(propertyInfo.PropertyType, parents.Concat(new[] { type }).ToArray());
+                    }
                 }
-                else
+                // A property with no values yet (a child that was null when saved) gets no row.
+                else if (typeDictionary.ContainsKey(propertyInfo.Name))
                 {
                     //Set the properties name of the first column of the row.
                     sheet.Cell(row, 1).Value = propertyInfo.Name;
                     if (propertyInfo.PropertyType.IsArray)
                     {
-                        // An array row written before any values exist for it throws
-                        // KeyNotFoundException. The same applies in the non-array branch.
                         for (int i = 0; i < typeDictionary[propertyInfo.Name].Count; i++)
                         {
                             var val = typeDictionary[propertyInfo.Name][i];

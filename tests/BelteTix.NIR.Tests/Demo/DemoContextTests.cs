@@ -141,6 +141,33 @@ namespace BelteTix.NIR.Tests.Demo
             Assert.Equal(1, demo.GetSpcActualData().CommunicationStats.SentMsgCount);
         }
 
+        public class Reading
+        {
+            public int? Count { get; set; }
+            public Guid Id { get; set; }
+            public Reading Parent { get; set; }
+        }
+
+        public class LiveReading : Reading
+        {
+            public Uri Source { get; set; }
+        }
+
+        [Fact]
+        public void SavedValuesResolveThroughTheDeclaredTypeWithNullAndSelfTypedChildren()
+        {
+            var id = Guid.NewGuid();
+            var data = new ExcelData(_path);
+            data.Save(new LiveReading { Count = 4, Source = new Uri("http://localhost/") }, 1);
+            data.Save<Reading>(new LiveReading { Count = 3, Id = id }, 0);
+
+            var fresh = new ExcelData(_path);
+            var reading = fresh.Resolve<Reading>(0);
+            var live = fresh.Resolve<LiveReading>(1);
+            Assert.Equal((3, id), (reading.Count, reading.Id));
+            Assert.Equal((4, null), (live.Count, live.Source));
+        }
+
         [Fact]
         public void FirmwareUpdateBeforeAnyVersionReadKeepsTheWorkbookMajorVersion()
         {
