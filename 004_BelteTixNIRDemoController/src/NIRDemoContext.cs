@@ -102,9 +102,10 @@ namespace BelteTix.NIR.DemoController
                 _ipAddressInfo = _ipAddressInfo ?? _excelData.Resolve<IpAddressInfo>();
                 _controllerIp = _controllerIp ?? new IPAddress(new byte[] { 192, 168, 0, 12 });
                 _netMask = _netMask ?? new IPAddress(new byte[] { 255, 255, 255, 0 });
-                // A sheet-loaded value is returned as it stands. The default IP, net mask and
-                // gateway fields are applied only when the resolve at the top yields null.
-                if (_ipAddressInfo != null)
+                // A value with an IP address is returned as it stands. The sheet yields none (an
+                // IPAddress has no default constructor), so the default IP, net mask and gateway
+                // fields are applied then.
+                if (_ipAddressInfo.IpAddress != null)
                 {
                     return _ipAddressInfo;
                 }

@@ -141,6 +141,14 @@ namespace BelteTix.NIR.Tests.Demo
             Assert.Equal(1, demo.GetSpcActualData().CommunicationStats.SentMsgCount);
         }
 
+        [Fact]
+        public void EthernetSettingsStartAtTheDefaultAddresses()
+        {
+            var info = Demo().IpAddressInfo;
+
+            Assert.Equal(("192.168.0.12", "255.255.255.0"), (info.IpAddress?.ToString(), info.NetMask?.ToString()));
+        }
+
         public class Reading
         {
             public int? Count { get; set; }
