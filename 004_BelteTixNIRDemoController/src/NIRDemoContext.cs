@@ -38,6 +38,7 @@ namespace BelteTix.NIR.DemoController
         private AutoShiftCurrentRotation _autoShiftCurrentRotation;
 
         private double _originalSpcTemp;
+        private double _originalSpcActualTemp;
         private double _originalSampleTallyTemp;
         private double _originalTallyTemp;
         private ushort _goodMsgCount;
@@ -123,7 +124,7 @@ namespace BelteTix.NIR.DemoController
 
         public virtual void WriteSystemVariables(SystemVariables systemVariables)
         {
-            Task.Delay(1000);
+            Thread.Sleep(1000);
             _systemVariables = systemVariables;
             _excelData.Save(_systemVariables, 0);
         }
@@ -230,12 +231,12 @@ namespace BelteTix.NIR.DemoController
 
         public virtual void WriteSensorGainConfig(byte address, SensorGainConfig configuration)
         {
-            Task.Delay(1000);
+            Thread.Sleep(1000);
         }
 
         public virtual void WriteAutoShiftData(AutoShiftData value)
         {
-            Task.Delay(1000);
+            Thread.Sleep(1000);
             _autoShiftData = value;
             _excelData.Save(_autoShiftData, 0);
         }
@@ -334,7 +335,7 @@ namespace BelteTix.NIR.DemoController
             if (_spcDataActual == null)
             {
                 _spcDataActual = _excelData.Resolve<SpcDataActual>(sensorAddress);
-                _originalSpcTemp = _spcDataActual.ProductTemp;
+                _originalSpcActualTemp = _spcDataActual.ProductTemp;
             }
 
             // Ten percent of the M1 scaled range defines bands at each end. Example: Min 0, Max
@@ -372,7 +373,7 @@ namespace BelteTix.NIR.DemoController
                 }
             }
 
-            _spcDataActual.ProductTemp = _originalSpcTemp + (_random.Next(-5, 6) / 10.0);
+            _spcDataActual.ProductTemp = _originalSpcActualTemp + (_random.Next(-5, 6) / 10.0);
             // CalFilter 0 picks the M1 values and any other value picks M2. The alarm check below
             // always reads M1's last values, whichever set was varied here.
             ProcessMeasuredValues processValues = (product.CalFilter == 0) ? processValues = _spcDataActual.ProcessValuesM1 : processValues = _spcDataActual.ProcessValuesM2;
@@ -621,8 +622,7 @@ namespace BelteTix.NIR.DemoController
 
         public virtual void UpdateProductAt(byte index, ProductData productData)
         {
-            // The sleeps in this class mimic device latency. The Task.Delay calls elsewhere are
-            // not awaited, so they do not delay anything.
+            // The sleeps in this class mimic device latency.
             Thread.Sleep(500);
             _excelData.Save(productData, index);
             UpdateLocalInstanceProductData(index, productData);
