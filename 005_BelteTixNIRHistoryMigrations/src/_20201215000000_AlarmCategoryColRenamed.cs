@@ -13,7 +13,8 @@ namespace BelteTix.NIR.History.Migrations
 
         /// <summary>
         /// Unlike the other migrations, this has no existence check, so Up fails if AlarmCategory
-        /// is absent.
+        /// is absent. The column renamed is the one the alarm event table migration creates;
+        /// migration 20201215000002 adds a new AlarmCategory column after this rename.
         /// </summary>
         public override void Up()
         {
