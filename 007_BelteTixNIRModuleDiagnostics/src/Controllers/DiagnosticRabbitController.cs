@@ -19,7 +19,8 @@ namespace BelteTix.NIR.ModuleDiagnostics.Controllers
 
         private readonly INirControllerContext _context;
         /// <summary>
-        /// Cache behind Version; a failed read leaves it empty, so the next access reads again.
+        /// Cache behind Version; a failed read or a connection change leaves it empty, so the next
+        /// access reads again.
         /// </summary>
         private ControllerVersion _controllerVersion;
 
@@ -76,6 +77,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.Controllers
         protected override void UpdateConnectionSettings(ControllerConnectionChangedEvent.ConnectionSettings connection)
         {
             _context.UpdateConnection(connection.HostName, connection.TcpipTimeout);
+            _controllerVersion = null;
         }
     }
 }

@@ -36,7 +36,7 @@ namespace BelteTix.NIR.ModuleHome.Controllers
         private readonly INirControllerContext _context;
         /// <summary>
         /// Cache behind Version. Only ReadRabbitVersion sets it, and a null result leaves it empty,
-        /// so the next access reads from the controller again.
+        /// so the next access reads from the controller again. A connection change empties it.
         /// </summary>
         private ControllerVersion _controllerVersion;
 
@@ -582,11 +582,12 @@ namespace BelteTix.NIR.ModuleHome.Controllers
 
         /// <summary>
         /// Override of the base class hook for connection changes. It passes the new host name and
-        /// TCP/IP timeout to the context.
+        /// TCP/IP timeout to the context and forgets the version read from the previous controller.
         /// </summary>
         protected override void UpdateConnectionSettings(ControllerConnectionChangedEvent.ConnectionSettings connection)
         {
             _context.UpdateConnection(connection.HostName, connection.TcpipTimeout);
+            _controllerVersion = null;
         }
     }
 }

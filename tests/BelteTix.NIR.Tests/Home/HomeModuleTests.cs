@@ -128,7 +128,7 @@ namespace BelteTix.NIR.Tests.Home
         }
 
         [Fact]
-        public void AnOfflineControllerThrowsAndTheVersionIsKeptOnceRead()
+        public void AnOfflineControllerThrowsAndTheVersionIsKeptUntilTheConnectionChanges()
         {
             _device.Stop();
             var controller = _container.Resolve<HomeRabbitController>();
@@ -139,6 +139,11 @@ namespace BelteTix.NIR.Tests.Home
             Assert.Equal(1.49, controller.Version.Version);
             _device.Stop();
             Assert.Equal(1.49, controller.Version.Version);
+
+            _device.Start();
+            _device.Preset("31 1=01 32");
+            _events.GetEvent<ControllerConnectionChangedEvent>().Publish(new ControllerConnectionChangedEvent.ConnectionSettings("localhost", 2000));
+            Assert.Equal(1.50, controller.Version.Version);
         }
     }
 }
