@@ -240,27 +240,36 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             // the user's choices.
             if (data.Publisher.Equals(this)) return;
 
-            // The lists are read once only, because the Fill methods append without clearing and a
-            // second read would duplicate every entry.
+            // The lists are read until one read succeeds; a failed read is published and leaves
+            // the selections as they are until the next event.
             if (!_isInitialized)
             {
                 ReadCurrentProductSettings();
-                _isInitialized = true;
+                if (!_isInitialized) return;
             }
 
-            // A label name that is not in the list falls back to FirstOrDefault, which gives index
-            // 0, not the 255 NoSelection entry.
-            SelectedOpt1LblIndex = Opt1LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel1)).Select(pair => pair.Index).FirstOrDefault();
-            SelectedOpt2LblIndex = Opt2LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel2)).Select(pair => pair.Index).FirstOrDefault();
-            SelectedOpt3LblIndex = Opt3LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel3)).Select(pair => pair.Index).FirstOrDefault();
-            // If the stored product index is out of range, the selection becomes null and the save
-            // command is disabled.
-            SelectedProduct = _sysVar.CurrentProductIndex < Products.Count ? Products[_sysVar.CurrentProductIndex] : null;
+            // A label name that is not in the list, or no label, selects the 255 NoSelection entry.
+            SelectedOpt1LblIndex = Opt1LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel1)).Select(pair => pair.Index).DefaultIfEmpty((byte)255).First();
+            SelectedOpt2LblIndex = Opt2LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel2)).Select(pair => pair.Index).DefaultIfEmpty((byte)255).First();
+            SelectedOpt3LblIndex = Opt3LblDict.Where(pair => string.Equals(pair.Name, data.RunInfo.OptLabel3)).Select(pair => pair.Index).DefaultIfEmpty((byte)255).First();
+            // The product the controller runs now is read on every event, since another page may
+            // have changed it. If its index is out of range, the selection becomes null and the
+            // save command is disabled.
+            try
+            {
+                var productIndex = _rabbitController.ReadControllerActiveProductSettings().ProductIndex;
+                SelectedProduct = productIndex < Products.Count ? Products[productIndex] : null;
+            }
+            catch (Exception e)
+            {
+                _eventAggregator.GetEvent<ExceptionRaisedEvent>().Publish(new ExceptionRaisedEventArgs(e));
+            }
         }
 
         /// <summary>
-        /// Reads the label lists, system variables and product list from the controller. Any
-        /// failure is published, and the lists may be left partly filled.
+        /// Reads the label lists, system variables and product list from the controller and marks
+        /// the view model initialized. Any failure is published, and the lists may be left partly
+        /// filled until the next read refills them.
         /// </summary>
         private void ReadCurrentProductSettings()
         {
@@ -275,6 +284,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 var products = _rabbitController.ReadControllerProducts(_sysVar.ProductCount);
                 Products.Clear();
                 Products.AddRange(products);
+                _isInitialized = true;
             }
             catch (Exception e)
             {
@@ -291,6 +301,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var settings = _rabbitController.ReadControllerOptLbl1Settings();
             Opt1Title = settings.LabelTitle;
             Opt1IsEnabled = settings.IsEnabled ? Visibility.Visible : Visibility.Collapsed;
+            Opt1LblDict.Clear();
             Opt1LblDict.Add(new OptLabelEntry { Index = 255, Name = NoSelection });
             for (int n = 0; n < settings.Labels.Length; n++)
             {
@@ -311,6 +322,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var settings = _rabbitController.ReadControllerOptiLbl2Settings();
             Opt2Title = settings.LabelTitle;
             Opt2IsEnabled = settings.IsEnabled ? Visibility.Visible : Visibility.Collapsed;
+            Opt2LblDict.Clear();
             Opt2LblDict.Add(new OptLabelEntry { Index = 255, Name = NoSelection });
             for (int n = 0; n < settings.Labels.Length; n++)
             {
@@ -329,6 +341,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var settings = _rabbitController.ReadControllerOptLbl3Settings();
             Opt3Title = settings.LabelTitle;
             Opt3IsEnabled = settings.IsEnabled ? Visibility.Visible : Visibility.Collapsed;
+            Opt3LblDict.Clear();
             Opt3LblDict.Add(new OptLabelEntry { Index = 255, Name = NoSelection });
             for (int n = 0; n < settings.Labels.Length; n++)
             {
