@@ -27,10 +27,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         private readonly IEventAggregator _eventAggregator;
         private readonly SqlService _runsService;
         /// <summary>
-        /// A single token source serves the whole lifetime of this view model, so once it is
-        /// cancelled every later upload start is cancelled too.
+        /// Each upload start takes a new token source, so a cancelled upload does not cancel the
+        /// next one.
         /// </summary>
-        private readonly CancellationTokenSource _cancelTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _cancelTokenSource;
 
         private string _statusMsg;
         private double _progressValue;
@@ -138,6 +138,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             // Progress is created on the UI thread, so its callbacks run there and can update
             // bound properties.
             var progress = new Progress<ProgressState>(UpdateUploadProgress);
+            // Showing the bar at 0% disables the command until this upload ends.
+            ProgressValue = 0;
+            _cancelTokenSource = new CancellationTokenSource();
             Task.Run(() => UploadRunRecords(progress, _cancelTokenSource.Token), _cancelTokenSource.Token);
         }
 
@@ -180,6 +183,8 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             catch (Exception e)
             {
                 _eventAggregator.GetEvent<HistoryExceptionRaisedEvent>().Publish(new HistoryExceptionRaisedEventArgs(e));
+                // As on cancellation, 1 of 1 hides the bar and re-enables the command.
+                progress.Report(new ProgressState { MaxItems = 1, Count = 1 });
             }
         }
 
@@ -191,9 +196,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             ProgressValue = percentComplete;
             StatusMsg = string.Format(Messages.UpdateRunReportProgressMsg, state.Count, state.MaxItems);
 
-            // On cancellation Item is null, so subscribers receive a payload whose RunData is
-            // null.
-            _eventAggregator.GetEvent<NewRunDataReadEvent>().Publish(new NewRunDataReadEventArgs(state.Item as RunData));
+            // On cancellation or failure Item is null and no run is published.
+            if (state.Item is RunData run)
+                _eventAggregator.GetEvent<NewRunDataReadEvent>().Publish(new NewRunDataReadEventArgs(run));
         }
 
         private void CancelOperations()
