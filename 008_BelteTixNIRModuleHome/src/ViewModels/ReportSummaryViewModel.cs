@@ -211,15 +211,16 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 _runsService.Filter = DataGridNavToolbarViewModel.Filter;
                 _runsService.IsAscending = DataGridNavToolbarViewModel.IsAscending;
 
-                // This rethrows, so from the search command or from activation a database error
-                // propagates to the caller instead of being published.
+                // A database error is logged and published, as FillRunRecords does, so it does not
+                // leave the search command or activation.
                 var count = _runsService.GetPageCount( DataGridNavToolbarViewModel.PageSize );
                 DataGridNavToolbarViewModel.PageCount = count;
             }
             catch ( Exception e )
             {
                 Logger.Log( LogLevel.Error, e, "Unable to read the number of pages in run history database." );
-                throw;
+                _eventAggregator.GetEvent<HistoryExceptionRaisedEvent>()
+                    .Publish( new HistoryExceptionRaisedEventArgs( e ) );
             }
         }
 
