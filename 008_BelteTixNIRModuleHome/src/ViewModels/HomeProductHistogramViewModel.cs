@@ -208,8 +208,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// <summary>
         /// Moves each bin's lower edge value into the nearest new bin. Example: original range 0 to
         /// 100 and new range 0 to 50; source bin 30 (value 30) goes to new bin 60. Values outside
-        /// the new range are dropped, and bins that land on the same target overwrite each other
-        /// instead of adding up.
+        /// the new range are dropped, and bins that land on the same target add up.
         /// </summary>
         private int[] AdjustForScaling(int[] sourceHistogram)
         {
@@ -227,7 +226,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // Guards the upper edge, where the value equals MaxScaledValue and rounds to index
                 // 100.
                 if (temp < 0 || temp > retValue.Length - 1) continue;
-                retValue[temp] = sourceHistogram[i];
+                retValue[temp] += sourceHistogram[i];
             }
 
             return retValue;
