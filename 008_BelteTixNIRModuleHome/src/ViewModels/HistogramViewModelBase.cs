@@ -30,6 +30,11 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         protected readonly IEventAggregator EventAggregator;
         private readonly HomeRabbitController _rabbitController;
         private Timer _timer;
+        /// <summary>
+        /// Held while the timer is restarted on the poll thread or stopped and disposed on
+        /// deactivation, so a finishing poll never starts a disposed timer.
+        /// </summary>
+        private readonly object _timerLock = new object();
         private string _productLabel;
         private bool _isActive;
         private CurrentRunInfo _currentRunInfo;
@@ -126,9 +131,12 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 {
                     // Stop and null the timer on deactivation so a later activation creates a
                     // fresh one instead of stacking a second timer.
-                    _timer?.Stop();
-                    _timer?.Dispose();
-                    _timer = null;
+                    lock (_timerLock)
+                    {
+                        _timer?.Stop();
+                        _timer?.Dispose();
+                        _timer = null;
+                    }
                     // Poll-rate and other user settings are persisted each time the page leaves
                     // view.
                     Settings.Default.Save();
@@ -168,10 +176,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // gives about 800 ms between starts.
                 _timer = new Timer(Settings.Default.HistogramPollRate);
                 _timer.AutoReset = false;
-                _timer.Start();
-                // The handler is attached after Start; this works only because the interval is
-                // long enough for the attach to run before the first Elapsed.
+                // The handler is attached before Start, so even a short interval cannot tick
+                // before it is there.
                 _timer.Elapsed += (sender, args) => ReadControllerAndUpdateView();
+                _timer.Start();
             }
             catch (Exception ex)
             {
@@ -258,7 +266,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
                 // Re-armed only on success; an exception skips this, so polling stops until the
                 // page is deactivated and activated again.
-                _timer?.Start();
+                lock (_timerLock)
+                {
+                    _timer?.Start();
+                }
             }
             catch (Exception ex)
             {

@@ -40,6 +40,11 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         private readonly HomeRabbitController _rabbitController;
         private readonly IEventAggregator _eventAggregator;
         private Timer _timer;
+        /// <summary>
+        /// Held while the timer is restarted on the poll thread or stopped and disposed on
+        /// deactivation, so a finishing poll never starts a disposed timer.
+        /// </summary>
+        private readonly object _timerLock = new object();
 
         private CurrentRunInfo _currentRunInfo;
         private bool _isActive;
@@ -143,9 +148,12 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 {
                     // Null-conditional because deactivation can come before any activation, or
                     // after InitializeModel failed before creating the timer.
-                    _timer?.Stop();
-                    _timer?.Dispose();
-                    _timer = null;
+                    lock (_timerLock)
+                    {
+                        _timer?.Stop();
+                        _timer?.Dispose();
+                        _timer = null;
+                    }
                     SettingsP.Default.Save();
                 }
 
@@ -178,13 +186,13 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // AutoReset is off so a slow controller read can never overlap the next tick;
                 // ReadControllerAndUpdateView restarts the timer when it finishes.
                 _timer = new Timer(SettingsP.Default.SpcPollRate) {AutoReset = false};
-                _timer.Start();
-                // The handler is attached after Start, so the poll period must be long enough for
-                // the subscription to land before the first tick.
+                // The handler is attached before Start, so even a short poll period cannot tick
+                // before it is there.
                 _timer.Elapsed += (sender, args) =>
                 {
                     ReadControllerAndUpdateView();
                 };
+                _timer.Start();
             }
             catch (Exception e)
             {
@@ -234,7 +242,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
                 // Restarts the one-shot timer only after a successful poll. After an exception it
                 // is not restarted, so one failure stops polling until the view is reactivated.
-                _timer?.Start();
+                lock (_timerLock)
+                {
+                    _timer?.Start();
+                }
                 
             }
             catch (Exception e)
