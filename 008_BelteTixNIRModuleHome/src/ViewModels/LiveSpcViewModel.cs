@@ -417,8 +417,8 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         
         
         /// <summary>
-        /// Only the child view models are destroyed here; the temperature view model is not
-        /// included in this list.
+        /// Only the child view models are destroyed here, the temperature view model among them,
+        /// as the histogram pages do.
         /// </summary>
         public void Destroy()
         {
@@ -428,6 +428,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             ChangeProductViewModel?.Destroy();
             ConstituentValueViewModel?.Destroy();
             HistogramAlarmCountsViewModel?.Destroy();
+            TemperatureValueViewModel?.Destroy();
         }
     }
 }
