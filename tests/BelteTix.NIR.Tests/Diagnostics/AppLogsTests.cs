@@ -37,7 +37,9 @@ namespace BelteTix.NIR.Tests.Diagnostics
             var ui = new DiagnosticsUi();
             ui.RegisterForNavigation<AppLogsFilterViewModel>("AppLogsFilter");
             var thread = new UiThread();
-            var logs = new AppLogsViewModel(new SqlService(_db.SessionFactory), ui.Flyouts, ui.Events);
+            // Built on the UI thread, as the App builds it, so the paging commands notify there at once.
+            AppLogsViewModel logs = null;
+            thread.Run(() => logs = new AppLogsViewModel(new SqlService(_db.SessionFactory), ui.Flyouts, ui.Events), () => true);
             var nextEnabled = new List<bool>();
             logs.MoveNextCmd.CanExecuteChanged += (sender, args) => nextEnabled.Add(logs.MoveNextCmd.CanExecute());
 
