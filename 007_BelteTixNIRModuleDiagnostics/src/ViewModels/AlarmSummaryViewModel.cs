@@ -2,6 +2,7 @@ using BelteTix.FlyoutManager;
 using BelteTix.FlyoutManager.Interfaces;
 using BelteTix.FlyoutManager.Models;
 using BelteTix.NIR.Core.Entities;
+using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.Core.Sql;
 using BelteTix.NIR.ModuleDiagnostics.Models;
 using BelteTix.NIR.ModuleDiagnostics.Properties;
@@ -223,29 +224,38 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         }
 
         /// <summary>
-        /// Async void, so any exception from the repository calls escapes to the dispatcher rather
-        /// than to the caller; IsRefreshing then stays true.
+        /// Async void, so an exception from the repository calls is published here rather than
+        /// left to escape to the dispatcher; IsRefreshing is cleared either way.
         /// </summary>
         private async void ReadLogs(bool reset = false)
         {
             IsRefreshing = true;
 
-            if (reset)
+            try
             {
-                // Query the page count and reset the index to the first page.
-                PageCount = await Task.Run(GetPageCountFromRepository);
-                // Setting PageIndex to 1 raises its own ReadLogs when the index was not already 1,
-                // so a reset can start a second load beside the one below.
-                PageIndex = 1;
+                if (reset)
+                {
+                    // Query the page count and reset the index to the first page.
+                    PageCount = await Task.Run(GetPageCountFromRepository);
+                    // Setting PageIndex to 1 raises its own ReadLogs when the index was not already 1,
+                    // so a reset can start a second load beside the one below.
+                    PageIndex = 1;
+                }
+
+                // Query the log entities from the repository.
+                var logs = await Task.Run(ReadLogsFromRepository);
+
+                AlarmLogs.Clear();
+                AlarmLogs.AddRange(logs);
             }
-
-            // Query the log entities from the repository.
-            var logs = await Task.Run(ReadLogsFromRepository);
-
-            AlarmLogs.Clear();
-            AlarmLogs.AddRange(logs);
-
-            IsRefreshing = false;
+            catch (Exception e)
+            {
+                _eventAggregator.GetEvent<ExceptionRaisedEvent>().Publish(new ExceptionRaisedEventArgs(e, null));
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
 
         private IList<AlarmEventModel> ReadLogsFromRepository()

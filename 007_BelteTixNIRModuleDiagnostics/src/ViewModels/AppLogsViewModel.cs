@@ -7,6 +7,7 @@ using BelteTix.FlyoutManager;
 using BelteTix.FlyoutManager.Interfaces;
 using BelteTix.FlyoutManager.Models;
 using BelteTix.NIR.Core.Logs;
+using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.Core.Sql;
 using BelteTix.NIR.ModuleDiagnostics.Models;
 using BelteTix.NIR.ModuleDiagnostics.PubSubEvents;
@@ -154,31 +155,40 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         }
 
         /// <summary>
-        /// async void: an exception thrown by either repository call is not caught here, and
-        /// IsRefreshing then stays true.
+        /// async void: an exception thrown by either repository call is published here, as it
+        /// would otherwise escape to the dispatcher, and IsRefreshing is cleared either way.
         /// </summary>
         private async void ReadLogs(bool reset = false)
         {
             IsRefreshing = true;
 
-            // The page count is computed before PageIndex is set to 1, so the paging commands are
-            // checked against the new count.
-            if (reset)
+            try
             {
-                PageCount = await Task.Run(GetPageCountFromRepository);
-                // If PageIndex was not already 1, this setter starts a second ReadLogs alongside
-                // the read below.
-                PageIndex = 1;
+                // The page count is computed before PageIndex is set to 1, so the paging commands are
+                // checked against the new count.
+                if (reset)
+                {
+                    PageCount = await Task.Run(GetPageCountFromRepository);
+                    // If PageIndex was not already 1, this setter starts a second ReadLogs alongside
+                    // the read below.
+                    PageIndex = 1;
+                }
+
+                var logs = await Task.Run(ReadLogsFromRepository);
+
+                // The existing collection is refilled rather than replaced, so bindings to AppLogs
+                // stay attached.
+                AppLogs.Clear();
+                AppLogs.AddRange(logs);
             }
-
-            var logs = await Task.Run(ReadLogsFromRepository);
-
-            // The existing collection is refilled rather than replaced, so bindings to AppLogs
-            // stay attached.
-            AppLogs.Clear();
-            AppLogs.AddRange(logs);
-
-            IsRefreshing = false;
+            catch (Exception e)
+            {
+                _eventAggregator.GetEvent<ExceptionRaisedEvent>().Publish(new ExceptionRaisedEventArgs(e, null));
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
 
         private IList<AppLogModel> ReadLogsFromRepository()

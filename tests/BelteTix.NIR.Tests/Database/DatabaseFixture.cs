@@ -49,6 +49,15 @@ namespace BelteTix.NIR.Tests.Database
         }
 
         /// <summary>
+        /// A session factory for a database that does not exist, as when the server is unavailable
+        /// (built without reading the database's keywords, which would connect).
+        /// </summary>
+        public static ISessionFactory Unavailable() => Fluently.Configure()
+            .Database(PostgreSQLConfiguration.PostgreSQL82.ConnectionString(new NpgsqlConnectionStringBuilder(ConnectionString) { Database = "nir_unavailable" }.ToString()))
+            .ExposeConfiguration(c => c.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "none"))
+            .BuildSessionFactory();
+
+        /// <summary>
         /// Drops every table, rows and all: a rollback cannot, once a run holds no bin counts.
         /// </summary>
         public static void Empty() => Execute("DROP SCHEMA public CASCADE; CREATE SCHEMA public");

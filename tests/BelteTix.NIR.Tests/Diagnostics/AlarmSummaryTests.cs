@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BelteTix.NIR.Core.Entities;
+using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.Core.Sql;
 using BelteTix.NIR.ModuleDiagnostics.ViewModels;
 using BelteTix.NIR.Tests.Database;
+using NHibernate;
 using Xunit;
 
 namespace BelteTix.NIR.Tests.Diagnostics
@@ -52,6 +55,19 @@ namespace BelteTix.NIR.Tests.Diagnostics
                 choice.IsSelected = false;
             thread.Run(filter.FilterCmd.Execute, () => !summary.IsRefreshing);
             Assert.Equal((3, 2), (summary.PageCount, summary.AlarmLogs.Count));
+        }
+
+        [Fact]
+        public void AnUnavailableDatabaseIsReportedAndLoadingEnds()
+        {
+            var ui = new DiagnosticsUi();
+            var errors = new List<Exception>();
+            ui.Events.GetEvent<ExceptionRaisedEvent>().Subscribe(e => errors.Add(e.Exception));
+            var summary = new AlarmSummaryViewModel(new SqlService(DatabaseFixture.Unavailable()), ui.Flyouts, ui.Events);
+
+            new UiThread().Run(() => summary.PageSize = 2, () => !summary.IsRefreshing);
+
+            Assert.IsType<TransactionException>(Assert.Single(errors));
         }
     }
 }

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelteTix.NIR.Core.Logs;
+using BelteTix.NIR.Core.PubSubEvents;
 using BelteTix.NIR.Core.Sql;
 using BelteTix.NIR.ModuleDiagnostics.ViewModels;
 using BelteTix.NIR.Tests.Database;
+using NHibernate;
 using NLog;
 using Xunit;
 
@@ -61,6 +63,19 @@ namespace BelteTix.NIR.Tests.Diagnostics
             thread.Run(filter.FilterCmd.Execute, () => !logs.IsRefreshing);
             Assert.Equal(new[] { "ERROR Firmware", "WARN Firmware" }, logs.AppLogs.Select(x => x.Message).OrderBy(x => x));
             Assert.Equal((1, 1), (logs.PageIndex, logs.PageCount));
+        }
+
+        [Fact]
+        public void AnUnavailableDatabaseIsReportedAndLoadingEnds()
+        {
+            var ui = new DiagnosticsUi();
+            var errors = new List<Exception>();
+            ui.Events.GetEvent<ExceptionRaisedEvent>().Subscribe(e => errors.Add(e.Exception));
+            var logs = new AppLogsViewModel(new SqlService(DatabaseFixture.Unavailable()), ui.Flyouts, ui.Events);
+
+            new UiThread().Run(() => logs.PageSize = 2, () => !logs.IsRefreshing);
+
+            Assert.IsType<TransactionException>(Assert.Single(errors));
         }
     }
 }
