@@ -316,8 +316,10 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                 var data = _controller.ReadDio();
                 UpdateViewModel(data);
                 // Restarting here, not in a finally block, stops polling after the first failed
-                // read instead of repeating the error every tick.
-                _timer?.Start();
+                // read instead of repeating the error every tick; a view left during the read
+                // stays stopped.
+                if (_isActive)
+                    _timer?.Start();
             }
             catch (Exception e)
             {

@@ -67,6 +67,20 @@ namespace BelteTix.NIR.Tests.Diagnostics
         }
 
         [Fact]
+        public void PollingEndsWhenTheViewIsLeftDuringARead()
+        {
+            _device.Start();
+            // The view is left while the first read's inputs are being shown.
+            _ioTest.PortBBit0.PropertyChanged += (sender, args) => _ioTest.IsActive = false;
+            _ioTest.IsActive = true;
+            WaitFor(() => !_ioTest.IsOffline);
+
+            _device.Preset("4D 1=01");
+            Thread.Sleep(1500);
+            Assert.False((bool)_ioTest.PortBBit0.CurrentValue);
+        }
+
+        [Fact]
         public void CalibrationFlyoutDrivesTheChannelAndWritesTheCalibration()
         {
             _device.Start();
