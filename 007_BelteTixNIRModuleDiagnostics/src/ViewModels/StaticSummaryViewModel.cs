@@ -250,9 +250,9 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                     if (_version.Version >= 1.49)
                     {
                         _sensorConfiguration = ReadSensorConfiguration();
-                        // Extended data needs sensor firmware with major version above 0 and minor
-                        // above 12, so 1.13 qualifies and 1.12 does not.
-                        if (_sensorConfiguration.VersionMajor > 0 && _sensorConfiguration.VersionMinor > 12)
+                        // Extended data needs sensor firmware above 1.12, so 1.13 and 2.00 qualify
+                        // and 1.12 does not.
+                        if (_sensorConfiguration.VersionMajor > 1 || (_sensorConfiguration.VersionMajor == 1 && _sensorConfiguration.VersionMinor > 12))
                         {
                             _supportsExtended = true;
                         }
