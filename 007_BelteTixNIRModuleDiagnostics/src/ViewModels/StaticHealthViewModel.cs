@@ -47,12 +47,12 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             if (eventAggregator == null)
                 throw new ArgumentNullException(nameof(eventAggregator));
 
-            // The subscription is never removed, so readings keep updating this view for as long
-            // as the aggregator holds it.
-            eventAggregator.GetEvent<NewSensorReadingsEvent>().Subscribe(reading => Reading = reading);
             // The status items must exist before ValueChangedCmd is assigned below and before any
             // reading arrives.
             InitalizeSingleStatusItems();
+            // The subscription is never removed, so readings keep updating this view for as long
+            // as the aggregator holds it.
+            eventAggregator.GetEvent<NewSensorReadingsEvent>().Subscribe(reading => Reading = reading);
 
             // CurrentValue changes fire this command both from the UI and from incoming readings;
             // the equality check stops a reading from echoing back as a gain change.
