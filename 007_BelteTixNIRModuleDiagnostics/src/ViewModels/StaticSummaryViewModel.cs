@@ -25,7 +25,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
     /// Polls one sensor over the controller while the view is active, and publishes its readings,
     /// link counts and configuration.
     /// </summary>
-    public class StaticSummaryViewModel : BindableBase, IActiveAware, IRegionMemberLifetime
+    public class StaticSummaryViewModel : BindableBase, IActiveAware, IRegionMemberLifetime, IDisposable
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
         private readonly DiagnosticRabbitController _rabbitController;
@@ -365,6 +365,12 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                     _timer.Start();
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            // The settings object outlives this view model, so its handler is removed here.
+            Properties.Settings.Default.PropertyChanged -= DefaultPropertyChanged;
         }
     }
 }
