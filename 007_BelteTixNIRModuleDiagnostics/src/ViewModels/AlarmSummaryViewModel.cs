@@ -81,16 +81,17 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         }
 
         /// <summary>
-        /// Copies the filter selections into the lists AddQueryConstraints reads, then rebuilds
-        /// from page 1 since the filtered row count may differ.
+        /// Copies the filter selections into the lists AddQueryConstraints reads, so a tick changed
+        /// in the flyout waits for the next apply, then rebuilds from page 1 since the filtered row
+        /// count may differ.
         /// </summary>
         private void UpdateLogs(FilterAlarmsArg arg)
         {
             _alarmLevels.Clear();
-            _alarmLevels.AddRange(arg.Levels);
+            _alarmLevels.AddRange(arg.Levels.Select(x => new AlarmFilterModel { CategoryName = x.CategoryName, IsSelected = x.IsSelected }));
 
             _alarmCategories.Clear();
-            _alarmCategories.AddRange(arg.Categories);
+            _alarmCategories.AddRange(arg.Categories.Select(x => new AlarmFilterModel { CategoryName = x.CategoryName, IsSelected = x.IsSelected }));
 
             ReadLogs(true);
         }

@@ -85,12 +85,13 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         private void UpdateLogs(FilterAppLogsArg arg)
         {
             // The lists are cleared before refilling, so each filter event replaces the earlier
-            // selection instead of adding to it.
+            // selection instead of adding to it; they take copies, so a tick changed in the flyout
+            // waits for the next apply.
             _appLogLevels.Clear();
-            _appLogLevels.AddRange(arg.Levels);
+            _appLogLevels.AddRange(arg.Levels.Select(x => new AppLogsFilterModel { CategoryName = x.CategoryName, IsSelected = x.IsSelected }));
 
             _appLogCategories.Clear();
-            _appLogCategories.AddRange(arg.Categories);
+            _appLogCategories.AddRange(arg.Categories.Select(x => new AppLogsFilterModel { CategoryName = x.CategoryName, IsSelected = x.IsSelected }));
 
             ReadLogs(true);
         }
