@@ -25,7 +25,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
     /// Polls one sensor over the controller while the view is active, and publishes its readings,
     /// link counts and configuration.
     /// </summary>
-    public class StaticSummaryViewModel : BindableBase, IActiveAware, IRegionMemberLifetime
+    public class StaticSummaryViewModel : BindableBase, IActiveAware, IRegionMemberLifetime, IDisposable
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
         private readonly DiagnosticRabbitController _rabbitController;
@@ -250,9 +250,9 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                     if (_version.Version >= 1.49)
                     {
                         _sensorConfiguration = ReadSensorConfiguration();
-                        // Extended data needs sensor firmware with major version above 0 and minor
-                        // above 12, so 1.13 qualifies and 1.12 does not.
-                        if (_sensorConfiguration.VersionMajor > 0 && _sensorConfiguration.VersionMinor > 12)
+                        // Extended data needs sensor firmware above 1.12, so 1.13 and 2.00 qualify
+                        // and 1.12 does not.
+                        if (_sensorConfiguration.VersionMajor > 1 || (_sensorConfiguration.VersionMajor == 1 && _sensorConfiguration.VersionMinor > 12))
                         {
                             _supportsExtended = true;
                         }
@@ -365,6 +365,12 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                     _timer.Start();
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            // The settings object outlives this view model, so its handler is removed here.
+            Properties.Settings.Default.PropertyChanged -= DefaultPropertyChanged;
         }
     }
 }
