@@ -265,10 +265,10 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             // AutoReset false gives a single shot; ReadControllerAndUpdateView restarts it, so a
             // failed read ends polling until the next activation.
             _timer = new Timer(Settings.Default.DioPollRate) { AutoReset = false };
-            _timer.Start();
             // Elapsed fires on a thread-pool thread, so the read and the view updates run off the
             // UI thread.
             _timer.Elapsed += (sender, args) => ReadControllerAndUpdateView();
+            _timer.Start();
         }
 
         private void SetOffline()

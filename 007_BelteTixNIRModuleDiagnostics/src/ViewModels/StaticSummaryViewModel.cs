@@ -137,10 +137,10 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
                         {
                             AutoReset = false
                         };
-                        _timer.Start();
-                        // The handler is attached after Start, which is only safe because the
-                        // first tick is at least one interval away.
+                        // The handler is attached before Start, so even a short interval cannot
+                        // tick before it is there.
                         _timer.Elapsed += (sender, args) => { ReadControllerSensorReadings(); };
+                        _timer.Start();
                     }
                     else if (!_isActive && _timer != null)
                     {
