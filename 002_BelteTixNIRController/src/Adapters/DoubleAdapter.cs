@@ -50,9 +50,9 @@ namespace BelteTix.NIR.Controller.Adapters
 
 		public override byte[] ByteStreamFrom(object propertyValue)
 		{
-			// For Scale 10, the value 12.34 becomes 123 before encoding. A Scale of zero makes
-			// every written value 0.
-			var scaledValue = Math.Round((double)propertyValue * _propertyConfiguration.Scale);
+			// For Scale 10, the value 12.34 becomes 123 before encoding. A Scale of zero means the
+			// value is written unscaled, as reading treats it.
+			var scaledValue = Math.Round(_propertyConfiguration.Scale != 0 ? (double)propertyValue * _propertyConfiguration.Scale : (double)propertyValue);
 
 			byte[] value;
 			var integerAdapter = new IntegerAdapter(_propertyConfiguration);
@@ -61,7 +61,7 @@ namespace BelteTix.NIR.Controller.Adapters
 			{
 				case 1:
 					// Convert.ToByte throws OverflowException when the scaled value falls outside
-					// 0 to 255. The same applies to the Int16 and Int32 ranges below.
+					// 0 to 255. The same applies to the Int16, Int32 and Int64 ranges below.
 					value = new ByteAdapter(_propertyConfiguration).ByteStreamFrom(Convert.ToByte(scaledValue));
 					break;
 				case 2:
@@ -70,7 +70,9 @@ namespace BelteTix.NIR.Controller.Adapters
 				case 4:
 					value = integerAdapter.ByteStreamFrom(Convert.ToInt32(scaledValue));
 					break;
-				// An 8-byte size returns null here, even though reading supports it.
+				case 8:
+					value = integerAdapter.ByteStreamFrom(Convert.ToInt64(scaledValue));
+					break;
 				default:
 					value = null;
 					break;

@@ -46,9 +46,9 @@ namespace BelteTix.NIR.Controller.Adapters
 			var adapter = new IntegerAdapter(_propertyConfiguration);
 
 			var inputBytes = new List<byte>();
-			// Only short[] input is accepted. A 4-byte or 8-byte configuration then fails in
-			// IntegerAdapter, because the unbox to int or long does not match a short.
-			foreach(var val in (short[])propertyValue)
+			// The elements must be short, int or long to match the 2, 4 or 8-byte size, as
+			// ObjectFrom returns them, or the unbox in IntegerAdapter throws.
+			foreach(var val in (Array)propertyValue)
 			{
 				var bytes = adapter.ByteStreamFrom(val);
 				inputBytes.AddRange(bytes);

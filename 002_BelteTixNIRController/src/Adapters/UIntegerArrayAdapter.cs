@@ -45,9 +45,9 @@ namespace BelteTix.NIR.Controller.Adapters
 			var adapter = new UIntegerAdapter(_propertyConfiguration);
 
 			var inputBytes = new List<byte>();
-			// Only ushort[] input is accepted. Other element sizes fail on the unbox inside
-			// UIntegerAdapter.
-			foreach(var val in (ushort[])propertyValue)
+			// The elements must be ushort, uint or ulong to match the 2, 4 or 8-byte size, as
+			// ObjectFrom returns them, or the unbox inside UIntegerAdapter throws.
+			foreach(var val in (Array)propertyValue)
 			{
 				var bytes = adapter.ByteStreamFrom(val);
 				inputBytes.AddRange(bytes);

@@ -7,6 +7,7 @@ using BelteTix.NIR.Controller;
 using BelteTix.NIR.Controller.Audit;
 using BelteTix.NIR.Controller.Common;
 using BelteTix.NIR.Controller.ContextTargets;
+using BelteTix.NIR.Controller.Helper;
 using NirDevice;
 using Xunit;
 
@@ -280,6 +281,34 @@ namespace BelteTix.NIR.Tests.Controller
             var client = new Firmware130Client();
             new NirControllerContext(client).SetAnalogOutput(2, 12.5, true);
             Assert.Equal(new byte[] { 0x4C, 2, 125 }, client.Sent);
+        }
+    }
+
+    /// <summary>Class maps, adapters and commands on their own, without the device.</summary>
+    public class ControllerByteLayoutTests
+    {
+        private static readonly IClassMapLocator Locator = (IClassMapLocator)Activator.CreateInstance(
+            typeof(NirCommandLocator).Assembly.GetType("BelteTix.NIR.Controller.ContextTargets.NirClassMapLocator"), true);
+
+        public class Sample
+        {
+            public int[] Ints { get; set; }
+            public ulong[] ULongs { get; set; }
+            public double Wide { get; set; }
+        }
+
+        [Fact]
+        public void ArraysAndDoublesOfEverySizeAndScaleAreReadBackAsWritten()
+        {
+            var map = new ClassConfiguration<Sample>(32);
+            map.FluentlyConfigure(s => s.Ints).AtIndex(0).ToArrayOfLength(2).OfTypeInt(4);
+            map.FluentlyConfigure(s => s.ULongs).AtIndex(8).ToArrayOfLength(2).OfTypeUInt(8);
+            map.FluentlyConfigure(s => s.Wide).AtIndex(24).ToDouble(8).DivideBy(1000);
+            var read = map.ObjectFrom(map.ByteStreamFrom(new Sample { Ints = new[] { -7, 70000 }, ULongs = new[] { 1UL, ulong.MaxValue }, Wide = -1.234 }));
+            Assert.Equal((-7, 70000, ulong.MaxValue, -1.234), (read.Ints[0], read.Ints[1], read.ULongs[1], read.Wide));
+
+            var alarmMap = Locator.GetMappingOfType<AlarmEvent>();
+            Assert.Equal(100.0, alarmMap.ObjectFrom(alarmMap.ByteStreamFrom(new AlarmEvent { Value = 100 })).Value);
         }
     }
 }
