@@ -49,11 +49,11 @@ namespace BelteTix.NIR.Controller.Adapters
             }
 
             // The length comes from configuration, not from the segment size, so the segment must
-            // hold at least ArrayLength times ByteSize bytes.
+            // hold at least ArrayLength minus ArrayStartIndex times ByteSize bytes.
             var array = Array.CreateInstance(type, _propertyConfiguration.ArrayLength);
 
             //fill our new array with the parsed value for each element
-            for (var i = 0; i < array.Length; i++)
+            for (var i = 0; i + _propertyConfiguration.ArrayStartIndex < array.Length; i++)
             {
                 //range of frame to parse
                 var newSegment = new ArraySegment<byte>(arraySegment.Array, i * mapForType.ByteSize + arraySegment.Offset,
@@ -63,8 +63,7 @@ namespace BelteTix.NIR.Controller.Adapters
                 Array.Copy(newSegment.Array, newSegment.Offset, arrayForObject, 0, newSegment.Count);
 
                 var value = mapForType.ObjectFrom(arrayForObject);
-                // Values are placed shifted by ArrayStartIndex, so any non-zero start index must
-                // leave room in an array of ArrayLength.
+                // Values are placed shifted by ArrayStartIndex; the slots before it stay empty.
                 array.SetValue(value, i + _propertyConfiguration.ArrayStartIndex);
             }
 

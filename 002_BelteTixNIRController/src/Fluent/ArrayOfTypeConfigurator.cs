@@ -32,7 +32,7 @@ namespace BelteTix.NIR.Controller.Fluent
         #region Public Methods
 
         /// <summary>
-        /// Index within the source bytes at which reading of the array elements begins.
+        /// Array slot at which the first element read from the source bytes is placed.
         /// </summary>
         public ArrayOfTypeConfigurator<T> StartingIndex(int index)
         {

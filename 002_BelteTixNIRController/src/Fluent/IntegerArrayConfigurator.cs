@@ -31,13 +31,15 @@ namespace BelteTix.NIR.Controller.Fluent
 
         /// <summary>
         /// When a property is of type array this value 
-        /// holds the index value at which the parsing should start at when parsing an array of values.
+        /// holds the array slot at which the first element parsed from the source is placed.
         /// </summary>
-        /// <param name="index">Tells the index start position when reading an array from source.</param>
+        /// <param name="index">Tells the array slot of the first element read from source.</param>
         /// <returns></returns>
         public IntegerArrayConfigurator<T> StartingIndex(int index)
         {
             _propConfiguration.ArrayStartIndex = index;
+            // The elements read fill the slots from index to the end of the array.
+            _propConfiguration.ElementCount = _propConfiguration.ArrayLength - index;
             return this;
         }
 

@@ -28,11 +28,13 @@ namespace BelteTix.NIR.Controller.Fluent
         #endregion Internal Constructors
 
         /// <summary>
-        /// Index within the source bytes at which the first array element is read.
+        /// Array slot at which the first element read from the source bytes is placed.
         /// </summary>
         public UIntegerArrayConfigurator<T> StartingIndex(int index)
         {
             _propConfiguration.ArrayStartIndex = index;
+            // The elements read fill the slots from index to the end of the array.
+            _propConfiguration.ElementCount = _propConfiguration.ArrayLength - index;
             return this;
         }
     }

@@ -160,10 +160,11 @@ namespace BelteTix.NIR.Controller.Helper
                     }
 
                     // Array element i lands at SourceIndex + i * (ElementByteSize + Skip); for
-                    // example size 2, skip 1 puts element 2 at SourceIndex + 6.
-                    for (var i = 0; i < pc.ArrayLength; i++)
+                    // example size 2, skip 1 puts element 2 at SourceIndex + 6. Elements are
+                    // taken from ArrayStartIndex on, where reading puts the first one.
+                    for (var i = 0; i + pc.ArrayStartIndex < pc.ArrayLength; i++)
                     {
-                        Buffer.BlockCopy(value, i * pc.ElementByteSize, result, i * (pc.ElementByteSize + pc.Skip) + pc.SourceIndex, pc.ElementByteSize);
+                        Buffer.BlockCopy(value, (i + pc.ArrayStartIndex) * pc.ElementByteSize, result, i * (pc.ElementByteSize + pc.Skip) + pc.SourceIndex, pc.ElementByteSize);
                     }
                 }
                 catch (Exception fatalFromControllerExeption)

@@ -122,8 +122,8 @@ namespace BelteTix.NIR.Controller.Helper
 
         /// <summary>
         /// If the type is set to an an array this value 
-        /// holds the index at which to start parsing the array from the byte source array.
-        /// For example an array could start at another point than the source index of its byte location.
+        /// holds the array slot at which the first element parsed from the byte source array is placed.
+        /// For example an array could keep its first slots empty, and those slots are not written.
         /// </summary>
         public int ArrayStartIndex { get; set; }
 

@@ -310,5 +310,19 @@ namespace BelteTix.NIR.Tests.Controller
             var alarmMap = Locator.GetMappingOfType<AlarmEvent>();
             Assert.Equal(100.0, alarmMap.ObjectFrom(alarmMap.ByteStreamFrom(new AlarmEvent { Value = 100 })).Value);
         }
+
+        [Fact]
+        public void ArraysFromAStartIndexLeaveTheSlotsBeforeItEmpty()
+        {
+            var map = new ClassConfiguration<AlarmEventsCollection>(13) { ClassMapLocator = Locator };
+            map.FluentlyConfigure(c => c.AlarmEvents).AtIndex(0).ToArrayOfLength(2).OfArrayType<AlarmEvent>().StartingIndex(1);
+            var events = map.ObjectFrom(new byte[] { 5, 0, 124, 3, 15, 10, 30, 0, 100, 0, 0, 0, 1 }).AlarmEvents;
+            Assert.Null(events[0]);
+            Assert.Equal(5, events[1].DeviceId);
+
+            var ints = new ClassConfiguration<Sample>(4);
+            ints.FluentlyConfigure(s => s.Ints).AtIndex(0).ToArrayOfLength(2).OfTypeInt(4).StartingIndex(1);
+            Assert.Equal(new[] { 0, 7 }, ints.ObjectFrom(ints.ByteStreamFrom(new Sample { Ints = new[] { 0, 7 } })).Ints);
+        }
     }
 }
