@@ -141,25 +141,28 @@ namespace BelteTix.NIR.Controller
             // For each passed in value, find the adapter to handle the property value
             // The property value should have one and only one match in the
             // PropIndexAdapterMatchers collecton
+            var usedMappings = new List<ControllerPropertyInfo>();
             foreach (var target in targets)
             {
                 var targetType = target.GetType();
 
                 // A target is matched by its exact runtime type. The first mapping with that
-                // BaseType wins, no match throws InvalidOperationException, and a null target
-                // throws NullReferenceException. The bytes must fit from StartIndex within
+                // BaseType not yet taken by an earlier target wins, so targets of one type fill
+                // their mappings in order; no match throws InvalidOperationException, and a null
+                // target throws NullReferenceException. The bytes must fit from StartIndex within
                 // SendBytesCount, or BlockCopy throws ArgumentException.
-                var classConfiguration = _controllerPiList
-                                            .Select(x => x.ClassConfiguration)
-                                            .First(p => p.BaseType == targetType);
+                var mapping = _controllerPiList
+                                            .Except(usedMappings)
+                                            .First(p => p.ClassConfiguration.BaseType == targetType);
+                usedMappings.Add(mapping);
                 // Create a byte[] of the value
-                var byteArray = classConfiguration.ByteStreamFrom(target);
+                var byteArray = mapping.ClassConfiguration.ByteStreamFrom(target);
 
                 // block copy the byte[] into the 'buffer' at the index defined by
                 // the matching IArrayAdapter index
                 Buffer.BlockCopy(byteArray, 0,
                     buffer,
-                    _controllerPiList.Find(x => x.ClassConfiguration == classConfiguration).StartIndex,
+                    mapping.StartIndex,
                     byteArray.Length);
             }
 

@@ -186,6 +186,12 @@ namespace BelteTix.NIR.Controller.Helper
         /// <returns>The value in object form. This needs to be cast to match the ClassConfigurations Type architecture.</returns>
         public object GetValue(object targetObject)
         {
+            // A property from a nested class is read from its host object, found as SetValue does.
+            if (!PropertyInfo.ReflectedType.IsInstanceOfType(targetObject))
+            {
+                targetObject = FindChildObj(targetObject, PropertyInfo.ReflectedType);
+            }
+
             var obj = PropertyInfo.GetValue(targetObject, null);
 
             // The subtraction only applies to int values and only when positive; for example a

@@ -324,5 +324,20 @@ namespace BelteTix.NIR.Tests.Controller
             ints.FluentlyConfigure(s => s.Ints).AtIndex(0).ToArrayOfLength(2).OfTypeInt(4).StartingIndex(1);
             Assert.Equal(new[] { 0, 7 }, ints.ObjectFrom(ints.ByteStreamFrom(new Sample { Ints = new[] { 0, 7 } })).Ints);
         }
+
+        [Fact]
+        public void NestedPropertiesAndTwoArgumentsOfOneTypeAreWrittenWhereMapped()
+        {
+            var map = new ClassConfiguration<TallyData>(4);
+            map.FluentlyConfigure(t => t.AlarmCounts.LopCount).AtIndex(0).ToInteger(4);
+            Assert.Equal(7, map.ObjectFrom(map.ByteStreamFrom(new TallyData { AlarmCounts = new ProcessAlarmCounts { LopCount = 7 } })).AlarmCounts.LopCount);
+
+            var command = new ControllerCommandGeneric<SpcDataActual>(0x60, 41, 41, Locator);
+            command.AddMapping(s => s.AlarmCountsM1, 1);
+            command.AddMapping(s => s.AlarmCountsM2, 21);
+            command.ComposeCommandBuffer(new ProcessAlarmCounts { LopCount = 1 }, new ProcessAlarmCounts { LopCount = 2 });
+            var read = command.ComposeObject<SpcDataActual>(command.CommandBuffer);
+            Assert.Equal((1, 2), (read.AlarmCountsM1.LopCount, read.AlarmCountsM2.LopCount));
+        }
     }
 }
