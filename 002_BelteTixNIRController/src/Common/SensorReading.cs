@@ -98,13 +98,12 @@ namespace BelteTix.NIR.Controller.Common
             double gain = gainPercent;
             if (gain > 100)
             {
-                // Values above 100% give raw 128, which is the 0% end of the scale. This matches
-                // how the formula would behave outside the valid range.
-                return 128;
+                // Values above 100% give raw 0, the 100% end of the scale.
+                return 0;
             }
             else if (gain < 0)
             {
-                return 0;
+                return 128;
             }
 
             return (byte)((100 - gain) / 100 * 128);
@@ -147,9 +146,9 @@ namespace BelteTix.NIR.Controller.Common
             {
                 try
                 {
-                    // Double division by zero does not throw; it gives infinity or NaN, and the
-                    // Int32 cast then yields an undefined value instead of reaching the catch.
-                    return (Int32) ((Double)(CellAtPe5 - CellAtPe6)/(CellAtPe1 - CellAtPe2)*10000);
+                    // Double division by zero does not throw; it gives infinity or NaN, so the
+                    // Int32 cast is checked to throw and reach the catch.
+                    return checked((Int32) ((Double)(CellAtPe5 - CellAtPe6)/(CellAtPe1 - CellAtPe2)*10000));
                 }
                 catch (Exception)
                 {
@@ -167,7 +166,7 @@ namespace BelteTix.NIR.Controller.Common
             {
                 try
                 {
-                    return (Int32) ((Double)(CellAtPe7 - CellAtPe8)/(CellAtPe3 - CellAtPe4)*10000);
+                    return checked((Int32) ((Double)(CellAtPe7 - CellAtPe8)/(CellAtPe3 - CellAtPe4)*10000));
                 }
                 catch (Exception)
                 {

@@ -339,5 +339,13 @@ namespace BelteTix.NIR.Tests.Controller
             var read = command.ComposeObject<SpcDataActual>(command.CommandBuffer);
             Assert.Equal((1, 2), (read.AlarmCountsM1.LopCount, read.AlarmCountsM2.LopCount));
         }
+
+        [Fact]
+        public void GainPercentsClampToTheirOwnEndAndEqualCellsGiveNoCalibration()
+        {
+            var reading = new SensorReading { CellAtPe1 = 5, CellAtPe2 = 5, CellAtPe3 = 9, CellAtPe4 = 9, CellAtPe5 = 300 };
+            Assert.Equal((0, 128), (reading.CalcGainFromPercent(150), reading.CalcGainFromPercent(-10)));
+            Assert.Equal((0, 0), (reading.Cal1, reading.Cal2));
+        }
     }
 }
