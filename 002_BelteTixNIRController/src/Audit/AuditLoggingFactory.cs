@@ -216,11 +216,11 @@ namespace BelteTix.NIR.Controller.Audit
             return methodInfo.DeclaringType != typeof(object);
         }
         /// <summary>
-        /// Castle uses hook equality when caching proxy types; these keep reference equality, so
-        /// each new hook instance yields its own cached proxy type.
+        /// Castle uses hook equality when caching proxy types; every hook selects the same
+        /// methods, so all hooks are equal and share one cached proxy type.
         /// </summary>
-        public override bool Equals(object obj) => base.Equals(obj);
-        public override int GetHashCode() => base.GetHashCode();
+        public override bool Equals(object obj) => obj is AuditLogNirGenerationHook;
+        public override int GetHashCode() => typeof(AuditLogNirGenerationHook).GetHashCode();
 
         #endregion Public Methods
 

@@ -120,11 +120,12 @@ namespace BelteTix.NIR.Controller.Common
         public void CopyFrom(ProductData source)
         {
             var productIndex = Index;
-            // RefreshRate is copied along with SampleRate, so it rewrites SampleRate through its
-            // clamp: a stored period of 20 s becomes 10 s.
+            // RefreshRate is computed from SampleRate and skipped, as its setter would clamp the
+            // copied SampleRate: a stored period of 20 s would become 10 s.
             var properties = typeof (ProductData).GetProperties(BindingFlags.Public | BindingFlags.Instance);
             foreach (var propertyInfo in properties)
             {
+                if (propertyInfo.Name == nameof(RefreshRate)) continue;
                 var value = propertyInfo.GetValue(source);
                 propertyInfo.SetValue(this, value);
             }
