@@ -122,8 +122,8 @@ namespace BelteTix.NIR.Controller.Helper
 
         /// <summary>
         /// If the type is set to an an array this value 
-        /// holds the index at which to start parsing the array from the byte source array.
-        /// For example an array could start at another point than the source index of its byte location.
+        /// holds the array slot at which the first element parsed from the byte source array is placed.
+        /// For example an array could keep its first slots empty, and those slots are not written.
         /// </summary>
         public int ArrayStartIndex { get; set; }
 
@@ -186,6 +186,12 @@ namespace BelteTix.NIR.Controller.Helper
         /// <returns>The value in object form. This needs to be cast to match the ClassConfigurations Type architecture.</returns>
         public object GetValue(object targetObject)
         {
+            // A property from a nested class is read from its host object, found as SetValue does.
+            if (!PropertyInfo.ReflectedType.IsInstanceOfType(targetObject))
+            {
+                targetObject = FindChildObj(targetObject, PropertyInfo.ReflectedType);
+            }
+
             var obj = PropertyInfo.GetValue(targetObject, null);
 
             // The subtraction only applies to int values and only when positive; for example a

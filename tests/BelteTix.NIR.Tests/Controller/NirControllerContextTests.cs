@@ -7,6 +7,7 @@ using BelteTix.NIR.Controller;
 using BelteTix.NIR.Controller.Audit;
 using BelteTix.NIR.Controller.Common;
 using BelteTix.NIR.Controller.ContextTargets;
+using BelteTix.NIR.Controller.Helper;
 using NirDevice;
 using Xunit;
 
@@ -280,6 +281,71 @@ namespace BelteTix.NIR.Tests.Controller
             var client = new Firmware130Client();
             new NirControllerContext(client).SetAnalogOutput(2, 12.5, true);
             Assert.Equal(new byte[] { 0x4C, 2, 125 }, client.Sent);
+        }
+    }
+
+    /// <summary>Class maps, adapters and commands on their own, without the device.</summary>
+    public class ControllerByteLayoutTests
+    {
+        private static readonly IClassMapLocator Locator = (IClassMapLocator)Activator.CreateInstance(
+            typeof(NirCommandLocator).Assembly.GetType("BelteTix.NIR.Controller.ContextTargets.NirClassMapLocator"), true);
+
+        public class Sample
+        {
+            public int[] Ints { get; set; }
+            public ulong[] ULongs { get; set; }
+            public double Wide { get; set; }
+        }
+
+        [Fact]
+        public void ArraysAndDoublesOfEverySizeAndScaleAreReadBackAsWritten()
+        {
+            var map = new ClassConfiguration<Sample>(32);
+            map.FluentlyConfigure(s => s.Ints).AtIndex(0).ToArrayOfLength(2).OfTypeInt(4);
+            map.FluentlyConfigure(s => s.ULongs).AtIndex(8).ToArrayOfLength(2).OfTypeUInt(8);
+            map.FluentlyConfigure(s => s.Wide).AtIndex(24).ToDouble(8).DivideBy(1000);
+            var read = map.ObjectFrom(map.ByteStreamFrom(new Sample { Ints = new[] { -7, 70000 }, ULongs = new[] { 1UL, ulong.MaxValue }, Wide = -1.234 }));
+            Assert.Equal((-7, 70000, ulong.MaxValue, -1.234), (read.Ints[0], read.Ints[1], read.ULongs[1], read.Wide));
+
+            var alarmMap = Locator.GetMappingOfType<AlarmEvent>();
+            Assert.Equal(100.0, alarmMap.ObjectFrom(alarmMap.ByteStreamFrom(new AlarmEvent { Value = 100 })).Value);
+        }
+
+        [Fact]
+        public void ArraysFromAStartIndexLeaveTheSlotsBeforeItEmpty()
+        {
+            var map = new ClassConfiguration<AlarmEventsCollection>(13) { ClassMapLocator = Locator };
+            map.FluentlyConfigure(c => c.AlarmEvents).AtIndex(0).ToArrayOfLength(2).OfArrayType<AlarmEvent>().StartingIndex(1);
+            var events = map.ObjectFrom(new byte[] { 5, 0, 124, 3, 15, 10, 30, 0, 100, 0, 0, 0, 1 }).AlarmEvents;
+            Assert.Null(events[0]);
+            Assert.Equal(5, events[1].DeviceId);
+
+            var ints = new ClassConfiguration<Sample>(4);
+            ints.FluentlyConfigure(s => s.Ints).AtIndex(0).ToArrayOfLength(2).OfTypeInt(4).StartingIndex(1);
+            Assert.Equal(new[] { 0, 7 }, ints.ObjectFrom(ints.ByteStreamFrom(new Sample { Ints = new[] { 0, 7 } })).Ints);
+        }
+
+        [Fact]
+        public void NestedPropertiesAndTwoArgumentsOfOneTypeAreWrittenWhereMapped()
+        {
+            var map = new ClassConfiguration<TallyData>(4);
+            map.FluentlyConfigure(t => t.AlarmCounts.LopCount).AtIndex(0).ToInteger(4);
+            Assert.Equal(7, map.ObjectFrom(map.ByteStreamFrom(new TallyData { AlarmCounts = new ProcessAlarmCounts { LopCount = 7 } })).AlarmCounts.LopCount);
+
+            var command = new ControllerCommandGeneric<SpcDataActual>(0x60, 41, 41, Locator);
+            command.AddMapping(s => s.AlarmCountsM1, 1);
+            command.AddMapping(s => s.AlarmCountsM2, 21);
+            command.ComposeCommandBuffer(new ProcessAlarmCounts { LopCount = 1 }, new ProcessAlarmCounts { LopCount = 2 });
+            var read = command.ComposeObject<SpcDataActual>(command.CommandBuffer);
+            Assert.Equal((1, 2), (read.AlarmCountsM1.LopCount, read.AlarmCountsM2.LopCount));
+        }
+
+        [Fact]
+        public void GainPercentsClampToTheirOwnEndAndEqualCellsGiveNoCalibration()
+        {
+            var reading = new SensorReading { CellAtPe1 = 5, CellAtPe2 = 5, CellAtPe3 = 9, CellAtPe4 = 9, CellAtPe5 = 300 };
+            Assert.Equal((0, 128), (reading.CalcGainFromPercent(150), reading.CalcGainFromPercent(-10)));
+            Assert.Equal((0, 0), (reading.Cal1, reading.Cal2));
         }
     }
 }
