@@ -74,12 +74,12 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     continue;
                 }
 
-                // E.g. 5.0 with new min 2 and step 0.3 gives 10 bins. Two source bins that land on
-                // the same target overwrite each other rather than add.
+                // E.g. 5.0 with new min 2 and step 0.3 gives 10 bins. Source bins that land on the
+                // same target add up.
                 var origToNewVal = (int)Math.Round((origEngsVal - ProductData.MinScaledValue) / outStep, MidpointRounding.AwayFromZero);
                 if (origToNewVal >= 0 && origToNewVal <= destHist.Length - 1)
                 {
-                    destHist[origToNewVal] = sourceHistogram[i];
+                    destHist[origToNewVal] += sourceHistogram[i];
                 }
             }
 
