@@ -39,8 +39,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             }
 
             //// First check min and max values - if different, we need to rebin the histogram
-            var calIsModified = Math.Abs(OrigProduct.MinScaledValue - ProductData.MinScaledValue) > 0.01 ||
-                                Math.Abs(OrigProduct.MaxScaledValue - ProductData.MaxScaledValue) > 0.01;
+            //// Tallies that arrive before a product and its original copy are shown as they come.
+            var calIsModified = OrigProduct != null && ProductData != null &&
+                                (Math.Abs(OrigProduct.MinScaledValue - ProductData.MinScaledValue) > 0.01 ||
+                                 Math.Abs(OrigProduct.MaxScaledValue - ProductData.MaxScaledValue) > 0.01);
 
             var histogram = calIsModified ? AdjustForScaling(tallyData.Histogram) : tallyData.Histogram;
 
