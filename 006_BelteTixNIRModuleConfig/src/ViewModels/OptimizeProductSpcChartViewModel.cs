@@ -211,15 +211,16 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             }
             
             var product = payload.Product;
-            CurrentProduct = product;
 
             // This check comes after the clone step, so a reset payload must carry a product even
-            // though a null product is otherwise tolerated here.
+            // though a null product is otherwise tolerated here: it keeps the current product,
+            // whose calibration filter the data handler reads.
             if (product == null)
             {
                 return;
             }
 
+            CurrentProduct = product;
 
             ProductName = product.ProductLabel;
             YaxisLabel = product.UnitOfMeasureLabel;
