@@ -31,7 +31,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         public ProductListViewModel()
         {
             CopyProductCmd = new DelegateCommand(CopyProduct, () => SelectedProduct != null);
-            PasteProductCmd = new DelegateCommand(PasteProduct, () => _copyProductModel != null);
+            PasteProductCmd = new DelegateCommand(PasteProduct, () => _copyProductModel != null && SelectedProduct != null);
             ClearProductCmd = new DelegateCommand(ClearProduct, () => SelectedProduct != null);
             ExportProductCmd = new DelegateCommand<string>(ExportProduct, s => SelectedProduct != null);
             ImportProductCmd = new DelegateCommand<string>(ImportProduct, s => SelectedProduct != null);

@@ -40,6 +40,8 @@ namespace BelteTix.NIR.Tests.Config
             Assert.Equal((0, ""), (_first.ProductData.Index, _first.ProductData.ProductLabel));
             _first.ProductSaved();
             Assert.False(_first.IsChanged);
+            _list.SelectedProduct = null;
+            Assert.False(_list.PasteProductCmd.CanExecute());
         }
 
         [Fact]
