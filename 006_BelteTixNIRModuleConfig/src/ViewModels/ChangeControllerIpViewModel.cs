@@ -209,11 +209,11 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             Validator.AddRule(nameof(DnsHostname), () =>
             {
                 // In static mode the host name is never checked; otherwise non-blank text must
-                // parse as an IP address.
+                // be a host name or an IP address.
                 if (IpAddressType == IpType.Static) return RuleResult.Valid();
                 if (string.IsNullOrWhiteSpace(DnsHostname)) return RuleResult.Valid();
 
-                return RuleResult.Assert(IPAddress.TryParse(DnsHostname, out var _), Messages.UserMsgIpNotValid);
+                return RuleResult.Assert(Uri.CheckHostName(DnsHostname) != UriHostNameType.Unknown, Messages.UserMsgIpNotValid);
             });
         }
     }

@@ -24,7 +24,7 @@ namespace BelteTix.NIR.Tests.Config
         private static string Error(System.ComponentModel.INotifyDataErrorInfo page, string property) => page.GetErrors(property)?.Cast<string>().FirstOrDefault();
 
         [Fact]
-        public void StaticAddressesMustBeIpAddressesAndDhcpHostNamesToo()
+        public void StaticAddressesMustBeIpAddressesAndDhcpHostNamesValidHostNames()
         {
             var page = new ChangeControllerIpViewModel(_events, _rabbit) { IpAddressType = IpType.Static };
 
@@ -39,8 +39,10 @@ namespace BelteTix.NIR.Tests.Config
 
             page.IpAddressType = IpType.Dhcp;
             page.IpAddressStr = "";
-            page.DnsHostname = "not-an-address";
+            page.DnsHostname = "nir-line1";
             Assert.Null(Error(page, nameof(page.IpAddressStr)));
+            Assert.Null(Error(page, nameof(page.DnsHostname)));
+            page.DnsHostname = "nir line1";
             Assert.Equal("Not a valid IP address.", Error(page, nameof(page.DnsHostname)));
         }
 
