@@ -71,10 +71,19 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         private async void SaveChanges()
         {
             ButtonState = SaveButtonState.InProcess;
-            // The write runs off the UI thread so the button can show progress; an exception here
-            // is raised on the async void method and Success is not set.
-            await Task.Factory.StartNew(WriteControllerData);
-            ButtonState = SaveButtonState.Success;
+            // The write runs off the UI thread so the button can show progress; an exception the
+            // page's write lets through is logged, Success is not set and the button goes back to
+            // its first state.
+            try
+            {
+                await Task.Factory.StartNew(WriteControllerData);
+                ButtonState = SaveButtonState.Success;
+            }
+            catch (Exception e)
+            {
+                Log.Error(e, "Unable to write controller data.");
+                ButtonState = SaveButtonState.Disabled;
+            }
         }
 
         private async Task ConfirmSave()

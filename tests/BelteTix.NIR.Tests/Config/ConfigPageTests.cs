@@ -151,6 +151,22 @@ namespace BelteTix.NIR.Tests.Config
             Assert.Equal(new[] { "Unsaved changes" }, _dialogs.Titles);
         }
 
+        /// <summary>
+        /// Opened while the controller is away, the page has no label settings, and writing them
+        /// once the controller is back throws past the page's own catches.
+        /// </summary>
+        [Fact]
+        public async Task SaveThatThrowsReturnsTheButtonToItsFirstState()
+        {
+            _device.Stop();
+            var page = new SystemSetupViewModel(_rabbit, _events, _dialogs) { IsActive = true };
+            page.IsActive = false;
+            _device.Start();
+            page.UpdateControllerCmd.Execute();
+            await Until(() => page.ButtonState != SaveButtonState.InProcess);
+            Assert.Equal(SaveButtonState.Disabled, page.ButtonState);
+        }
+
         [Fact]
         public void ControllerIpIsSavedOnlyWhenValid()
         {
