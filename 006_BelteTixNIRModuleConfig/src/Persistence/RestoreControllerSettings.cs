@@ -81,6 +81,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
             catch (OperationCanceledException)
             {
                 Log.Debug("Restore controller settings operation cancelled.");
+                throw;
             }
             catch (InvalidDataException e)
             {

@@ -28,7 +28,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
 
         /// <summary>
         /// A failed write faults the task with the controller's exception; a cancellation between
-        /// products stops the restore there.
+        /// products stops the restore there and ends the task cancelled.
         /// </summary>
         public Task RestoreAsync(CancellationToken cancelToken, IProgress<double> progress)
         {
@@ -57,6 +57,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
             catch (OperationCanceledException)
             {
                 Log.Debug("Restore products operation cancelled.");
+                throw;
             }
             progress.Report(100);
         }

@@ -30,7 +30,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
 
         /// <summary>
         /// A failed read faults the task with the controller's exception; a cancellation between
-        /// products ends it without a document.
+        /// products ends it cancelled, without a document.
         /// </summary>
         public Task SaveAsync(byte productCount, CancellationToken cancelToken, IProgress<double> progress)
         {
@@ -54,6 +54,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
             catch (OperationCanceledException)
             {
                 Log.Debug("Save products operation cancelled.");
+                throw;
             }
             progress.Report(100);
         }

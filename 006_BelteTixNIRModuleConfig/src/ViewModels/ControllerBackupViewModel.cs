@@ -221,6 +221,16 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 _eventAggregator.GetEvent<Core.PubSubEvents.ExceptionRaisedEvent>().Publish(
                     new Core.PubSubEvents.ExceptionRaisedEventArgs(ex));
             }
+            catch (OperationCanceledException)
+            {
+                Log.Debug("Restore cancelled.");
+            }
+            finally
+            {
+                // A failed or cancelled step stops short of 100; this hides the bar and enables
+                // the commands again.
+                ProgressBarValue = 100;
+            }
         }
 
         private async void SaveBackup()
@@ -287,6 +297,14 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 Log.Error(ex, "Exception occured backing up the system data.");
                 _eventAggregator.GetEvent<Core.PubSubEvents.ExceptionRaisedEvent>().Publish(
                     new Core.PubSubEvents.ExceptionRaisedEventArgs(ex));
+            }
+            catch (OperationCanceledException)
+            {
+                Log.Debug("Backup cancelled.");
+            }
+            finally
+            {
+                ProgressBarValue = 100;
             }
         }
 
