@@ -49,12 +49,13 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
                 _progressValue = 0;
                 var dataStorage = new XmlStoreWrite();
                 token.ThrowIfCancellationRequested();
-                SystemVariables = SaveSystemVariables(dataStorage);
+                // The product step needs the product count, so unread system variables fail the save.
+                SystemVariables = SaveSystemVariables(dataStorage) ?? throw new InvalidOperationException("The system variables could not be read.");
                 _progressValue += 6.1;
                 progress.Report(_progressValue);
                 token.ThrowIfCancellationRequested();
-                // Each part logs and swallows its own exceptions, so a failing part leaves its
-                // section out of the document and the save continues.
+                // Each later part logs and swallows its own exceptions, so a failing part leaves
+                // its section out of the document and the save continues.
                 SaveOptLabel1Settings(dataStorage);
                 _progressValue += 22;
                 progress.Report(_progressValue);

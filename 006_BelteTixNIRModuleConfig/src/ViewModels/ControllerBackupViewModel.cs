@@ -298,6 +298,12 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 _eventAggregator.GetEvent<Core.PubSubEvents.ExceptionRaisedEvent>().Publish(
                     new Core.PubSubEvents.ExceptionRaisedEventArgs(ex));
             }
+            catch (InvalidOperationException ex)
+            {
+                Log.Error(ex, "Exception occured backing up the system data.");
+                _eventAggregator.GetEvent<Core.PubSubEvents.ExceptionRaisedEvent>().Publish(
+                    new Core.PubSubEvents.ExceptionRaisedEventArgs(ex));
+            }
             catch (OperationCanceledException)
             {
                 Log.Debug("Backup cancelled.");

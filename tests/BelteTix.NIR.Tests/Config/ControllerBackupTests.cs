@@ -96,5 +96,16 @@ namespace BelteTix.NIR.Tests.Config
                 Assert.DoesNotContain(session.QueryOver<ControllerBackupLog>().List(), x => x.Id == log.Id);
             }
         }
+
+        /// <summary>
+        /// The page takes the product count from the settings step, so that step fails when the
+        /// controller cannot be read.
+        /// </summary>
+        [Fact]
+        public async Task SettingsSaveFailsWhenTheControllerCannotBeRead()
+        {
+            _device.Stop();
+            await Assert.ThrowsAsync<InvalidOperationException>(() => new SaveControllerSettings(_context).SaveAsync(CancellationToken.None, _progress));
+        }
     }
 }
