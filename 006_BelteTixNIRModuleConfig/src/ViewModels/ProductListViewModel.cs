@@ -167,10 +167,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 while (index != 0);
 
                 // When several products are found, only the last one is used. If none are found,
-                // the selected product's data becomes null. The imported product takes the selected
+                // the selected product keeps its data. The imported product takes the selected
                 // entry's index, as a paste keeps the target's index.
                 datas.ForEach(d => d.Index = SelectedProduct.ProductData.Index);
-                SelectedProduct.ProductData = datas.LastOrDefault();
+                SelectedProduct.ProductData = datas.LastOrDefault() ?? SelectedProduct.ProductData;
                 SelectedProduct.Refresh();
                 SelectedProductChanged?.Invoke(this, _selectedProductModel);
             }

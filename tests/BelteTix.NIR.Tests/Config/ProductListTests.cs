@@ -62,6 +62,10 @@ namespace BelteTix.NIR.Tests.Config
                 Assert.Equal(("Wheat", "%", 0.1 + 0.2, 0.5, ProductData.SensorCompositeMode.Minimum, 1.25, true),
                     (imported.ProductLabel, imported.UnitOfMeasureLabel, imported.MaxScaledValue, imported.SampleRate, imported.SensorMode, imported.SensorValues[2], imported.HostStatusByte1.IsOnline));
                 Assert.True(_first.IsChanged);
+
+                File.WriteAllText(file, "<Data />");
+                _list.ImportProductCmd.Execute(file);
+                Assert.Same(imported, _first.ProductData);
             }
             finally
             {
