@@ -34,6 +34,11 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         /// </summary>
         private readonly Timer _clockTimer = new Timer(1000) { AutoReset = true };
         /// <summary>
+        /// Taken by the tick, which runs on a pool thread, and by the match-clock command, so a
+        /// tick cannot write back the time it read before the clock was matched.
+        /// </summary>
+        private readonly object _clockLock = new object();
+        /// <summary>
         /// Set only by the match-clock command and cleared after a successful clock write; while
         /// true the screen always counts as changed.
         /// </summary>
@@ -53,7 +58,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             // when _isSetTime is set.
             MatchClockToPcCommand = new DelegateCommand(() =>
             {
-                ControllerDateTime = DateTime.Now;
+                lock (_clockLock) ControllerDateTime = DateTime.Now;
                 _isSetTime = true;
             });
 
@@ -196,7 +201,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
                     // A new handler is added on every activation, so repeated activations would
                     // add extra ticks; the timer is disposed on deactivation.
-                    _clockTimer.Elapsed += (sender, args) => ControllerDateTime = ControllerDateTime.GetValueOrDefault().AddSeconds(1);
+                    _clockTimer.Elapsed += (sender, args) => { lock (_clockLock) ControllerDateTime = ControllerDateTime.GetValueOrDefault().AddSeconds(1); };
                     _clockTimer.Enabled = true;
                 }
                 else
