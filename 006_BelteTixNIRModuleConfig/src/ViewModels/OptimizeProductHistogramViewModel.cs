@@ -39,8 +39,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             }
 
             //// First check min and max values - if different, we need to rebin the histogram
-            var calIsModified = Math.Abs(OrigProduct.MinScaledValue - ProductData.MinScaledValue) > 0.01 ||
-                                Math.Abs(OrigProduct.MaxScaledValue - ProductData.MaxScaledValue) > 0.01;
+            //// Tallies that arrive before a product and its original copy are shown as they come.
+            var calIsModified = OrigProduct != null && ProductData != null &&
+                                (Math.Abs(OrigProduct.MinScaledValue - ProductData.MinScaledValue) > 0.01 ||
+                                 Math.Abs(OrigProduct.MaxScaledValue - ProductData.MaxScaledValue) > 0.01);
 
             var histogram = calIsModified ? AdjustForScaling(tallyData.Histogram) : tallyData.Histogram;
 
@@ -74,12 +76,12 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     continue;
                 }
 
-                // E.g. 5.0 with new min 2 and step 0.3 gives 10 bins. Two source bins that land on
-                // the same target overwrite each other rather than add.
+                // E.g. 5.0 with new min 2 and step 0.3 gives 10 bins. Source bins that land on the
+                // same target add up.
                 var origToNewVal = (int)Math.Round((origEngsVal - ProductData.MinScaledValue) / outStep, MidpointRounding.AwayFromZero);
                 if (origToNewVal >= 0 && origToNewVal <= destHist.Length - 1)
                 {
-                    destHist[origToNewVal] = sourceHistogram[i];
+                    destHist[origToNewVal] += sourceHistogram[i];
                 }
             }
 
