@@ -165,13 +165,13 @@ namespace BelteTix.NIR
 
             try
             {
-                var libraryTheme1 = new Uri("../Themes/Light.Velvemex.xaml", UriKind.Relative);
-                var libraryTheme2 = new Uri("../Themes/Dark.Velvemex.xaml", UriKind.Relative);
+                var lightThemeUri = new Uri("../Themes/Light.Velvemex.xaml", UriKind.Relative);
+                var darkThemeUri = new Uri("../Themes/Dark.Velvemex.xaml", UriKind.Relative);
 
-                var theme1 = new Theme(new LibraryTheme(libraryTheme1, null));
-                var theme2 = new Theme(new LibraryTheme(libraryTheme2, null));
-                ThemeManager.Current.AddTheme(theme1);
-                ThemeManager.Current.AddTheme(theme2);
+                var lightTheme = new Theme(new LibraryTheme(lightThemeUri, null));
+                var darkTheme = new Theme(new LibraryTheme(darkThemeUri, null));
+                ThemeManager.Current.AddTheme(lightTheme);
+                ThemeManager.Current.AddTheme(darkTheme);
 
                 Log.Debug("Theme set to {0}", Settings.Default.ThemeName);
                 ThemeManager.Current.ChangeTheme(Current, Settings.Default.ThemeName, false);
