@@ -14,7 +14,7 @@ namespace BelteTix.NIR.Controller.Fluent
         /// <summary>
         /// The adapter is made per configurator, so each boolean keeps its own bit index.
         /// </summary>
-        private readonly BooleanAadpter _boolAdapter = new BooleanAadpter();
+        private readonly BooleanAdapter _boolAdapter = new BooleanAdapter();
 
         #endregion Private Fields
 

@@ -7,14 +7,14 @@ namespace BelteTix.NIR.Controller.Adapters
     /// <summary>
     /// Specialized Adapter that takes a byte array from a frame and maps it to the property it was selected to service.
     /// </summary>
-    public class BooleanAadpter : AdapterBase
+    public class BooleanAdapter : AdapterBase
     {
         #region Constructors
 
         /// <summary>
         /// A BitIndex of -1 means the whole byte is the flag, so any non-zero byte reads as true.
         /// </summary>
-        public BooleanAadpter()
+        public BooleanAdapter()
         {
             BitIndex = -1;
         }
