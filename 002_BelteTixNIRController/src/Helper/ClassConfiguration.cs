@@ -39,7 +39,7 @@ namespace BelteTix.NIR.Controller.Helper
         /// </summary>
         /// <param name="propertyExpression"></param>
         /// <returns></returns>
-        public ByteSteamIndexConfigurator<T> FluentlyConfigure(System.Linq.Expressions.Expression<Func<T, object>> propertyExpression)
+        public ByteStreamIndexConfigurator<T> FluentlyConfigure(System.Linq.Expressions.Expression<Func<T, object>> propertyExpression)
         {
             // Each call registers one property, so configuring the same property twice adds it
             // twice and it is parsed and written twice.
@@ -48,7 +48,7 @@ namespace BelteTix.NIR.Controller.Helper
                 ClassConfiguration = this
             };
             PropertyConfigurationsList.Add(pc);
-            return new ByteSteamIndexConfigurator<T>(pc);
+            return new ByteStreamIndexConfigurator<T>(pc);
         }
 
         #region Public Methods

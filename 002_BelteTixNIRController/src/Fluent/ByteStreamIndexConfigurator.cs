@@ -6,7 +6,7 @@ namespace BelteTix.NIR.Controller.Fluent
     /// <summary>
     /// Configurator initiator
     /// </summary>
-    public class ByteSteamIndexConfigurator<T>
+    public class ByteStreamIndexConfigurator<T>
     {
         #region Private Fields
 
@@ -15,7 +15,7 @@ namespace BelteTix.NIR.Controller.Fluent
         #endregion Private Fields
         #region Public Constructors
 
-        public ByteSteamIndexConfigurator(PropertyConfiguration<T> propConfiguration)
+        public ByteStreamIndexConfigurator(PropertyConfiguration<T> propConfiguration)
         {
             _propConfiguration = propConfiguration;
         }
