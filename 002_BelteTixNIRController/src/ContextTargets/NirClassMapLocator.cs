@@ -28,8 +28,8 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// </summary>
         internal NirClassMapLocator()
         {
-            HostStatusByte1();
-            HostStatusByte2();
+            HostStatusByte1Mapping();
+            HostStatusByte2Mapping();
             CommunicationStatsMapping();
             IpAddressInfoMapping();
 
@@ -42,7 +42,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             OptionalLabelSettingsMapping();
             ProductDataMapping();
             AutoShiftDataMapping();
-            ChangeRunArgs();
+            ActiveProductArgsMapping();
             HistogramBinsIntMapping();
             VersionMapping();
             ControllerDateTimeMapping();
@@ -67,7 +67,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
 
             LargePayloadMapping();
 
-            SensorConfigMapping();
+            SensorGainConfigMapping();
             AoCalibrationSettingsMapping();
         }
 
@@ -130,7 +130,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// <summary>
         /// Single status byte, with flags in bits 0 to 4. Bits 5 to 7 are not mapped.
         /// </summary>
-        private void HostStatusByte1()
+        private void HostStatusByte1Mapping()
         {
             var map = new ClassConfiguration<HostStatusByte1>(1);
             map.FluentlyConfigure(s => s.SystemChanged).AtIndex(0).ToBoolean().Bit(0);
@@ -145,7 +145,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// <summary>
         /// Single status byte, with flags in bits 0 to 3.
         /// </summary>
-        private void HostStatusByte2()
+        private void HostStatusByte2Mapping()
         {
             var map = new ClassConfiguration<HostStatusByte2>(1);
             map.FluentlyConfigure(s => s.HardwareIoFailure).AtIndex(0).ToBoolean().Bit(0);
@@ -406,7 +406,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// <summary>
         /// One raw gain byte, registered for all firmware versions.
         /// </summary>
-        private void SensorConfigMapping()
+        private void SensorGainConfigMapping()
         {
             var map = new ClassConfiguration<SensorGainConfig>(1);
             map.FluentlyConfigure(s => s.SensorGainRaw).AtIndex(0).ToByte();
@@ -870,7 +870,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// <summary>
         /// 65 bytes: five index bytes, then two 30-byte notes at 5 and 35.
         /// </summary>
-        private void ChangeRunArgs()
+        private void ActiveProductArgsMapping()
         {
             var map = new ClassConfiguration<ActiveProductArgs>(5 + 2 * 30);
             map.FluentlyConfigure(s => s.ProductIndex).AtIndex(0).ToByte();
