@@ -708,52 +708,25 @@ namespace BelteTix.NIR.Controller.ContextTargets
 
 
             // == ReadSpcData version ≤ V1.44 =======================================================
-            var readSpcDataV1_43 = new ControllerCommand(80, 2, 150, 0.0, 1.44);
+            var readSpcDataV1_44 = new ControllerCommand(80, 2, 150, 0.0, 1.44);
 
-            readSpcDataV1_43.AddResponseMapping(
+            readSpcDataV1_44.AddResponseMapping(
                 ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte1>(),
                 responseOffset: 1 // response offset does not include the length byte
             );
 
-            readSpcDataV1_43.AddResponseMapping(
+            readSpcDataV1_44.AddResponseMapping(
                 ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte2>(),
                 responseOffset: 2
             );
 
-            readSpcDataV1_43.AddResponseMapping(
+            readSpcDataV1_44.AddResponseMapping(
                 ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.SpcData>(1.44),
                 responseOffset: 3
             );
 
             // SpcData takes the 100 bytes from offset 3, so the alarm counts begin at 103. If the
             // SpcData size changes, this offset must move with it.
-            readSpcDataV1_43.AddResponseMapping(
-                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.ProcessAlarmCounts>(),
-                responseOffset: 103 // 3 + 100
-            );
-
-            _commandLocator.RegisterItem(
-                ReadSpcData, new CommandByVersion(readSpcDataV1_43));
-
-
-            // == ReadSpcData version ≥ V1.45 & < V1.49 =============================================
-            var readSpcDataV1_44 = new ControllerCommand(80, 2, 150, 1.45, 1.48);
-
-            readSpcDataV1_44.AddResponseMapping(
-                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte1>(),
-                responseOffset: 1 // response offset does not include the length byte
-            );
-
-            readSpcDataV1_44.AddResponseMapping(
-                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte2>(),
-                responseOffset: 2
-            );
-
-            readSpcDataV1_44.AddResponseMapping(
-                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.SpcData>(1.45),
-                responseOffset: 3
-            );
-
             readSpcDataV1_44.AddResponseMapping(
                 ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.ProcessAlarmCounts>(),
                 responseOffset: 103 // 3 + 100
@@ -761,6 +734,33 @@ namespace BelteTix.NIR.Controller.ContextTargets
 
             _commandLocator.RegisterItem(
                 ReadSpcData, new CommandByVersion(readSpcDataV1_44));
+
+
+            // == ReadSpcData version ≥ V1.45 & < V1.49 =============================================
+            var readSpcDataV1_45 = new ControllerCommand(80, 2, 150, 1.45, 1.48);
+
+            readSpcDataV1_45.AddResponseMapping(
+                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte1>(),
+                responseOffset: 1 // response offset does not include the length byte
+            );
+
+            readSpcDataV1_45.AddResponseMapping(
+                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.HostStatusByte2>(),
+                responseOffset: 2
+            );
+
+            readSpcDataV1_45.AddResponseMapping(
+                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.SpcData>(1.45),
+                responseOffset: 3
+            );
+
+            readSpcDataV1_45.AddResponseMapping(
+                ClassMapLocator.GetMappingOfType<BelteTix.NIR.Controller.Common.ProcessAlarmCounts>(),
+                responseOffset: 103 // 3 + 100
+            );
+
+            _commandLocator.RegisterItem(
+                ReadSpcData, new CommandByVersion(readSpcDataV1_45));
 
             // ReadSpcData from 1.49: the response grows to 200 bytes, but the alarm counts stay at
             // offset 103, so SpcData is still taken as 100 bytes.
