@@ -16,12 +16,12 @@ namespace BelteTix.NIR.Controller.Helper
         public T[] ToArray()
         {
             // Each index walks the chunk list, so this costs Count times the number of chunks.
-            var expression = new T[Count];
+            var result = new T[Count];
             for (int i = 0; i < Count; i++)
             {
-                expression[i] = this[i];
+                result[i] = this[i];
             }
-            return expression;
+            return result;
         }
 
         /// <summary>
@@ -85,9 +85,9 @@ namespace BelteTix.NIR.Controller.Helper
         {
             foreach (T[] element in _lstItems)
             {
-                foreach (T element2 in element)
+                foreach (T item in element)
                 {
-                    yield return element2;
+                    yield return item;
                 }
             }
         }

@@ -167,12 +167,12 @@ namespace BelteTix.NIR.Controller.Helper
                         Buffer.BlockCopy(value, (i + pc.ArrayStartIndex) * pc.ElementByteSize, result, i * (pc.ElementByteSize + pc.Skip) + pc.SourceIndex, pc.ElementByteSize);
                     }
                 }
-                catch (Exception fatalFromControllerExeption)
+                catch (Exception ex)
                 {
                     // Any failure is wrapped with the target type and property name so the faulty
                     // mapping can be found.
                     var msg = string.Format(Resources.Controller_GeneralComposeCommand, target.GetType(), pc.PropertyName);
-                    var e = new ProviderException(msg, fatalFromControllerExeption);
+                    var e = new ProviderException(msg, ex);
                     if (Log.IsErrorEnabled) Log.Error(msg, e);
                     throw e;
                 }
