@@ -28,9 +28,9 @@ namespace BelteTix.NIR.Controller.Audit
         /// With no hook supplied the interceptor's hook is null, so the audit lookup in Intercept
         /// throws and is swallowed by its catch; only the alarm check has effect.
         /// </summary>
-        private static object Create(Type type, AuditLogNirGenerationHook hdGenerationHook = null)
+        private static object Create(Type type, AuditLogNirGenerationHook generationHook = null)
         {
-            return ProxyGenerator.CreateClassProxy(type, new AuditLoggingInterceptor(hdGenerationHook));
+            return ProxyGenerator.CreateClassProxy(type, new AuditLoggingInterceptor(generationHook));
         }
 
         public static T CreateWithTarget<T>(object target, Action alarmCallback)
@@ -72,9 +72,9 @@ namespace BelteTix.NIR.Controller.Audit
 
             #region Constructors
 
-            public AuditLoggingInterceptor(AuditLogNirGenerationHook hdGenerationHook, Action alarmActiveCallback = null)
+            public AuditLoggingInterceptor(AuditLogNirGenerationHook generationHook, Action alarmActiveCallback = null)
             {
-                _generationHook = hdGenerationHook;
+                _generationHook = generationHook;
                 _alarmActiveCallback = alarmActiveCallback;
             }
 
