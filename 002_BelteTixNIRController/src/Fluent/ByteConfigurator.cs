@@ -46,11 +46,11 @@ namespace BelteTix.NIR.Controller.Fluent
         /// Each element of the byte array will potentially have
         /// to be subtracted with the supplied amount.
         /// </summary>
-        /// <param name="i">Value to subtract</param>
+        /// <param name="value">Value to subtract</param>
         /// <returns></returns>
-        public ByteConfigurator<T> Subtract(int i)
+        public ByteConfigurator<T> Subtract(int value)
         {
-            _propConfiguration.Subtract = i;
+            _propConfiguration.Subtract = value;
             return this;
         }
 

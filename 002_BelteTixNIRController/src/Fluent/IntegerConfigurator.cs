@@ -28,11 +28,11 @@ namespace BelteTix.NIR.Controller.Fluent
         /// <summary>
         /// Value to subtract from the integer
         /// </summary>
-        /// <param name="i"></param>
+        /// <param name="value"></param>
         /// <returns></returns>
-        public IntegerConfigurator<T> Subtract(int i)
+        public IntegerConfigurator<T> Subtract(int value)
         {
-            _propConfiguration.Subtract = i;
+            _propConfiguration.Subtract = value;
             return this;
         }
         #endregion Internal Methods

@@ -19,9 +19,9 @@ namespace BelteTix.NIR.Controller.Fluent
         /// <summary>
         /// Only the most recent value is kept; repeated calls overwrite rather than accumulate.
         /// </summary>
-        public UIntegerConfigurator<T> Subtract(int i)
+        public UIntegerConfigurator<T> Subtract(int value)
         {
-            _propConfiguration.Subtract = i;
+            _propConfiguration.Subtract = value;
             return this;
         }
     }
