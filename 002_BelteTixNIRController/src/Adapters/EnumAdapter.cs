@@ -25,10 +25,9 @@ namespace BelteTix.NIR.Controller.Adapters
 
 		public override byte[] ByteStreamFrom(object propertyValue)
 		{
-			var val = propertyValue;
 			// Unboxing to int throws InvalidCastException unless the enum's underlying type is
 			// int.
-			return new[] { (byte)(int)val };
+			return new[] { (byte)(int)propertyValue };
 		}
 	}
 }

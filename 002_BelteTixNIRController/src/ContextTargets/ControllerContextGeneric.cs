@@ -75,8 +75,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             {
                 if (double.IsNaN(_currentVersion))
                 {
-                    var v = Version;
-                    _currentVersion = v.Version;
+                    _currentVersion = Version.Version;
                 }
                 return _currentVersion;
             }

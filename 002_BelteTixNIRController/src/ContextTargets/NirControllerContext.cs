@@ -870,8 +870,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             // The value is in mA and is sent in tenths; 12.5 mA becomes 125. After clamping, the
             // byte is 40 to 200, so it always fits in a byte, and Convert.ToByte rounds any finer
             // fraction.
-            var tcVal = Convert.ToByte(value * 10);
-            ControllerCommands.SetAnalogOutputCmd.CommandBuffer[2] = tcVal;
+            ControllerCommands.SetAnalogOutputCmd.CommandBuffer[2] = Convert.ToByte(value * 10);
             // Firmware up to 1.30 takes a 3-byte request with no calibrate byte.
             if (ControllerCommands.SetAnalogOutputCmd.SendBytesCount > 3)
             {
