@@ -93,10 +93,10 @@ namespace BelteTix.NIR.Controller.Common
 
         public virtual double SensorGainPercent
         {
-            get { return (double) (100 - ((double) SensorGainRaw / 128*100)); }
+            get { return 100 - ((double) SensorGainRaw / 128*100); }
             // Convert.ToByte rounds and throws OverflowException outside 0 to 255, so values below
             // about -99.6% fail.
-            set { SensorGainRaw = Convert.ToByte(((double)(100 - value) / 100 * 128)); }
+            set { SensorGainRaw = Convert.ToByte((100 - value) / 100 * 128); }
         }
 
         public virtual double CollectTime { get; set; }
