@@ -23,7 +23,7 @@ namespace BelteTix.NIR.Controller.Common
         /// </summary>
         public virtual Int32 IndexOfEndMarker
         {
-            get { return Array.IndexOf(SpcDataPts, (Byte)0xFF); }
+            get { return Array.IndexOf(SpcDataPts, EmptyMarker); }
         }
     }
 }

@@ -38,7 +38,7 @@ namespace BelteTix.NIR.Controller.Common
         /// <summary>
         /// Sized to the fixed sample count of 100.
         /// </summary>
-        public virtual Int16[] LocationData { get; set; } = new Int16[100];
+        public virtual Int16[] LocationData { get; set; } = new Int16[SampleCount];
 
         public virtual CommunicationStats CommunicationStats { get; set; }
     }

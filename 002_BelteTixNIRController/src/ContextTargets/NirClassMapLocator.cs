@@ -371,8 +371,8 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// </summary>
         private void SpcActualMapping()
         {
-            var map = new ClassConfiguration<SpcDataActual>(100 * sizeof(Int16) + sizeof(Int16));
-            map.FluentlyConfigure(p => p.LocationData).AtIndex(0).ToArrayOfLength(100).OfTypeInt(2);
+            var map = new ClassConfiguration<SpcDataActual>(SpcDataActual.SampleCount * sizeof(Int16) + sizeof(Int16));
+            map.FluentlyConfigure(p => p.LocationData).AtIndex(0).ToArrayOfLength(SpcDataActual.SampleCount).OfTypeInt(2);
             map.FluentlyConfigure(p => p.ProductTemp).AtIndex(200).ToDouble(2).DivideBy(10);
             AddMapping(map);
         }
@@ -475,7 +475,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             // Adds up to 162 bytes: label 30, min/max 4, units 20, averaging 1, dirty delta 2,
             // flags 2, two arrays of 10 four-byte values 80, five 2-byte setpoints 10, mode 1, LOP
             // low 2, gain 1, LOP high 2, three times 6, filter 1.
-            var map = new ClassConfiguration<ProductData>(30 + 2 * sizeof(Int16) + 20 + 1 + sizeof(Int16) + 2 + (2 * 10 * 4) + 5 * sizeof(UInt16) + 1 + 2 + 1 + 2 + 3 * sizeof(UInt16) + 1);
+            var map = new ClassConfiguration<ProductData>(30 + 2 * sizeof(Int16) + 20 + 1 + sizeof(Int16) + 2 + (2 * ProductData.MaxCalibrationLength * 4) + 5 * sizeof(UInt16) + 1 + 2 + 1 + 2 + 3 * sizeof(UInt16) + 1);
             map.FluentlyConfigure(s => s.ProductLabel).AtIndex(0).ToString(30);
             map.FluentlyConfigure(s => s.MinScaledValue).AtIndex(30).ToDouble(2).DivideBy(100);
             map.FluentlyConfigure(s => s.MaxScaledValue).AtIndex(32).ToDouble(2).DivideBy(100);
@@ -494,8 +494,8 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(s => s.EnableOptoPort).AtIndex(57).ToBoolean().Bit(6);
             // Ten 4-byte values from 59 to 98, each over 1000. EngScaleValue follows directly at
             // 99.
-            map.FluentlyConfigure(s => s.SensorValues).AtIndex(59).ToArrayOfLength(10).OfTypeDouble(4).DivideBy(1000);
-            map.FluentlyConfigure(s => s.EngScaleValue).AtIndex(99).ToArrayOfLength(10).OfTypeDouble(4).DivideBy(1000);
+            map.FluentlyConfigure(s => s.SensorValues).AtIndex(59).ToArrayOfLength(ProductData.MaxCalibrationLength).OfTypeDouble(4).DivideBy(1000);
+            map.FluentlyConfigure(s => s.EngScaleValue).AtIndex(99).ToArrayOfLength(ProductData.MaxCalibrationLength).OfTypeDouble(4).DivideBy(1000);
             map.FluentlyConfigure(s => s.SampleRate).AtIndex(139).ToDouble(2).DivideBy(10);
             map.FluentlyConfigure(s => s.LowLowSetpoint).AtIndex(141).ToDouble(2).DivideBy(100);
             map.FluentlyConfigure(s => s.LowSetpoint).AtIndex(143).ToDouble(2).DivideBy(100);
@@ -512,7 +512,7 @@ namespace BelteTix.NIR.Controller.ContextTargets
             AddMapping(map, 0.0, 1.48);
 
             // 170 bytes: the 162-byte layout plus two 4-byte values for min/max.
-            map = new ClassConfiguration<ProductData>(30 + 2 * sizeof(Int16) + 20 + 1 + sizeof(Int16) + 2 + (2 * 10 * 4) + 5 * sizeof(UInt16) + 1 + 2 + 1 + 2 + 3 * sizeof(UInt16) + 1 + 2 * sizeof(Int32));
+            map = new ClassConfiguration<ProductData>(30 + 2 * sizeof(Int16) + 20 + 1 + sizeof(Int16) + 2 + (2 * ProductData.MaxCalibrationLength * 4) + 5 * sizeof(UInt16) + 1 + 2 + 1 + 2 + 3 * sizeof(UInt16) + 1 + 2 * sizeof(Int32));
             map.FluentlyConfigure(s => s.ProductLabel).AtIndex(0).ToString(30);
             map.FluentlyConfigure(s => s.UnitOfMeasureLabel).AtIndex(34).ToString(20);
             map.FluentlyConfigure(s => s.RunningAvgTimespan).AtIndex(54).ToDouble(1).DivideBy(10);
@@ -524,8 +524,8 @@ namespace BelteTix.NIR.Controller.ContextTargets
             map.FluentlyConfigure(s => s.EnableLopAlarm).AtIndex(57).ToBoolean().Bit(4);
             map.FluentlyConfigure(s => s.EnableDirtyLensAlarm).AtIndex(57).ToBoolean().Bit(5);
             map.FluentlyConfigure(s => s.EnableOptoPort).AtIndex(57).ToBoolean().Bit(6);
-            map.FluentlyConfigure(s => s.SensorValues).AtIndex(59).ToArrayOfLength(10).OfTypeDouble(4).DivideBy(1000);
-            map.FluentlyConfigure(s => s.EngScaleValue).AtIndex(99).ToArrayOfLength(10).OfTypeDouble(4).DivideBy(1000);
+            map.FluentlyConfigure(s => s.SensorValues).AtIndex(59).ToArrayOfLength(ProductData.MaxCalibrationLength).OfTypeDouble(4).DivideBy(1000);
+            map.FluentlyConfigure(s => s.EngScaleValue).AtIndex(99).ToArrayOfLength(ProductData.MaxCalibrationLength).OfTypeDouble(4).DivideBy(1000);
             map.FluentlyConfigure(s => s.SampleRate).AtIndex(139).ToDouble(2).DivideBy(10);
             map.FluentlyConfigure(s => s.LowLowSetpoint).AtIndex(141).ToDouble(2).DivideBy(100);
             map.FluentlyConfigure(s => s.LowSetpoint).AtIndex(143).ToDouble(2).DivideBy(100);
@@ -1202,11 +1202,11 @@ namespace BelteTix.NIR.Controller.ContextTargets
         /// </summary>
         private void UpdateFirmwareArgsMapping()
         {
-            var map = new ClassConfiguration<UpdateFirmwareArgs>(512 + 1);
+            var map = new ClassConfiguration<UpdateFirmwareArgs>(UpdateFirmwareArgs.ByteCountPerMsg + 1);
             map.FluentlyConfigure(s => s.IsOverwrite).AtIndex(0).ToBoolean().Bit(0);
             map.FluentlyConfigure(s => s.IsReboot).AtIndex(0).ToBoolean().Bit(1);
             map.FluentlyConfigure(s => s.IsUseNewFirmware).AtIndex(0).ToBoolean().Bit(2);
-            map.FluentlyConfigure(s => s.Data).AtIndex(0+1).ToArrayOfLength(512).OfTypeByte();
+            map.FluentlyConfigure(s => s.Data).AtIndex(0+1).ToArrayOfLength(UpdateFirmwareArgs.ByteCountPerMsg).OfTypeByte();
             AddMapping(map);
         }
 
