@@ -39,7 +39,7 @@ namespace BelteTix.NIR.Controller.Helper
         /// </summary>
         /// <param name="propertyExpression"></param>
         /// <returns></returns>
-        public ByteSteamIndexConfigurator<T> FluentlyConfigure(System.Linq.Expressions.Expression<Func<T, object>> propertyExpression)
+        public ByteStreamIndexConfigurator<T> FluentlyConfigure(System.Linq.Expressions.Expression<Func<T, object>> propertyExpression)
         {
             // Each call registers one property, so configuring the same property twice adds it
             // twice and it is parsed and written twice.
@@ -48,7 +48,7 @@ namespace BelteTix.NIR.Controller.Helper
                 ClassConfiguration = this
             };
             PropertyConfigurationsList.Add(pc);
-            return new ByteSteamIndexConfigurator<T>(pc);
+            return new ByteStreamIndexConfigurator<T>(pc);
         }
 
         #region Public Methods
@@ -167,12 +167,12 @@ namespace BelteTix.NIR.Controller.Helper
                         Buffer.BlockCopy(value, (i + pc.ArrayStartIndex) * pc.ElementByteSize, result, i * (pc.ElementByteSize + pc.Skip) + pc.SourceIndex, pc.ElementByteSize);
                     }
                 }
-                catch (Exception fatalFromControllerExeption)
+                catch (Exception ex)
                 {
                     // Any failure is wrapped with the target type and property name so the faulty
                     // mapping can be found.
                     var msg = string.Format(Resources.Controller_GeneralComposeCommand, target.GetType(), pc.PropertyName);
-                    var e = new ProviderException(msg, fatalFromControllerExeption);
+                    var e = new ProviderException(msg, ex);
                     if (Log.IsErrorEnabled) Log.Error(msg, e);
                     throw e;
                 }
