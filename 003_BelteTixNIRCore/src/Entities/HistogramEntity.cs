@@ -290,8 +290,7 @@ public class HistogramEntity
 
             // Convert.ToInt32 rounds bin values to the nearest integer, using banker's rounding at
             // .5.
-            var val = Convert.ToInt32(pi.GetValue(this, null));
-            total += val;
+            total += Convert.ToInt32(pi.GetValue(this, null));
         }
 
         return total;
