@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Deployment.Application;
 using System.Threading.Tasks;
 using BelteTix.NIR.Core.Localization;
-using Version = System.Version;
 
 namespace BelteTix.NIR.Core.AppDeployment;
 
