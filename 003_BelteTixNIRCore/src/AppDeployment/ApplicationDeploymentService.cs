@@ -42,10 +42,10 @@ public class ApplicationDeploymentService : IApplicationDeploymentService
         {
             return await InternalCheckForUpdateAsync();
         }
-        catch (TaskCanceledException wex)
+        catch (TaskCanceledException ex)
         {
-            Log.Error("Website did not respond before timing out.", wex);
-            throw new ApplicationUpgradeException(Messages.Upgrade_WebsiteDown, wex);
+            Log.Error("Website did not respond before timing out.", ex);
+            throw new ApplicationUpgradeException(Messages.Upgrade_WebsiteDown, ex);
         }
         catch (DeploymentDownloadException ex)
         {
