@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Deployment.Application;
 using System.Threading.Tasks;
 using BelteTix.NIR.Core.Localization;
-using Version = System.Version;
 
 namespace BelteTix.NIR.Core.AppDeployment;
 
@@ -43,10 +42,10 @@ public class ApplicationDeploymentService : IApplicationDeploymentService
         {
             return await InternalCheckForUpdateAsync();
         }
-        catch (TaskCanceledException wex)
+        catch (TaskCanceledException ex)
         {
-            Log.Error("Website did not respond before timing out.", wex);
-            throw new ApplicationUpgradeException(Messages.Upgrade_WebsiteDown, wex);
+            Log.Error("Website did not respond before timing out.", ex);
+            throw new ApplicationUpgradeException(Messages.Upgrade_WebsiteDown, ex);
         }
         catch (DeploymentDownloadException ex)
         {
