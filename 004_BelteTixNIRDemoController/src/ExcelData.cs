@@ -115,31 +115,31 @@ namespace BelteTix.NIR.DemoController
         /// <summary>
         /// Create an instances of a type and all children
         /// </summary>
-        /// <param name="t">Type to create.</param>
+        /// <param name="type">Type to create.</param>
         /// <param name="args">Parameters for the objects constructor.</param>
         /// <param name="parents">Types being created above this one.</param>
         /// <returns>An instance of the specified type and all children.</returns>
-        private object CreateInstance(Type t, Object[] args, params Type[] parents)
+        private object CreateInstance(Type type, Object[] args, params Type[] parents)
         {
             try
             {
                 // Passing null args calls the parameterless constructor. A type without one throws
                 // MissingMethodException, which the catch turns into a null result.
-                var instance = Activator.CreateInstance(t, args);
+                var instance = Activator.CreateInstance(type, args);
                 //Create all children.
                 foreach (var propertyInfo in instance.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(x => x.CanWrite).ToArray())
                 {
                     //if the property is a class and has a default constructor we need to create another instance to pass to fill instance.
                     // A property of this type or of a type being created above it (a parent link)
                     // keeps its constructor value, else the creation would never end.
-                    if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType != typeof(string) && propertyInfo.CanWrite && propertyInfo.PropertyType != t && !parents.Contains(propertyInfo.PropertyType))
+                    if (propertyInfo.PropertyType.IsClass && !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType != typeof(string) && propertyInfo.CanWrite && propertyInfo.PropertyType != type && !parents.Contains(propertyInfo.PropertyType))
                     {
                         // Child objects are created with no arguments, even when args were given
                         // for the root type.
-                        var v = CreateInstance(propertyInfo.PropertyType, null, parents.Concat(new[] { t }).ToArray());
+                        var child = CreateInstance(propertyInfo.PropertyType, null, parents.Concat(new[] { type }).ToArray());
                         // A child whose type has no default constructor is set to null, and any
                         // grandchildren under it are never created.
-                        propertyInfo.GetSetMethod(true).Invoke(instance, new [] {v });
+                        propertyInfo.GetSetMethod(true).Invoke(instance, new [] {child });
                     }
                 }
 
