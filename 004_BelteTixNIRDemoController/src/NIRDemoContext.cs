@@ -376,7 +376,7 @@ namespace BelteTix.NIR.DemoController
             _spcDataActual.ProductTemp = _originalSpcActualTemp + (_random.Next(-5, 6) / 10.0);
             // CalFilter 0 picks the M1 values and any other value picks M2. The alarm check below
             // always reads M1's last values, whichever set was varied here.
-            ProcessMeasuredValues processValues = (product.CalFilter == 0) ? processValues = _spcDataActual.ProcessValuesM1 : processValues = _spcDataActual.ProcessValuesM2;
+            ProcessMeasuredValues processValues = (product.CalFilter == 0) ? _spcDataActual.ProcessValuesM1 : _spcDataActual.ProcessValuesM2;
 
             for (var i = 0; i < processValues.IndexOfEndMarker(); i++)
             {
