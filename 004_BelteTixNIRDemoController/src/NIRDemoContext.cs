@@ -290,7 +290,7 @@ namespace BelteTix.NIR.DemoController
             _spcData.ProductTemp = _originalSpcTemp + (_random.Next(-5, 6) / 10.0);
             // The first byte 255 marks the end of the snapshot; if none is present IndexOf returns
             // -1 and the loop below does nothing.
-            var snapshotSize = Array.IndexOf(_spcData.SpcDataPts, (byte)255);
+            var snapshotSize = Array.IndexOf(_spcData.SpcDataPts, SpcData.EmptyMarker);
 
             for (var i = 0; i < snapshotSize; i++)
             {
