@@ -140,7 +140,7 @@ namespace BelteTix.NIR
                 {
                     if (hasMigrations)
                     {
-                        HistoryMigrator.MigrateToLastestVersion(Settings.Default.DbConnectionString);
+                        HistoryMigrator.MigrateToLatestVersion(Settings.Default.DbConnectionString);
                     }
 
                     Log.LogInfoWithClassification(LogClassification.Security, "Migrated database to a newer version.");

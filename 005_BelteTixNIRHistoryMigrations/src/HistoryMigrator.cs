@@ -43,7 +43,7 @@ namespace BelteTix.NIR.History.Migrations
         /// Migrate to the latest version of database. 
         /// </summary>
         /// <param name="connectionString">Database connection string.</param>
-        public static void MigrateToLastestVersion(string connectionString)
+        public static void MigrateToLatestVersion(string connectionString)
         {
             // Any failure is logged, then rethrown as HistoryMigrationException with the original
             // as inner exception, so callers only need to catch one type.
