@@ -47,7 +47,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         /// validation and republishing.
         /// </summary>
         private bool _payloadResetAllFields;
-        private SubscriptionToken _tokem;
+        private SubscriptionToken _token;
         #endregion
 
         #region constructor and initialization
@@ -56,7 +56,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             _eventAggregator = eventAggregator ?? throw new ArgumentNullException(nameof(eventAggregator));
             // Subscribes to the same event this class publishes; the handler ignores payloads this
             // instance sent.
-            _tokem = _eventAggregator.GetEvent<NewProductRunningEvent>().Subscribe(UpdateViewModel, ThreadOption.UIThread);
+            _token = _eventAggregator.GetEvent<NewProductRunningEvent>().Subscribe(UpdateViewModel, ThreadOption.UIThread);
             ConfigureValidationRules();
         }
         #endregion
@@ -323,7 +323,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         /// </summary>
         public void Destroy()
         {
-            _tokem?.Dispose();
+            _token?.Dispose();
         }
         #endregion
     }
