@@ -78,9 +78,9 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             // Points with a non-zero raw value come first; all-zero points go to the end, keeping
             // their order.
             var nonZeroEntries = calEntries.Where(x => x.RawValue != 0d).ToArray();
-            var zsoEntries = calEntries.Except(nonZeroEntries).ToArray();
+            var zeroEntries = calEntries.Except(nonZeroEntries).ToArray();
             CalibrationEntries.AddRange(nonZeroEntries);
-            CalibrationEntries.AddRange(zsoEntries);
+            CalibrationEntries.AddRange(zeroEntries);
             RaisePropertyChanged(nameof(CalibrationEntries));
         }
 
