@@ -198,7 +198,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     if (_sysVariables == null)
                         return;
 
-                    InjectSpcView();
+                    InjectHistogramView();
                 }
                 ProductData = _rabbitController.ReadCurrentProduct();
                 _eventAggregator.GetEvent<NewProductRunningEvent>()
@@ -226,7 +226,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             }
         }
 
-        private void InjectSpcView()
+        private void InjectHistogramView()
         {
             _regionManager.RequestNavigate(ConfigRegionNames.OptimizeHistRegion,
                 _sysVariables.IsScanFrameMode ? nameof(OptimizeProductScanFrameHistogram) : nameof(OptimizeProductHistogram));
