@@ -78,10 +78,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
                 // E.g. 5.0 with new min 2 and step 0.3 gives 10 bins. Source bins that land on the
                 // same target add up.
-                var origToNewVal = (int)Math.Round((origEngsVal - ProductData.MinScaledValue) / outStep, MidpointRounding.AwayFromZero);
-                if (origToNewVal >= 0 && origToNewVal <= destHist.Length - 1)
+                var newBin = (int)Math.Round((origEngsVal - ProductData.MinScaledValue) / outStep, MidpointRounding.AwayFromZero);
+                if (newBin >= 0 && newBin <= destHist.Length - 1)
                 {
-                    destHist[origToNewVal] += sourceHistogram[i];
+                    destHist[newBin] += sourceHistogram[i];
                 }
             }
 
