@@ -32,13 +32,13 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             // If the token is already canceled before the task starts, the task ends canceled
             // without running any restore step.
-            return Task.Run(() => RestoreSettingsFromFile(cancelToken, progress), cancelToken);
+            return Task.Run(() => RestoreFromXml(cancelToken, progress), cancelToken);
         }
 
         /// <summary>
         /// The actual process of restoring the controller settings.
         /// </summary>
-        private void RestoreSettingsFromFile(CancellationToken token, IProgress<double> progress)
+        private void RestoreFromXml(CancellationToken token, IProgress<double> progress)
         {
             try
             {

@@ -40,7 +40,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
 
         #region Private Methods
 
-        private void SaveToXmlFile(CancellationToken token, IProgress<double> progress)
+        private void SaveToXml(CancellationToken token, IProgress<double> progress)
         {
             try
             {
@@ -187,7 +187,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         /// </summary>
         public Task SaveAsync(CancellationToken cancelToken, IProgress<double> progress)
         {
-            return Task.Run(() => SaveToXmlFile(cancelToken, progress), cancelToken);
+            return Task.Run(() => SaveToXml(cancelToken, progress), cancelToken);
         }
 
         #endregion
