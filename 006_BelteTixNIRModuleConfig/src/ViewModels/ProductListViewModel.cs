@@ -48,9 +48,9 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
         #region Helper Methods
 
-        public void Refresh(ProductModel productData)
+        public void Refresh(ProductModel productModel)
         {
-            int index = Products.IndexOf(productData);
+            int index = Products.IndexOf(productModel);
             if (index == -1)
             {
                 return;
