@@ -161,14 +161,14 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
             // Rounds up to whole packets: a 1300-byte file gives 2 full packets plus a remainder,
             // 3 packets in total.
-            var packets = buffer.Length / 512;
-            if (buffer.Length % 512 > 0)
+            var packets = buffer.Length / UpdateFirmwareArgs.ByteCountPerMsg;
+            if (buffer.Length % UpdateFirmwareArgs.ByteCountPerMsg > 0)
             {
                 packets++;
             }
 
             // The last packet is zero-padded to a full 512 bytes.
-            var inputBuffer = new byte[packets * 512];
+            var inputBuffer = new byte[packets * UpdateFirmwareArgs.ByteCountPerMsg];
             Array.Copy(buffer, inputBuffer, buffer.Length);
 
             controller.Maximum = packets;
@@ -177,7 +177,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
             for (int index = 0; index < packets; index++)
             {
-                var data = new ArraySegment<byte>(inputBuffer, index * 512, 512).ToArray();
+                var data = new ArraySegment<byte>(inputBuffer, index * UpdateFirmwareArgs.ByteCountPerMsg, UpdateFirmwareArgs.ByteCountPerMsg).ToArray();
 
                 var args = new UpdateFirmwareArgs { Data = data };
 
