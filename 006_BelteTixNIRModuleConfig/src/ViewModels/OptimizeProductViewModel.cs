@@ -374,11 +374,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
             // Slots at or past the end marker keep this marker value so they can be told apart
             // from measured points.
-            const double noData = 2147483.647;
-            double[] scaledData = new double[100];
+            double[] scaledData = new double[SpcDataActual.SampleCount];
             for (int i = 0; i < scaledData.Length; i++)
             {
-                scaledData[i] = noData;
+                scaledData[i] = ProcessMeasuredValues.EmptyMarker;
             }
 
             for (int i = 0; i < lastIndex; i++)
@@ -420,7 +419,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     ScaledData = scaledData
                 },
                 ProductTemp = spcData.ProductTemp,
-                LocationData = new short[100] // not used
+                LocationData = new short[SpcDataActual.SampleCount] // not used
             };
 
             return actualData;
