@@ -290,7 +290,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         {
             // The calibration filter setting picks which of the two measured-value sets is
             // plotted; zero selects the first.
-            var measuredValues = _currentProduct.CalFilter == 0
+            var measuredValues = _currentProduct.CalFilter == (byte)CalFilterMode.M1
                 ? spcDataArgs.SpcDataActual.ProcessValuesM1
                 : spcDataArgs.SpcDataActual.ProcessValuesM2;
 
