@@ -43,8 +43,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
         {
             // CalFilter 0 selects the M1 process values for the LOP reading. Any other value
             // selects M2.
-            var pm = spcDataArgs.ProductData.CalFilter == (byte)CalFilterMode.M1 ? spcDataArgs.SpcDataActual.ProcessValuesM1 : spcDataArgs.SpcDataActual.ProcessValuesM2;
-            LopValue = pm.LastLopValue;
+            var measuredValues = spcDataArgs.ProductData.CalFilter == (byte)CalFilterMode.M1 ? spcDataArgs.SpcDataActual.ProcessValuesM1 : spcDataArgs.SpcDataActual.ProcessValuesM2;
+            LopValue = measuredValues.LastLopValue;
             Cal1Value = spcDataArgs.SpcDataActual.ProcessValuesM1.LastRawValue;
             Cal2Value = spcDataArgs.SpcDataActual.ProcessValuesM2.LastRawValue;
         }
