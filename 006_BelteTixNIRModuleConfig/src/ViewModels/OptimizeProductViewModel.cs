@@ -370,7 +370,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             // A full buffer has no end marker, so all 100 points are valid.
             int lastIndex = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
 
-            double d = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
+            double binWidth = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
 
             // Slots at or past the end marker keep this marker value so they can be told apart
             // from measured points.
@@ -382,7 +382,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
             for (int i = 0; i < lastIndex; i++)
             {
-                double val = (spcData.SpcDataPts[i] * d) + (d / 2) + _productData.MinScaledValue;
+                double val = (spcData.SpcDataPts[i] * binWidth) + (binWidth / 2) + _productData.MinScaledValue;
                 scaledData[i] = val;
             }
 
