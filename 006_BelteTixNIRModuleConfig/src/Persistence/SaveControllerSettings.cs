@@ -119,10 +119,9 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel1Settings;
                 // CurrentLabel is left out of each label setup. The section name keeps the three
                 // setups apart.
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels1");
+                dataStorage.WriteToXml(_context.OptionalLabel1Settings, new[] { "CurrentLabel" }, "OptLabels1");
             }
             catch (Exception e)
             {
@@ -135,8 +134,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel2Settings;
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels2");
+                dataStorage.WriteToXml(_context.OptionalLabel2Settings, new[] { "CurrentLabel" }, "OptLabels2");
             }
             catch (Exception e)
             {
@@ -149,8 +147,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel3Settings;
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels3");
+                dataStorage.WriteToXml(_context.OptionalLabel3Settings, new[] { "CurrentLabel" }, "OptLabels3");
             }
             catch (Exception e)
             {
@@ -163,8 +160,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var auto = _context.ReadAutoShiftData();
-                dataStorage.WriteToXml(auto);
+                dataStorage.WriteToXml(_context.ReadAutoShiftData());
             }
             catch (NotSupportedException)
             {
