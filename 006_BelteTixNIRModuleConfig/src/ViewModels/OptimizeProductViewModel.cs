@@ -382,11 +382,10 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
 
             for (int i = 0; i < lastIndex; i++)
             {
-                double val = (spcData.SpcDataPts[i] * binWidth) + (binWidth / 2) + _productData.MinScaledValue;
-                scaledData[i] = val;
+                scaledData[i] = (spcData.SpcDataPts[i] * binWidth) + (binWidth / 2) + _productData.MinScaledValue;
             }
 
-            SpcDataActual actualData = new SpcDataActual()
+            return new SpcDataActual()
             {
                 HostStatusByte1 = spcData.HostStatusByte1,
                 HostStatusByte2 = spcData.HostStatusByte2,
@@ -421,8 +420,6 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 ProductTemp = spcData.ProductTemp,
                 LocationData = new short[SpcDataActual.SampleCount] // not used
             };
-
-            return actualData;
         }
 
         /// <summary>

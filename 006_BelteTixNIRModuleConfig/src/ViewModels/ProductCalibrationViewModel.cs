@@ -67,8 +67,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             List<CalibrationEntryModel> entries = new List<CalibrationEntryModel>(10);
             for (int i = 0; i < 10; i++)
             {
-                var calEntry = new CalibrationEntryModel(CurrentProduct, i);
-                entries.Add(calEntry);
+                entries.Add(new CalibrationEntryModel(CurrentProduct, i));
             }
             CalibrationEntryModel[] nonZeroData =
                 entries.Where(x => x.RawValue != 0).ToArray();

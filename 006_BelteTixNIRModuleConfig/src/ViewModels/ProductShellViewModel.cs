@@ -112,8 +112,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                 // range.
                 for (byte index = 0; index < _systemVariables.ProductCount; index++)
                 {
-                    var pd = _rabbitController.ReadProductAt(index);
-                    result.Add(pd);
+                    result.Add(_rabbitController.ReadProductAt(index));
                 }
             }
             catch (Exception e)
