@@ -98,7 +98,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             for (byte rotation = 1; rotation <= 2; rotation++)
             for (byte shift = 1; shift <= 3; shift++)
             {
-                var temp = new List<ShiftDayViewModel>();
+                var dayViewModels = new List<ShiftDayViewModel>();
                 for (var day = 1; day <= 7; day++)
                 {
                     // Property names are built as strings. If one does not exist, GetProperty
@@ -107,7 +107,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     var startHourPi = GetStartHour(rotation, shift, day);
                     var startMinutePi = GetStartMinute(rotation, shift, day);
                     var vm = new ShiftDayViewModel(_shiftInfo, enabledPi, startHourPi, startMinutePi);
-                    temp.Add(vm);
+                    dayViewModels.Add(vm);
                 }
 
                 // Packs rotation into the high byte and shift into the low byte. For example,
@@ -118,22 +118,22 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     case 257:
                         // AddRange appends without clearing, so each fill adds seven more entries
                         // to a collection that already has items.
-                        R1S1ViewModels.AddRange(temp);
+                        R1S1ViewModels.AddRange(dayViewModels);
                         break;
                     case 258:
-                        R1S2ViewModels.AddRange(temp);
+                        R1S2ViewModels.AddRange(dayViewModels);
                         break;
                     case 259:
-                        R1S3ViewModels.AddRange(temp);
+                        R1S3ViewModels.AddRange(dayViewModels);
                         break;
                     case 513:
-                        R2S1ViewModels.AddRange(temp);
+                        R2S1ViewModels.AddRange(dayViewModels);
                         break;
                     case 514:
-                        R2S2ViewModels.AddRange(temp);
+                        R2S2ViewModels.AddRange(dayViewModels);
                         break;
                     case 515:
-                        R2S3ViewModels.AddRange(temp);
+                        R2S3ViewModels.AddRange(dayViewModels);
                         break;
                 }
             }
