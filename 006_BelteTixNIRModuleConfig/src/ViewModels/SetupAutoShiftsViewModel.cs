@@ -106,8 +106,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     var enabledPi = GetEnabled(rotation, shift, day);
                     var startHourPi = GetStartHour(rotation, shift, day);
                     var startMinutePi = GetStartMinute(rotation, shift, day);
-                    var vm = new ShiftDayViewModel(_shiftInfo, enabledPi, startHourPi, startMinutePi);
-                    dayViewModels.Add(vm);
+                    dayViewModels.Add(new ShiftDayViewModel(_shiftInfo, enabledPi, startHourPi, startMinutePi));
                 }
 
                 // Packs rotation into the high byte and shift into the low byte. For example,
