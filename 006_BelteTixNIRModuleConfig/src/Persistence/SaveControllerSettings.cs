@@ -40,7 +40,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
 
         #region Private Methods
 
-        private void SaveToXmlFile(CancellationToken token, IProgress<double> progress)
+        private void SaveToXml(CancellationToken token, IProgress<double> progress)
         {
             try
             {
@@ -119,10 +119,9 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel1Settings;
                 // CurrentLabel is left out of each label setup. The section name keeps the three
                 // setups apart.
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels1");
+                dataStorage.WriteToXml(_context.OptionalLabel1Settings, new[] { "CurrentLabel" }, "OptLabels1");
             }
             catch (Exception e)
             {
@@ -135,8 +134,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel2Settings;
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels2");
+                dataStorage.WriteToXml(_context.OptionalLabel2Settings, new[] { "CurrentLabel" }, "OptLabels2");
             }
             catch (Exception e)
             {
@@ -149,8 +147,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var opt = _context.OptionalLabel3Settings;
-                dataStorage.WriteToXml(opt, new[] { "CurrentLabel" }, "OptLabels3");
+                dataStorage.WriteToXml(_context.OptionalLabel3Settings, new[] { "CurrentLabel" }, "OptLabels3");
             }
             catch (Exception e)
             {
@@ -163,8 +160,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         {
             try
             {
-                var auto = _context.ReadAutoShiftData();
-                dataStorage.WriteToXml(auto);
+                dataStorage.WriteToXml(_context.ReadAutoShiftData());
             }
             catch (NotSupportedException)
             {
@@ -187,7 +183,7 @@ namespace BelteTix.NIR.ModuleConfig.Persistence
         /// </summary>
         public Task SaveAsync(CancellationToken cancelToken, IProgress<double> progress)
         {
-            return Task.Run(() => SaveToXmlFile(cancelToken, progress), cancelToken);
+            return Task.Run(() => SaveToXml(cancelToken, progress), cancelToken);
         }
 
         #endregion

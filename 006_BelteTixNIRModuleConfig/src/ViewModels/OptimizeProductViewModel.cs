@@ -198,7 +198,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     if (_sysVariables == null)
                         return;
 
-                    InjectSpcView();
+                    InjectHistogramView();
                 }
                 ProductData = _rabbitController.ReadCurrentProduct();
                 _eventAggregator.GetEvent<NewProductRunningEvent>()
@@ -226,7 +226,7 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             }
         }
 
-        private void InjectSpcView()
+        private void InjectHistogramView()
         {
             _regionManager.RequestNavigate(ConfigRegionNames.OptimizeHistRegion,
                 _sysVariables.IsScanFrameMode ? nameof(OptimizeProductScanFrameHistogram) : nameof(OptimizeProductHistogram));
@@ -370,24 +370,22 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
             // A full buffer has no end marker, so all 100 points are valid.
             int lastIndex = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
 
-            double d = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
+            double binWidth = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
 
             // Slots at or past the end marker keep this marker value so they can be told apart
             // from measured points.
-            const double noData = 2147483.647;
-            double[] scaledData = new double[100];
+            double[] scaledData = new double[SpcDataActual.SampleCount];
             for (int i = 0; i < scaledData.Length; i++)
             {
-                scaledData[i] = noData;
+                scaledData[i] = ProcessMeasuredValues.EmptyMarker;
             }
 
             for (int i = 0; i < lastIndex; i++)
             {
-                double val = (spcData.SpcDataPts[i] * d) + (d / 2) + _productData.MinScaledValue;
-                scaledData[i] = val;
+                scaledData[i] = (spcData.SpcDataPts[i] * binWidth) + (binWidth / 2) + _productData.MinScaledValue;
             }
 
-            SpcDataActual actualData = new SpcDataActual()
+            return new SpcDataActual()
             {
                 HostStatusByte1 = spcData.HostStatusByte1,
                 HostStatusByte2 = spcData.HostStatusByte2,
@@ -420,10 +418,8 @@ namespace BelteTix.NIR.ModuleConfig.ViewModels
                     ScaledData = scaledData
                 },
                 ProductTemp = spcData.ProductTemp,
-                LocationData = new short[100] // not used
+                LocationData = new short[SpcDataActual.SampleCount] // not used
             };
-
-            return actualData;
         }
 
         /// <summary>
