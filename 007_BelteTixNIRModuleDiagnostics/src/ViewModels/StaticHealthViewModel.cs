@@ -49,7 +49,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
             // The status items must exist before ValueChangedCmd is assigned below and before any
             // reading arrives.
-            InitalizeSingleStatusItems();
+            InitializeSingleStatusItems();
             // The subscription is never removed, so readings keep updating this view for as long
             // as the aggregator holds it.
             eventAggregator.GetEvent<NewSensorReadingsEvent>().Subscribe(reading => Reading = reading);
@@ -72,7 +72,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             });
         }
 
-            private void InitalizeSingleStatusItems()
+            private void InitializeSingleStatusItems()
             {
                 // All items start at a boxed 0.0, so the display is never empty before the first
                 // reading.
