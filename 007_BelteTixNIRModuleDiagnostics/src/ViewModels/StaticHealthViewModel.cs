@@ -56,14 +56,14 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
             // CurrentValue changes fire this command both from the UI and from incoming readings;
             // the equality check stops a reading from echoing back as a gain change.
-            SignalGainStatus.ValueChangedCmd = new DelegateCommand<object>(x =>
+            SignalGainStatus.ValueChangedCmd = new DelegateCommand<object>(gainPercent =>
             {
                 if (Reading == null) return;
-                // Equals on the boxed value: x must be the same type as SensorGainPercent to count
+                // Equals on the boxed value: gainPercent must be the same type as SensorGainPercent to count
                 // as equal.
-                if (Reading.SensorGainPercent.Equals(x)) return;
+                if (Reading.SensorGainPercent.Equals(gainPercent)) return;
                 
-                var gainValue = Reading.CalcGainFromPercent(Convert.ToDouble(x));
+                var gainValue = Reading.CalcGainFromPercent(Convert.ToDouble(gainPercent));
                 eventAggregator.GetEvent<ChangeSensorGainEvent>().Publish(new SensorGainArgs()
                 {
                     Rs485Address = Reading.Rs485Address,
