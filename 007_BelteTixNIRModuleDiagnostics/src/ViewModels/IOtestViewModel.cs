@@ -379,11 +379,11 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             }
         }
 
-        private void ChangeAoCalValue(AoOutputArgs x)
+        private void ChangeAoCalValue(AoOutputArgs args)
         {
             // Calibration writes go through the cal channel path, unlike the normal Ao1Value and
             // Ao2Value setters.
-            SetAnalogOutputState(x.AoChannelNo, x.AoValue, true);
+            SetAnalogOutputState(args.AoChannelNo, args.AoValue, true);
         }
 
         private void SetDiscreteOutputState()
