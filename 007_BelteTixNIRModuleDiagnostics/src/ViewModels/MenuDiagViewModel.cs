@@ -54,10 +54,10 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         {
             // A null dialog setting uses the default dialog look; closing the dialog any way other
             // than Affirmative counts as No.
-            var x =  await _dialogCoordinator.ShowMessageAsync(this,
+            var result =  await _dialogCoordinator.ShowMessageAsync(this,
                       Messages.RequestOfflineMode_Title, Messages.RequestOfflineMode,
                       MessageDialogStyle.AffirmativeAndNegative, null);
-            return  x == MessageDialogResult.Affirmative;
+            return  result == MessageDialogResult.Affirmative;
         }
 
         private void NavigateToLeft(string navigatePath)
