@@ -32,7 +32,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
             // Scales a 16-bit count onto the 0-5.12 V range: 65535 counts gives 5.12 V and 32768
             // counts gives about 2.56 V.
-            _voltPerCount = 5.12 / 65535.0;
+            _voltPerCount = MaxVoltage / 65535.0;
 
             SeriesCollection = new SeriesCollection();
             _lineSeries = new LineSeries
