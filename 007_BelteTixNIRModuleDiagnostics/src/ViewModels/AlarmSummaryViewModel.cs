@@ -23,7 +23,7 @@ using System.Threading.Tasks;
 namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 {
     /// <summary>
-    /// ViewModel for <see cref="Views.AlarmSummaryView"/>.
+    /// ViewModel for <see cref="Views.AlarmSummary"/>.
     /// </summary>
     public class AlarmSummaryViewModel : BindableBase, IActiveAware, IRegionMemberLifetime
     {
@@ -170,7 +170,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
         public DelegateCommand SearchCmd { get; private set; }
 
         /// <summary>
-        /// Paging control. Minimum value is 1. Minimum value is used to format <see cref="Views.AlarmSummaryView"/> pagination controls.
+        /// Paging control. Minimum value is 1. Minimum value is used to format <see cref="Views.AlarmSummary"/> pagination controls.
         /// </summary>
         public int PageIndex
         {
