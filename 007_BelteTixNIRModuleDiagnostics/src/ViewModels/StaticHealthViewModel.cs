@@ -49,21 +49,21 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
 
             // The status items must exist before ValueChangedCmd is assigned below and before any
             // reading arrives.
-            InitalizeSingleStatusItems();
+            InitializeSingleStatusItems();
             // The subscription is never removed, so readings keep updating this view for as long
             // as the aggregator holds it.
             eventAggregator.GetEvent<NewSensorReadingsEvent>().Subscribe(reading => Reading = reading);
 
             // CurrentValue changes fire this command both from the UI and from incoming readings;
             // the equality check stops a reading from echoing back as a gain change.
-            SignalGainStatus.ValueChangedCmd = new DelegateCommand<object>(x =>
+            SignalGainStatus.ValueChangedCmd = new DelegateCommand<object>(gainPercent =>
             {
                 if (Reading == null) return;
-                // Equals on the boxed value: x must be the same type as SensorGainPercent to count
+                // Equals on the boxed value: gainPercent must be the same type as SensorGainPercent to count
                 // as equal.
-                if (Reading.SensorGainPercent.Equals(x)) return;
+                if (Reading.SensorGainPercent.Equals(gainPercent)) return;
                 
-                var gainValue = Reading.CalcGainFromPercent(Convert.ToDouble(x));
+                var gainValue = Reading.CalcGainFromPercent(Convert.ToDouble(gainPercent));
                 eventAggregator.GetEvent<ChangeSensorGainEvent>().Publish(new SensorGainArgs()
                 {
                     Rs485Address = Reading.Rs485Address,
@@ -72,7 +72,7 @@ namespace BelteTix.NIR.ModuleDiagnostics.ViewModels
             });
         }
 
-            private void InitalizeSingleStatusItems()
+            private void InitializeSingleStatusItems()
             {
                 // All items start at a boxed 0.0, so the display is never empty before the first
                 // reading.
