@@ -19,7 +19,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Regions;
 using DataEvents = BelteTix.WpfUserControls.PubSubEvents;
-using SettingsP = BelteTix.NIR.ModuleHome.Properties.Settings;
+using Settings = BelteTix.NIR.ModuleHome.Properties.Settings;
 using Timer = System.Timers.Timer;
 
 namespace BelteTix.NIR.ModuleHome.ViewModels
@@ -154,7 +154,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                         _timer?.Dispose();
                         _timer = null;
                     }
-                    SettingsP.Default.Save();
+                    Settings.Default.Save();
                 }
 
                 IsActiveChanged?.Invoke(this, EventArgs.Empty);
@@ -185,7 +185,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
                 // AutoReset is off so a slow controller read can never overlap the next tick;
                 // ReadControllerAndUpdateView restarts the timer when it finishes.
-                _timer = new Timer(SettingsP.Default.SpcPollRate) {AutoReset = false};
+                _timer = new Timer(Settings.Default.SpcPollRate) {AutoReset = false};
                 // The handler is attached before Start, so even a short poll period cannot tick
                 // before it is there.
                 _timer.Elapsed += (sender, args) =>
