@@ -1,5 +1,4 @@
 using System;
-using WpfApp=System.Windows.Application;
 using NLog;
 using Prism.Commands;
 using Prism.Events;

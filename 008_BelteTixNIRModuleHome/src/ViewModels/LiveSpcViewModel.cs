@@ -18,7 +18,6 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Regions;
-using DataEvents = BelteTix.WpfUserControls.PubSubEvents;
 using Settings = BelteTix.NIR.ModuleHome.Properties.Settings;
 using Timer = System.Timers.Timer;
 
