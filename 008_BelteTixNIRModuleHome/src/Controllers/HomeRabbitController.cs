@@ -414,7 +414,7 @@ namespace BelteTix.NIR.ModuleHome.Controllers
         /// Reads the controller optional labeles settings #2
         /// </summary>
         /// <returns>OptionalLabelSettings</returns>
-        public OptionalLabelSettings ReadControllerOptiLbl2Settings()
+        public OptionalLabelSettings ReadControllerOptLbl2Settings()
         {
             try
             {

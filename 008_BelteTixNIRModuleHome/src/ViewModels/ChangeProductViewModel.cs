@@ -319,7 +319,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// </summary>
         private void FillOpt2Labels()
         {
-            var settings = _rabbitController.ReadControllerOptiLbl2Settings();
+            var settings = _rabbitController.ReadControllerOptLbl2Settings();
             Opt2Title = settings.LabelTitle;
             Opt2IsEnabled = settings.IsEnabled ? Visibility.Visible : Visibility.Collapsed;
             Opt2LblDict.Clear();
