@@ -208,10 +208,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// </summary>
         private void InjectSpcView()
         {
-            NavigationParameters paramaters = new NavigationParameters();
-            paramaters.Add(SystemVarParameterName, _sysVar);
+            NavigationParameters parameters = new NavigationParameters();
+            parameters.Add(SystemVarParameterName, _sysVar);
             _regionManager.RequestNavigate(HomeRegionNames.SpcRegion,
-                _sysVar.IsScanFrameMode ? "ScanFrameSpcChart" : "HomeProductSpcChart", paramaters);
+                _sysVar.IsScanFrameMode ? "ScanFrameSpcChart" : "HomeProductSpcChart", parameters);
         }
         
 
