@@ -175,7 +175,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // reuse the same system variables and view.
                 if (_sysVar == null)
                 {
-                    _sysVar = _sysVar ?? _rabbitController.ReadControllerSysVar();
+                    _sysVar = _rabbitController.ReadControllerSysVar();
                     InjectSpcView();
                 }
                 _currentProduct = _rabbitController.ReadCurrentProduct();
