@@ -366,7 +366,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             {
                 // Unused slots keep this fixed filler so they can be told apart from real
                 // readings.
-                scaledData[i] = 2147483.647;
+                scaledData[i] = ProcessMeasuredValues.EmptyMarker;
             }
 
             for (int i = 0; i < pointCount; i++)
