@@ -270,8 +270,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var labels = new List<string>();
             for (int i = 0; i < 100; i++)
             {
-                var retValue = _productData.MinScaledValue + i * binPitch;
-                labels.Add(retValue.ToString("N2"));
+                labels.Add((_productData.MinScaledValue + i * binPitch).ToString("N2"));
             }
             XaxisLabels = labels.ToArray();
             // Setpoints are given in fractional bin units for the markers. Example: minimum 0,

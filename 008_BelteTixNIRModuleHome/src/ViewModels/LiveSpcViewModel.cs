@@ -371,11 +371,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
             for (int i = 0; i < pointCount; i++)
             {
-                double temp = spcData.SpcDataPts[i] * binPitch + binPitch / 2 + _currentProduct.MinScaledValue;
-                scaledData[i] = temp;
+                scaledData[i] = spcData.SpcDataPts[i] * binPitch + binPitch / 2 + _currentProduct.MinScaledValue;
             }
 
-            var retValue = new SpcDataActual
+            return new SpcDataActual
             {
                 HostStatusByte1 = spcData.HostStatusByte1,
                 HostStatusByte2 = spcData.HostStatusByte2,
@@ -410,8 +409,6 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 ProductTemp = spcData.ProductTemp,
                 LocationData = new short[100]
             };
-            
-            return retValue;
         }
         
         
