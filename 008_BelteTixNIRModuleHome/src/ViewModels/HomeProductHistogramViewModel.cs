@@ -221,12 +221,12 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 var measuredValue = _origProduct.MinScaledValue + (i * origBinPitch);
                 if ((measuredValue < _productData.MinScaledValue) || (measuredValue > _productData.MaxScaledValue))
                     continue;
-                var temp = (int) Math.Round((measuredValue - _productData.MinScaledValue) /
+                var newBin = (int) Math.Round((measuredValue - _productData.MinScaledValue) /
                                             newBinPitch, MidpointRounding.AwayFromZero);
                 // Guards the upper edge, where the value equals MaxScaledValue and rounds to index
                 // 100.
-                if (temp < 0 || temp > retValue.Length - 1) continue;
-                retValue[temp] += sourceHistogram[i];
+                if (newBin < 0 || newBin > retValue.Length - 1) continue;
+                retValue[newBin] += sourceHistogram[i];
             }
 
             return retValue;

@@ -179,9 +179,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             }
         }
 
-        private void AddRecordToView(NewRunDataReadEventArgs obj)
+        private void AddRecordToView(NewRunDataReadEventArgs args)
         {
-            var model = new RunDataModel( obj.RunData );
+            var model = new RunDataModel( args.RunData );
             // A live run is appended to whatever page is showing, whatever the filter or sort
             // order.
             Runs.Add( model );
