@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using BelteTix.NIR.Controller.Common;
+using BelteTix.NIR.Core.Entities;
 using BelteTix.NIR.Core.Helpers;
 using BelteTix.NIR.Core.Properties;
 using BelteTix.NIR.ModuleHome.PubSubEvents;
@@ -29,7 +30,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// Fixed at 100 columns to match the 100 bins used everywhere else; each slot is filled in
         /// the constructor so values can be updated in place.
         /// </summary>
-        private readonly ChartValues<LiveCharts.Defaults.ObservableValue> _chartValues = new ChartValues<LiveCharts.Defaults.ObservableValue>(new LiveCharts.Defaults.ObservableValue[100]);
+        private readonly ChartValues<LiveCharts.Defaults.ObservableValue> _chartValues = new ChartValues<LiveCharts.Defaults.ObservableValue>(new LiveCharts.Defaults.ObservableValue[HistogramEntity.BinCount]);
         private readonly ColumnSeries _colSeriesSensor;
         private string _xaxisTitle = "X-axis label";
         private string _yaxisTitle = "Counts";
@@ -212,9 +213,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// </summary>
         private int[] AdjustForScaling(int[] sourceHistogram)
         {
-            var retValue = new int[100];
-            double origBinPitch = (_origProduct.MaxScaledValue - _origProduct.MinScaledValue) / 100.0;
-            double newBinPitch = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
+            var retValue = new int[HistogramEntity.BinCount];
+            double origBinPitch = (_origProduct.MaxScaledValue - _origProduct.MinScaledValue) / HistogramEntity.BinCount;
+            double newBinPitch = (_productData.MaxScaledValue - _productData.MinScaledValue) / HistogramEntity.BinCount;
             for (int i = 0; i < sourceHistogram.Length; i++)
             {
                 if (sourceHistogram[i] == 0) continue;
@@ -266,9 +267,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 YaxisFormatter = x => x.ToString("N3");
             }
 
-            var binPitch = (_productData.MaxScaledValue - _productData.MinScaledValue) / 100.0;
+            var binPitch = (_productData.MaxScaledValue - _productData.MinScaledValue) / HistogramEntity.BinCount;
             var labels = new List<string>();
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < HistogramEntity.BinCount; i++)
             {
                 labels.Add((_productData.MinScaledValue + i * binPitch).ToString("N2"));
             }

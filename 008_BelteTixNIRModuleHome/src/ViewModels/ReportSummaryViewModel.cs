@@ -238,7 +238,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var labels = new List<string>();
             // Exactly 100 labels are built, whatever the length of BinData; bin i starts at Floor
             // + i × BinWidth, so with Floor 2.0 and width 0.05 label 3 reads "2.15".
-            for ( int i = 0; i < 100; i++ )
+            for ( int i = 0; i < HistogramEntity.BinCount; i++ )
             {
                 var x = SelectedRun.RunDataEntity.Histogram.Floor +
                         i * SelectedRun.RunDataEntity.Histogram.BinWidth;
