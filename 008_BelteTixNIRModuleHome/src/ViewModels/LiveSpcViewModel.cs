@@ -361,7 +361,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             int pointCount = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
             double binPitch = (_currentProduct.MaxScaledValue - _currentProduct.MinScaledValue) / 100d;
 
-            var scaledData = new double[100];
+            var scaledData = new double[SpcDataActual.SampleCount];
             for (int i = 0; i < scaledData.Length; i++)
             {
                 // Unused slots keep this fixed filler so they can be told apart from real
@@ -407,7 +407,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                     ScaledData = scaledData
                 },
                 ProductTemp = spcData.ProductTemp,
-                LocationData = new short[100]
+                LocationData = new short[SpcDataActual.SampleCount]
             };
         }
         
