@@ -18,8 +18,7 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Regions;
-using DataEvents = BelteTix.WpfUserControls.PubSubEvents;
-using SettingsP = BelteTix.NIR.ModuleHome.Properties.Settings;
+using Settings = BelteTix.NIR.ModuleHome.Properties.Settings;
 using Timer = System.Timers.Timer;
 
 namespace BelteTix.NIR.ModuleHome.ViewModels
@@ -154,7 +153,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                         _timer?.Dispose();
                         _timer = null;
                     }
-                    SettingsP.Default.Save();
+                    Settings.Default.Save();
                 }
 
                 IsActiveChanged?.Invoke(this, EventArgs.Empty);
@@ -176,7 +175,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                 // reuse the same system variables and view.
                 if (_sysVar == null)
                 {
-                    _sysVar = _sysVar ?? _rabbitController.ReadControllerSysVar();
+                    _sysVar = _rabbitController.ReadControllerSysVar();
                     InjectSpcView();
                 }
                 _currentProduct = _rabbitController.ReadCurrentProduct();
@@ -185,7 +184,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
 
                 // AutoReset is off so a slow controller read can never overlap the next tick;
                 // ReadControllerAndUpdateView restarts the timer when it finishes.
-                _timer = new Timer(SettingsP.Default.SpcPollRate) {AutoReset = false};
+                _timer = new Timer(Settings.Default.SpcPollRate) {AutoReset = false};
                 // The handler is attached before Start, so even a short poll period cannot tick
                 // before it is there.
                 _timer.Elapsed += (sender, args) =>
@@ -209,10 +208,10 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
         /// </summary>
         private void InjectSpcView()
         {
-            NavigationParameters paramaters = new NavigationParameters();
-            paramaters.Add(SystemVarParameterName, _sysVar);
+            NavigationParameters parameters = new NavigationParameters();
+            parameters.Add(SystemVarParameterName, _sysVar);
             _regionManager.RequestNavigate(HomeRegionNames.SpcRegion,
-                _sysVar.IsScanFrameMode ? "ScanFrameSpcChart" : "HomeProductSpcChart", paramaters);
+                _sysVar.IsScanFrameMode ? "ScanFrameSpcChart" : "HomeProductSpcChart", parameters);
         }
         
 
@@ -362,21 +361,20 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             int pointCount = spcData.IsPartiallyFull ? spcData.IndexOfEndMarker : spcData.SpcDataPts.Length;
             double binPitch = (_currentProduct.MaxScaledValue - _currentProduct.MinScaledValue) / 100d;
 
-            var scaledData = new double[100];
+            var scaledData = new double[SpcDataActual.SampleCount];
             for (int i = 0; i < scaledData.Length; i++)
             {
                 // Unused slots keep this fixed filler so they can be told apart from real
                 // readings.
-                scaledData[i] = 2147483.647;
+                scaledData[i] = ProcessMeasuredValues.EmptyMarker;
             }
 
             for (int i = 0; i < pointCount; i++)
             {
-                double temp = spcData.SpcDataPts[i] * binPitch + binPitch / 2 + _currentProduct.MinScaledValue;
-                scaledData[i] = temp;
+                scaledData[i] = spcData.SpcDataPts[i] * binPitch + binPitch / 2 + _currentProduct.MinScaledValue;
             }
 
-            var retValue = new SpcDataActual
+            return new SpcDataActual
             {
                 HostStatusByte1 = spcData.HostStatusByte1,
                 HostStatusByte2 = spcData.HostStatusByte2,
@@ -409,10 +407,8 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
                     ScaledData = scaledData
                 },
                 ProductTemp = spcData.ProductTemp,
-                LocationData = new short[100]
+                LocationData = new short[SpcDataActual.SampleCount]
             };
-            
-            return retValue;
         }
         
         

@@ -179,9 +179,9 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             }
         }
 
-        private void AddRecordToView(NewRunDataReadEventArgs obj)
+        private void AddRecordToView(NewRunDataReadEventArgs args)
         {
-            var model = new RunDataModel( obj.RunData );
+            var model = new RunDataModel( args.RunData );
             // A live run is appended to whatever page is showing, whatever the filter or sort
             // order.
             Runs.Add( model );
@@ -238,7 +238,7 @@ namespace BelteTix.NIR.ModuleHome.ViewModels
             var labels = new List<string>();
             // Exactly 100 labels are built, whatever the length of BinData; bin i starts at Floor
             // + i × BinWidth, so with Floor 2.0 and width 0.05 label 3 reads "2.15".
-            for ( int i = 0; i < 100; i++ )
+            for ( int i = 0; i < HistogramEntity.BinCount; i++ )
             {
                 var x = SelectedRun.RunDataEntity.Histogram.Floor +
                         i * SelectedRun.RunDataEntity.Histogram.BinWidth;
