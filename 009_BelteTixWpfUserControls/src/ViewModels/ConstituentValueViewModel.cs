@@ -43,7 +43,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             _token = _eventAggregator?.GetEvent<NewRecentDataEvent>()
                 .Subscribe(UpdateViewModel);
 
-            FormtOptions = new ObservableCollection<ContentFormtOption>(ContentFormtOption.FormatOptions);
+            FormatOptions = new ObservableCollection<ContentFormatOption>(ContentFormatOption.FormatOptions);
             // Assigning the format also runs UpdateStatsFormat, so statistics show one decimal
             // more than the reading. The default "N1" gives "N2". If the saved value is already
             // "N2" nothing changes, and the field defaults "N2"/"N3" already agree.
@@ -131,7 +131,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             set { SetProperty(ref _statsContentStringFormat, value); }
         }
 
-        public static ObservableCollection<ContentFormtOption> FormtOptions { get; set; }
+        public static ObservableCollection<ContentFormatOption> FormatOptions { get; set; }
 
         #region Helper Functions
 

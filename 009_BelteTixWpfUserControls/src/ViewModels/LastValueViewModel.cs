@@ -41,7 +41,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             _token = eventAggregator?.GetEvent<NewRecentDataEvent>()
                 .Subscribe(UpdateViewModel);
 
-            FormtOptions = new ObservableCollection<ContentFormtOption>(ContentFormtOption.FormatOptions);
+            FormatOptions = new ObservableCollection<ContentFormatOption>(ContentFormatOption.FormatOptions);
             // Starts from the saved formats (default "N1"), so a restarted panel shows the last
             // choices.
             LastDataContentStringFormat = Settings.Default.LastDataContentStringFormat;
@@ -107,7 +107,7 @@ namespace BelteTix.WpfUserControls.ViewModels
         }
 
         public static ObservableCollection<string> TempUnits { get; set; } 
-        public ObservableCollection<ContentFormtOption> FormtOptions { get; set; } 
+        public ObservableCollection<ContentFormatOption> FormatOptions { get; set; } 
 
         private void UpdateLastValueFormat(Object s)
         {

@@ -28,7 +28,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             // fields.
             _token = eventAggregator?.GetEvent<NewRecentDataEvent>().Subscribe(UpdateViewModel);
 
-            FormtOptions = new ObservableCollection<ContentFormtOption>(ContentFormtOption.FormatOptions);
+            FormatOptions = new ObservableCollection<ContentFormatOption>(ContentFormatOption.FormatOptions);
             TempUnits = new ObservableCollection<string>() { "Celsius", "Fahrenheit"};
 
             // Starts from the saved temperature format (default "N1"). LastValueViewModel also
@@ -80,7 +80,7 @@ namespace BelteTix.WpfUserControls.ViewModels
         }
 
         public ObservableCollection<string> TempUnits { get; set; } 
-        public ObservableCollection<ContentFormtOption> FormtOptions { get; set; } 
+        public ObservableCollection<ContentFormatOption> FormatOptions { get; set; } 
 
         private void UpdateTemperatureValueFormat(Object s)
         {
