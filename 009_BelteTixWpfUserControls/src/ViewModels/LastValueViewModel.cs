@@ -129,10 +129,10 @@ namespace BelteTix.WpfUserControls.ViewModels
 
         private void UpdateTempUnits(Object s)
         {
-            var format = s.ToString();
+            var unit = s.ToString();
 
             // Only the unit flag is stored here. No displayed value is converted.
-            Settings.Default.IsUnitF = format.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
+            Settings.Default.IsUnitF = unit.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
             Settings.Default.Save();
         }
 

@@ -91,10 +91,10 @@ namespace BelteTix.WpfUserControls.ViewModels
         }
         private void UpdateTempUnits(Object s)
         {
-            var format = s.ToString();
+            var unit = s.ToString();
 
             // Stores only the unit flag. LastTempDataC itself is not converted here.
-            Settings.Default.IsUnitF = format.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
+            Settings.Default.IsUnitF = unit.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
             Settings.Default.Save();
         }
         private void UpdateViewModel(RecentDataModel data)
