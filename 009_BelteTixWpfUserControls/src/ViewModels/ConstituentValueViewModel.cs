@@ -148,8 +148,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             // Expects an "N<digits>" format. For example, "N2" gives 2 + 1 = 3, which produces
             // "N3".
             var numDecimalPlaces = Convert.ToInt32(LastDataContentStringFormat.TrimStart('N')) + 1;
-            var statsContentStringFormat = $"N{numDecimalPlaces}";
-            StatsContentStringFormat = statsContentStringFormat;
+            StatsContentStringFormat = $"N{numDecimalPlaces}";
         }
 
         //Begin section for event processing
