@@ -41,7 +41,7 @@ namespace BelteTix.WpfUserControls.ViewModels
             _token = eventAggregator?.GetEvent<NewRecentDataEvent>()
                 .Subscribe(UpdateViewModel);
 
-            FormtOptions = new ObservableCollection<ContentFormtOption>(ContentFormtOption.FormatOptions);
+            FormatOptions = new ObservableCollection<ContentFormatOption>(ContentFormatOption.FormatOptions);
             // Starts from the saved formats (default "N1"), so a restarted panel shows the last
             // choices.
             LastDataContentStringFormat = Settings.Default.LastDataContentStringFormat;
@@ -107,7 +107,7 @@ namespace BelteTix.WpfUserControls.ViewModels
         }
 
         public static ObservableCollection<string> TempUnits { get; set; } 
-        public ObservableCollection<ContentFormtOption> FormtOptions { get; set; } 
+        public ObservableCollection<ContentFormatOption> FormatOptions { get; set; } 
 
         private void UpdateLastValueFormat(Object s)
         {
@@ -129,10 +129,10 @@ namespace BelteTix.WpfUserControls.ViewModels
 
         private void UpdateTempUnits(Object s)
         {
-            var format = s.ToString();
+            var unit = s.ToString();
 
             // Only the unit flag is stored here. No displayed value is converted.
-            Settings.Default.IsUnitF = format.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
+            Settings.Default.IsUnitF = unit.Equals("Fahrenheit", StringComparison.OrdinalIgnoreCase);
             Settings.Default.Save();
         }
 
